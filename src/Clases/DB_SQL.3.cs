@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Threading.Tasks;
+
+namespace LordaTro.Clases
+{ 
+    public static partial class DB_SQL
+    {
+        #region SINCRONIZACION
+
+        public async static Task<bool> Sincronizar_Gastos(Xamarin.Forms.Entry mensaje)
+        {
+            List<Cls_Lista_Gastos> ListaGG = new List<Cls_Lista_Gastos>();
+            string Sql = "SELECT * FROM  LordaTro_TIPOS_GASTOS";
+            mensaje.Text = EJECUTAR_LORDATRO(Sql);
+            using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
+            {
+                connection.Open();
+                using (SqlCommand command = new SqlCommand(Sql, connection))
+                {
+                    using (SqlDataReader reader = command.ExecuteReader())
+                    {
+                        await App.Database.DeleteTodasListaGastosAsync();
+                        while (reader.Read())
+                        {
+                            Cls_Lista_Gastos GG = new Cls_Lista_Gastos
+                            {
+                                Codigo = Convert.ToInt32(reader["CODIGO"]),
+                                NombreGasto = reader["NOMBRE"] as string,
+                                Auditoria = reader["Auditoria"] as string
+                            };
+                            await App.Database.SincronizaListaGastosAsync(GG);
+                            ListaGG.Add(GG);
+                        }
+                    }
+                }
+                connection.Close();
+                return true;
+            }
+        }
+        public async static Task<bool> Sincronizar_Bancos(Xamarin.Forms.Entry mensaje)
+        {
+            List<Cls_lista_Bancos> ListaGG = new List<Cls_lista_Bancos>();
+            string Sql = "SELECT * FROM  LordaTro_Bancos";
+            mensaje.Text = EJECUTAR_LORDATRO(Sql);
+            using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
+            {
+                connection.Open();
+                using (SqlCommand command = new SqlCommand(Sql, connection))
+                {
+                    using (SqlDataReader reader = command.ExecuteReader())
+                    {
+                        await App.Database.DeleteTodasBancosAsync();
+                        while (reader.Read())
+                        {
+                            Cls_lista_Bancos GG = new Cls_lista_Bancos
+                            {
+                                Codigo = Convert.ToInt32(reader["CODIGO"]),
+                                NombreBanco = reader["NOMBRE"] as string,
+                                Auditoria = reader["Auditoria"] as string
+                            };
+                            await App.Database.SincronizaListaBancosAsync(GG);
+                            ListaGG.Add(GG);
+                        }
+                    }
+                }
+                connection.Close();
+                return true;
+            }
+        }
+        public async static Task<bool> Sincronizar_MotivosNOCompra(Xamarin.Forms.Entry mensaje)
+        {
+            List<Cls_MOTIVOS_NOCOMPRA> ListaGG = new List<Cls_MOTIVOS_NOCOMPRA>();
+            string Sql = "SELECT * FROM  LordaTro_MOTIVOS_NOCOMPRA";
+            mensaje.Text = EJECUTAR_LORDATRO(Sql);
+            using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
+            {
+                connection.Open();
+                using (SqlCommand command = new SqlCommand(Sql, connection))
+                {
+                    using (SqlDataReader reader = command.ExecuteReader())
+                    {
+                        await App.Database.DeleteTodasListaMotivosNOcompraAsync();
+                        while (reader.Read())
+                        {
+                            Cls_MOTIVOS_NOCOMPRA GG = new Cls_MOTIVOS_NOCOMPRA
+                            {
+                                Codigo = Convert.ToInt32(reader["CODIGO"]),
+                                Nombre = reader["NOMBRE"] as string,
+                                Auditoria = reader["Auditoria"] as string
+                            };
+                            await App.Database.SincronizaListaMotivoNOCompraAsync(GG);
+                            ListaGG.Add(GG);
+                        }
+                    }
+                }
+                connection.Close();
+                return true;
+            }
+        }
+        public async static Task<bool> Sincronizar_Tanques(Xamarin.Forms.Entry mensaje, string Var_ID_Ruta)
+        {
+            List<Cls_Registra_Tanque> ListaGG = new List<Cls_Registra_Tanque>();
+            string Sql = "SELECT * FROM  LordaTro_Tanques WHERE IDCLIENTE IN(SELECT CODIGO FROM IntGrado.dbo.CTG_CLIENTES WHERE ID_COMPANIA=1 AND ID_VENDEDOR ='" + (Var_ID_Ruta ?? "").Replace("'", "''") + "')  ";
+
+            mensaje.Text = EJECUTAR_LORDATRO(Sql);
+            using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
+            {
+                connection.Open();
+                using (SqlCommand command = new SqlCommand(Sql, connection))
+                {
+                    using (SqlDataReader reader = command.ExecuteReader())
+                    {
+                        await App.Database.DeleteTodasTanquesAsync();
+                        while (reader.Read())
+                        {
+                            Cls_Registra_Tanque GG = new Cls_Registra_Tanque
+                            {
+                                IdNube = Convert.ToInt32(reader["idNube"]),
+                                IdCliente = reader["IdCliente"] as string,
+                                NombreCliente = reader["NombreCliente"] as string,
+                                NumeroContrato = reader["NumeroContrato"] as string,
+                                MarcaTanque = reader["MarcaTanque"] as string,
+                                Posicion = reader["Posicion"] as string,
+                                SerieTanque = reader["SerieTanque"] as string,
+                                CapacidadLitros = Convert.ToInt32(reader["CapacidadLitros"]),
+                                Fabricante = reader["Fabricante"] as string,
+                                ContratoActivo = reader["ContratoActivo"] as string,
+                                EstadoTanque = reader["EstadoTanque"] as string,
+                                Provincia = reader["Provincia"] as string,
+                                GPS = reader["GPS"] as string,
+                                Ruta = reader["Ruta"] as string,
+                                IdIntgrado = reader["IdIntgrado"] as string,
+                                IdDispositivo = reader["IdDispositivo"] as string,
+                                PROCESADO = true
+                            };
+                            await App.Database.SincronizaListaTanquesAsync(GG);
+                            ListaGG.Add(GG);
+                        }
+                    }
+                }
+                connection.Close();
+                return true;
+            }
+        }
+        public async static Task<bool> Sincronizar_Tanques_ConsultaTanque(Xamarin.Forms.Entry mensaje, string SerieTanque)
+        {
+            List<Cls_Registra_Tanque> ListaGG = new List<Cls_Registra_Tanque>();
+            string Sql = "SELECT * FROM  LordaTro_Tanques WHERE  SerieTanque ='" + (SerieTanque ?? "").Replace("'", "''") + "'  ";
+            mensaje.Text = EJECUTAR_LORDATRO(Sql);
+            using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
+            {
+                connection.Open();
+                using (SqlCommand command = new SqlCommand(Sql, connection))
+                {
+                    using (SqlDataReader reader = command.ExecuteReader())
+                    {
+                        await App.Database.DeleteTodasTanquesAsync();
+                        while (reader.Read())
+                        {
+                            Cls_Registra_Tanque GG = new Cls_Registra_Tanque
+                            {
+                                IdNube = Convert.ToInt32(reader["idNube"]),
+                                IdCliente = reader["IdCliente"] as string,
+                                NombreCliente = reader["NombreCliente"] as string,
+                                NumeroContrato = reader["NumeroContrato"] as string,
+                                MarcaTanque = reader["MarcaTanque"] as string,
+                                Posicion = reader["Posicion"] as string,
+                                SerieTanque = reader["SerieTanque"] as string,
+                                CapacidadLitros = Convert.ToInt32(reader["CapacidadLitros"]),
+                                Fabricante = reader["Fabricante"] as string,
+                                ContratoActivo = reader["ContratoActivo"] as string,
+                                EstadoTanque = reader["EstadoTanque"] as string,
+                                Provincia = reader["Provincia"] as string,
+                                GPS = reader["GPS"] as string,
+                                Ruta = reader["Ruta"] as string,
+                                IdIntgrado = reader["IdIntgrado"] as string,
+                                IdDispositivo = reader["IdDispositivo"] as string,
+                                PROCESADO = true
+                            };
+                            await App.Database.SincronizaListaTanquesAsync(GG);
+                            ListaGG.Add(GG);
+                        }
+                    }
+                }
+                connection.Close();
+                return true;
+            }
+        }
+        #endregion
+    }  
+}

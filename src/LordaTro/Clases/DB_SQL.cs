@@ -1,0 +1,1080 @@
+using System;
+using System.Data;
+using System.Data.SqlClient;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using LordaTro.Clases;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using static LordaTro.Views.FrmFacturasPendientesClientes;
+
+using Xamarin.Forms.Xaml;
+using ZXing;
+
+
+namespace LordaTro.Clases
+{
+    public static partial class DB_SQL
+    {
+        public static List<Empleados> ObtenerEmpleados()
+        {
+            var lista = new List<Empleados>();
+            string SQLCONSULTA = "SELECT * FROM Empleados";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Empleados laEstructura = new Empleados
+                            {
+                                ID = reader.GetInt32(0),
+                                Nombre = reader.GetString(1),
+                                Salario = reader.GetDecimal(2)
+                            };
+                            lista.Add(laEstructura);
+                        }
+                    }
+                }
+                conexion.Close();
+                return lista;
+            }
+        }
+
+        public static void AgregarEmpleado(Empleados empleado)
+        {
+            string SQLCONSULTA = "INSERT INTO Empleados (Nombre,Salario) " +
+                                "VALUES(@nombre, @salario)";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.Add("@nombre", System.Data.SqlDbType.VarChar, 100).Value = empleado.Nombre;
+                    comando.Parameters.Add("@salario", System.Data.SqlDbType.Decimal).Value = empleado.Salario;
+                    comando.CommandType = CommandType.Text;
+                    comando.ExecuteNonQuery();
+                }
+                conexion.Close();
+            }
+        }
+
+
+
+
+        public static List<Cls_Valida_Dispositivo> ObtenerDispositivos(string VarDispositivo)
+        {
+            var lista = new List<Cls_Valida_Dispositivo>();
+            string SQLCONSULTA = "SELECT * FROM LordaTro_Validar_Dispositivo where Dispositivo=@VarDispositivo";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexionLordaTro))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.AddWithValue("@VarDispositivo", (object)VarDispositivo ?? string.Empty);
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_Valida_Dispositivo cls_Valida_Dispositivo = new Cls_Valida_Dispositivo
+                            {
+                                ID = (reader["ID"] as int?).GetValueOrDefault(),
+                                Dispositivo = reader["Dispositivo"] as string,
+                                Marca = reader["Marca"] as string,
+                                CedulaUsuario = reader["CedulaUsuario"] as string,
+                                Valido = (bool)reader["Valido"]
+                            };
+                            lista.Add(cls_Valida_Dispositivo);
+
+                        }
+                    }
+                }
+                conexion.Close();
+                return lista;
+            }
+        }
+
+        public static List<Cls_USUARIOS> ObtenerUsuarioValido(string VarCODIGO)
+        {
+            var lista = new List<Cls_USUARIOS>();
+            string SQLCONSULTA = "select * from SEG_USUARIOS " +
+            "where CEDULA is not null and ID_COMPANIA=1 " +
+            " and ELIMINADO =0 " +
+             "and CODIGO =@VarCODIGO ;";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.AddWithValue("@VarCODIGO", (object)VarCODIGO ?? string.Empty);
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_USUARIOS cls_USUARIOS = new Cls_USUARIOS
+                            {
+                                CODIGO = (string)reader["CODIGO"],
+                                NOMBRE = (string)reader["NOMBRE"],
+                                PASSWORD = (string)reader["PASSWORD"],
+                                CORREO = (string)reader["CORREO"],
+                                CEDULA = (string)reader["CEDULA"]
+
+                            };
+                            lista.Add(cls_USUARIOS);
+                        }
+                    }
+                }
+                conexion.Close();
+                return lista;
+            }
+        }
+
+        public static void AgregarValidacionDispositivo(string Dispositivo, string CedulaUsuario, string Marca)
+        {
+            string SQLCONSULTA = "INSERT INTO LordaTro_Validar_Dispositivo " +
+                                "(Dispositivo,CedulaUsuario,Marca, Valido) VALUES(@Dispositivo, @CedulaUsuario,@Marca,@Valido)";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexionLordaTro))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.Add("@Dispositivo", System.Data.SqlDbType.VarChar, 100).Value = Dispositivo;
+                    comando.Parameters.Add("@CedulaUsuario", System.Data.SqlDbType.VarChar, 100).Value = CedulaUsuario;
+                    comando.Parameters.Add("@Marca", System.Data.SqlDbType.VarChar, 100).Value = Marca;
+                    comando.Parameters.Add("@Valido", System.Data.SqlDbType.Bit).Value = false;
+                    comando.CommandType = CommandType.Text;
+
+                    comando.ExecuteNonQuery();
+                }
+                conexion.Close();
+            }
+        }
+        public static void ModificarEmpleado(Empleados empleado)
+        {
+            string SQLCONSULTA = "UPDATE Empleados " +
+                                "set Nombre = @nombre, Salario = @salario WHERE ID = @id";
+            try
+            {
+                using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+                {
+                    conexion.Open();
+                    using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                    {
+                        comando.Parameters.Add("@nombre", System.Data.SqlDbType.VarChar, 100).Value = empleado.Nombre;
+                        comando.Parameters.Add("@salario", System.Data.SqlDbType.Decimal).Value = empleado.Salario;
+                        comando.Parameters.Add("@id", System.Data.SqlDbType.Int).Value = empleado.ID;
+                        comando.CommandType = CommandType.Text;
+                        comando.ExecuteNonQuery();
+                    }
+                    conexion.Close();
+                }
+            }
+            catch (Exception Ex)
+            {
+                return;
+            }
+
+        }
+        public static void EliminarEmpleado(Empleados empleado)
+        {
+            string SQLCONSULTA = "DELETE FROM Empleados WHERE ID = @id";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.Add("@id", System.Data.SqlDbType.Int).Value = empleado.ID;
+                    comando.CommandType = CommandType.Text;
+                    comando.ExecuteNonQuery();
+                }
+                conexion.Close();
+            }
+        }
+
+
+        //-------------------------------
+        //CONEXION DETALLE FACTURA
+        //-------------------------------
+
+        public static List<Cls_DETALLE_FACTURA> ObtenerDetalleFactura()
+        {
+            var lista = new List<Cls_DETALLE_FACTURA>();
+            string SQLCONSULTA = "SELECT * FROM DetalleFactura";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_DETALLE_FACTURA detalleFactura = new Cls_DETALLE_FACTURA
+                            {
+                                ID = reader.GetInt32(0),
+                                NOMBREPRODUCTO = reader.GetString(1),
+                                CANTIDAD = reader.GetInt32(2),
+                                PRECIOVENTA = reader.GetDouble(3)
+                            };
+                            lista.Add(detalleFactura);
+                        }
+                    }
+                }
+                conexion.Close();
+                return lista;
+            }
+        }
+
+
+        public static void AgregarDetalleFactura(Cls_DETALLE_FACTURA detalleFactura)
+        {
+            string SQLCONSULTA = "INSERT INTO DetalleFactura (producto,cantidad,precio) " +
+                                "VALUES(@producto, @cantidad, @precio)";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.Add("@producto", System.Data.SqlDbType.VarChar, 100).Value = detalleFactura.NOMBREPRODUCTO;
+                    comando.Parameters.Add("@cantidad", System.Data.SqlDbType.Int).Value = detalleFactura.CANTIDAD;
+                    comando.Parameters.Add("@precio", System.Data.SqlDbType.Decimal).Value = detalleFactura.PRECIOVENTA;
+                    comando.CommandType = CommandType.Text;
+                    comando.ExecuteNonQuery();
+                }
+                conexion.Close();
+            }
+        }
+        public static void ModificarDetalleFactura(Cls_DETALLE_FACTURA detalleFactura)
+        {
+            string SQLCONSULTA = "UPDATE DetalleFactura " +
+                                "set producto = @producto, cantidad = @cantidad, precio = @precio WHERE ID = @id";
+            try
+            {
+                using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+                {
+                    conexion.Open();
+                    using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                    {
+                        comando.Parameters.Add("@producto", System.Data.SqlDbType.VarChar, 100).Value = detalleFactura.NOMBREPRODUCTO;
+                        comando.Parameters.Add("@cantidad", System.Data.SqlDbType.Int).Value = detalleFactura.CANTIDAD;
+                        comando.Parameters.Add("@precio", System.Data.SqlDbType.Decimal).Value = detalleFactura.PRECIOVENTA;
+                        comando.Parameters.Add("@id", System.Data.SqlDbType.Int).Value = detalleFactura.ID;
+                        comando.CommandType = CommandType.Text;
+                        comando.ExecuteNonQuery();
+                    }
+                    conexion.Close();
+                }
+            }
+            catch (Exception Ex)
+            {
+                return;
+            }
+
+
+        }
+        public static void EliminarDetalleFactura(Cls_DETALLE_FACTURA detalleFactura)
+        {
+            string SQLCONSULTA = "DELETE FROM DetalleFactura WHERE ID = @id";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.Add("@id", System.Data.SqlDbType.Int).Value = detalleFactura.ID;
+                    comando.CommandType = CommandType.Text;
+                    comando.ExecuteNonQuery();
+                }
+                conexion.Close();
+            }
+        }
+
+
+        /// <summary>
+        /// CONEXION DE SQL A COMODYN
+        /// </summary>
+        public static async Task<List<Cls_RUTAS>> ObtenerRutaAsync(string Var_ID_USUARIO)
+
+        {
+            var lista = new List<Cls_RUTAS>();
+            string SQLCONSULTA = "SELECT VAL_CAMPOS_USUARIO, ID_VENDEDOR  FROM PrivetixApp_USUARIOS_RUTAS WHERE ID_USUARIO = @Var_ID_USUARIO";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.AddWithValue("@Var_ID_USUARIO", (object)Var_ID_USUARIO ?? string.Empty);
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_RUTAS lasRutas = new Cls_RUTAS
+                            {
+                                VAL_CAMPOS_USUARIO = reader["VAL_CAMPOS_USUARIO"] as string,
+                                ID_VENDEDOR = reader["ID_VENDEDOR"] as string
+                            };
+                            lista.Add(lasRutas);
+                        }
+                        if (lista != null)
+                        {
+                            foreach (Cls_RUTAS lasRutas in lista)
+                            {
+                                await App.Database.GuardaRutasAsync(lasRutas);
+                            }
+                        }
+
+                    }
+                }
+                conexion.Close();
+                return lista;
+            }
+        }
+        public static async Task<bool> EscribeAyudantesLite(Entry mensaje, string VarRuta)
+        {
+            var lista = new List<Cls_AYUDANTES>();
+            string SQLCONSULTA = "SELECT * FROM  CTG_EMPLEADOS  where ID_COMPANIA=1  AND ELIMINADO = 0 and ACTIVO =1 and  FUNCION like '%AYUDANTE%'   and CODIGO IN (SELECT CODIGO_EMPLEADO FROM [PrivetixApp_RUTAS_AYUDANTES]  where ID_RUTA = @VarRuta) ;";
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.AddWithValue("@VarRuta", (object)VarRuta ?? string.Empty);
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_AYUDANTES losAyudantes = new Cls_AYUDANTES
+                            {
+                                CODIGO = (string)reader["Codigo"],
+                                NOMBRE = (string)reader["Nombre"],
+                                TELEFONO = (string)reader["Tel1"],
+                            };
+                            lista.Add(losAyudantes);
+                        }
+                    }
+                }
+                conexion.Close();
+                try
+                {
+                    foreach (Cls_AYUDANTES losAyudantes2 in lista)
+                    {
+                        if (losAyudantes2 != null)
+                        {
+                            await App.Database.GuardaAyudantesAsync(losAyudantes2);
+                        }
+                    }
+                    try
+                    {
+                        mensaje.Text = "Ayudantes Actualizados...";
+
+                    }
+                    catch (Exception ex)
+                    {
+
+                    }
+
+                }
+                catch (Exception e)
+                {
+                    try
+                    {
+                        mensaje.Text = "Ayudantes Actualizados...";
+
+                    }
+                    catch (Exception ex)
+                    {
+
+                    }
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// ACTUALIZA LA RUTA EN LA BASE DE DATOS
+        /// </summary>
+        public static async Task<bool> EscribeRutaLite(Entry mensaje,string Var_ID_USUARIO)
+        {
+            var lista = new List<Cls_RUTAS>();
+            string SQLCONSULTA = "truncate table LordaTro_RUTAS ; " +
+                "SELECT LordaTro_RUTAS_USUARIO.CODIGO,LordaTro_RUTAS_USUARIO.ID_PROCESO, LordaTro_RUTAS_USUARIO.VENDEDOR , LordaTro_RUTAS_USUARIO.CODIGO_RUTA, " +
+                "LordaTro_RUTAS_USUARIO.NOMBRE_RUTA ,LordaTro_RUTAS_USUARIO.TIPO_FA_LORDATRO, LordaTro_RUTAS_USUARIO.EMPLEADO, " +
+                             "LordaTro_RUTAS_USUARIO.CODIGO_CEDI, LordaTro_RUTAS_USUARIO.NOMBRE_CEDI FROM LordaTro_RUTAS_USUARIO where LordaTro_RUTAS_USUARIO.ID_USUARIO =@Var_ID_USUARIO AND " +
+                              "LordaTro_RUTAS_USUARIO.Procesado = 0;";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.AddWithValue("@Var_ID_USUARIO", (object)Var_ID_USUARIO ?? string.Empty);
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_RUTAS lasRutas = new Cls_RUTAS
+                            {
+                                ID = (string)reader["CODIGO"],
+                                ID_PROCESO = (System.Int32)reader["ID_PROCESO"],
+                                VENDEDOR = (string)reader["VENDEDOR"],
+                                CODIGO_RUTA = (string)reader["CODIGO_RUTA"],
+                                NOMBRE_RUTA = (string)reader["NOMBRE_RUTA"],
+                                TIPO_FA_LORDATRO = (string)reader["TIPO_FA_LORDATRO"],
+                                EMPLEADO = (string)reader["EMPLEADO"],
+                                CODIGO_CEDI = (string)reader["CODIGO_CEDI"],
+                                NOMBRE_CEDI = (string)reader["NOMBRE_CEDI"],
+                            };
+                            lista.Add(lasRutas);
+                        }
+                        if (lista != null)
+                        {
+                            try
+                            {
+                                foreach (Cls_RUTAS lasRutas in lista)
+                                {
+                                    await App.Database.GuardaRutasAsync(lasRutas);
+                                }
+                                try
+                                {
+                                    mensaje.Text = "Rutas Actualizados...";
+
+                                }
+                                catch (Exception ex)
+                                {
+
+                                }
+
+                            }
+                            catch (Exception e)
+                            {
+                                try
+                                {
+                                    mensaje.Text = "Rutas Actualizados...";
+
+                                }
+                                catch (Exception ex)
+                                {
+
+                                }
+                            }
+                        }
+                        else
+                        {
+                            try
+                            {
+                                mensaje.Text = "No hay Rutas asignadas...";
+
+                            }
+                            catch (Exception ex)
+                            {
+
+                            }
+                        }
+
+                    }
+                }
+                conexion.Close();
+                
+            }
+            return true;
+        }
+        public static async Task<bool> EscribeCediLite(Entry mensaje)
+        {
+            var lista = new List<Cls_CEDIS>();
+            string SQLCONSULTA = "SELECT * FROM  CTG_DIVISIONES where ID_COMPANIA=1  and ELIMINADO =0;";
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_CEDIS losCedis = new Cls_CEDIS
+                            {
+                                ID = reader.GetInt32(0),
+                                NOMBRE = (string)reader["NOMBRE"],
+                            };
+                            lista.Add(losCedis);
+                        }
+                    }
+                }
+                conexion.Close();
+                try
+                {
+                    foreach (Cls_CEDIS losCedis2 in lista)
+                    {
+                        if (losCedis2 != null)
+                        {
+                            await App.Database.GuardaCEDISAsync(losCedis2);
+                        }
+                    }
+                    try
+                    {
+                        mensaje.Text = "Ayudantes Actualizados...";
+                    }
+                    catch (Exception ex)
+                    {
+
+                    }
+
+                }
+                catch (Exception e)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        public static List<Cls_CEDIS> ObtenerCEDIS()
+        {
+            var lista = new List<Cls_CEDIS>();
+            string SQLCONSULTA = "SELECT * FROM  CTG_DIVISIONES where ID_COMPANIA=1  and ELIMINADO =0;";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_CEDIS listaDepositos = new Cls_CEDIS
+                            {
+                                ID = reader.GetInt32(0),
+                                NOMBRE = reader.GetString(1),
+                            };
+                            lista.Add(listaDepositos);
+                        }
+                    }
+                }
+                conexion.Close();
+                return lista;
+            }
+        }
+        public static async Task<bool> EscribePRECIOLite(Entry mensaje)
+        {
+            var lista = new List<Cls_PRECIO_PRODUCTOS>();
+            string SQLCONSULTA = "SELECT ID_ARTICULO, MONTO, MONTO AS MONTO_VIEJO, '' AS ID_PRECIO, TIPO_PRECIO FROM ADN_VALIDA_PRECIO_EJEMPLO WHERE(TIPO_PRECIO IN(SELECT TIPO_FA_LORDATRO FROM CTG_VENDEDORES WHERE(ID_COMPANIA = 1) AND(TIPO_FA_LORDATRO <> '')))GROUP BY ID_ARTICULO, MONTO, TIPO_PRECIO ORDER BY MONTO DESC , ID_ARTICULO  ";
+
+             using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_PRECIO_PRODUCTOS losPRECIOS = new Cls_PRECIO_PRODUCTOS
+                            {
+                                ID_ARTICULO = (string)reader["ID_ARTICULO"],
+                                MONTO = (double)reader["MONTO"],
+                                MONTO_VIEJO = (double)reader["MONTO_VIEJO"],
+                                ID_PRECIO = (string)reader["ID_PRECIO"],
+                                TIPO_PRECIO = (string)reader["TIPO_PRECIO"]
+                            };
+                            lista.Add(losPRECIOS);
+                        }
+                    }
+                }
+                conexion.Close();
+                try
+                {
+                    foreach (Cls_PRECIO_PRODUCTOS losPrecios2 in lista)
+                    {
+                        if (losPrecios2 != null)
+                        {
+                            await App.Database.GuardaPRECIOSAsync(losPrecios2);
+                        }
+                    }
+                    try
+                    {
+                        mensaje.Text = "Precios Actualizados...";
+                    }
+                    catch (Exception ex)
+                    {
+
+                    }
+                }
+                catch (Exception e)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+
+        public static async Task<bool> EscribeFlotasLite(Entry mensaje, string RESPONSABLE)
+        {
+
+            var lista = new List<Cls_FLOTAS>();
+            string SQLCONSULTA = "SELECT * FROM  ADN_FLOTAS where(RESPONSABLE IN(" + RESPONSABLE + "))AND ELIMINADO =0;";
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_FLOTAS lasFlotas = new Cls_FLOTAS
+                            {
+                                ID = reader.GetInt32(0),
+                                REF_PLACA = reader.GetInt32(3),
+                                RESPONSABLE = reader["RESPONSABLE"] as string,
+                                FLOTA = reader["FLOTA"] as string,
+                                DETALLE = reader["DETALLE"] as string,
+
+                            };
+
+                            lista.Add(lasFlotas);
+
+                        }
+
+                    }
+                }
+                conexion.Close();
+                try
+                {
+                    foreach (Cls_FLOTAS lasFlotas in lista)
+                    {
+                        if (lasFlotas != null)
+                        {
+                            await App.Database.GuardaFlotaAsync(lasFlotas);
+                        }
+                    }
+                    try
+                    {
+                        mensaje.Text = "Flotas Actualizados...";
+                    }
+                    catch (Exception ex)
+                    {
+
+                    }
+
+                }
+                catch (Exception e)
+                {
+                    try
+                    {
+                        mensaje.Text = "Flotas Actualizados...";
+                    }
+                    catch (Exception ex)
+                    {
+
+                    }
+
+                }
+            }
+
+            return true;
+        }
+        public static async Task<bool> Escribe_Verificacion_Instalacion_Vehicular_SQL(Entry mensaje)
+        {
+            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
+            {
+                return false;
+            }
+            List<Cls_Verificacion_Instalacion_Vehicular> Verificacion_Instalacion_Vehicular = await App.Database.GetVerificacion_Instalacion_VehicularAsync();
+            if (Verificacion_Instalacion_Vehicular != null)
+            {
+                foreach (Cls_Verificacion_Instalacion_Vehicular DAT in Verificacion_Instalacion_Vehicular)
+                {
+                    string conslt = "insert into LordaTro_Verificacion_Instalacion_Vehicular(" +
+                       "UsuarioIntGrado, Flota, Fecha, ID_Tipo_verificacion,Placa,Observaciones)" +
+                       "values('" +
+                       DAT.UsuarioIntGrado + "'," +
+                       DAT.Flota + ", '" +
+                       DAT.Fecha.ToString("yyyy - MM - dd HH: mm: ss") + "','" +
+                       DAT.ID_Tipo_verificacion + "','" +
+                       DAT.Placa + "','" +
+                       DAT.Observaciones + "');SELECT SCOPE_IDENTITY();";
+                    if (EJECUTAR_LORDATROScalar(conslt) != -1)
+                    {
+                        await App.Database.PoneProcesado_Verificacion_Instalacion_VehicularAsync(DAT.ID);
+                    }
+                }
+            }
+            return true;
+        }
+        public static List<DocumentosPendientes> ObtenerDocumentosPendientes(int varCompania, string ID_Cliente)
+        {
+            var lista = new List<DocumentosPendientes>();
+            string SQLCONSULTA = "select * from PR_AUX_DOCUMENTOS " +
+            "where ID_COMPANIA = " + varCompania + " " +
+            " and ID_CONTACTO =@ID_Cliente " +
+             " and ID_TIPO_DOCUMENTO=1 and SALDO_ACTUAL >0";
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.AddWithValue("@ID_Cliente", (object)ID_Cliente ?? string.Empty);
+                    using (var reader = comando.ExecuteReader())
+                    {
+
+                        while (reader.Read())
+                        {
+                            DocumentosPendientes documentosPendientes = new DocumentosPendientes
+                            {
+                                NO_DOCUMENTO = (string)reader["NO_DOCUMENTO"],
+                                SALDO_ACTUAL = (double)reader["SALDO_ACTUAL"],
+                                FECHA_DOCUMENTO = (DateTime)reader["FECHA_DOCUMENTO"],
+                                FECHA_VENCIMIENTO = (DateTime)reader["FECHA_VENCIMIENTO"],
+                                CLAVENUMERICA = (string)reader["ClaveNumerica"],
+
+                            };
+                            lista.Add(documentosPendientes);
+                        }
+
+                    }
+                }
+                conexion.Close();
+                
+            }
+            return lista;
+        }
+        public static List<Cls_PRECIO_PRODUCTOS> ObtenerPRODUCTOS()
+        {
+            var lista = new List<Cls_PRECIO_PRODUCTOS>();
+            string SQLCONSULTA = "SELECT  CTG_VENDEDORES.CODIGO AS RUTA, CTG_VENDEDORES.NOMBRE AS NOMBRE_RUTA, CTG_VENDEDORES.ID_DIVISION AS CEDI, CTG_DIVISIONES.NOMBRE AS NOMBRE_CEDI, CTG_VENDEDORES.TIPO_FA_TOMZAAPP FROM            CTG_VENDEDORES INNER JOIN CTG_DIVISIONES ON CTG_VENDEDORES.ID_COMPANIA = CTG_DIVISIONES.ID_COMPANIA AND CTG_VENDEDORES.ID_DIVISION = CTG_DIVISIONES.CODIGO WHERE(CTG_VENDEDORES.CODIGO IN (SELECT        ID_VENDEDOR  FROM            PrivetixApp_USUARIOS_RUTAS WHERE(ID_USUARIO = '66'))) AND(CTG_VENDEDORES.ID_COMPANIA = 1)";
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_PRECIO_PRODUCTOS losPRECIOS = new Cls_PRECIO_PRODUCTOS
+                            {
+                                ID_ARTICULO = (string)reader["ID_ARTICULO"],
+                                MONTO = (double)reader["MONTO"],
+                                MONTO_VIEJO = (double)reader["MONTO_VIEJO"],
+                                ID_PRECIO = (string)reader["ID_PRECIO"],
+                                TIPO_PRECIO = (string)reader["TIPO_PRECIO"],
+                                NOMBRE_ARTICULO = (string)reader["NOMBRE_ARTICULO"]
+                            };
+                            lista.Add(losPRECIOS);
+                        }
+                    }
+                }
+                conexion.Close();
+                return lista;
+            }
+        }
+
+        public static void EliminarPRODUCTOS(Cls_PRECIO_PRODUCTOS producto)
+        {
+            string SQLCONSULTA = "DELETE FROM PRODUCTOS WHERE ID = @id";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    comando.Parameters.Add("@id", System.Data.SqlDbType.Int).Value = producto.ID;
+                    comando.CommandType = CommandType.Text;
+                    comando.ExecuteNonQuery();
+                }
+                conexion.Close();
+            }
+        }
+
+        public static async Task<bool> Escribe_Suministro_Combustible_SQL(Entry mensaje)
+        {
+            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
+            {
+                return false;
+            }
+            List<Cls_Suministro_Combustible_Unidades> Suministro_Combustible_Unidades = await App.Database.GetSuministroCombustibleAsync();
+            if (Suministro_Combustible_Unidades != null)
+            {
+                foreach (Cls_Suministro_Combustible_Unidades DAT in Suministro_Combustible_Unidades)
+                {
+                    string conslt = "insert into LordaTro_Suministro_Combustible_Unidades(" +
+                        "UsuarioIntGrado, Proveedor, FechaHora, CantidadLitros,TipoCombustible,Observaciones,Nplaca,CodigoPlaca,GPS,Kilometraje,Maria,Dispensador, Chofer, Ruta)" +
+                        "values('" +
+                       DAT.UsuarioIntGrado + "','" +
+                       DAT.Proveedor + "', '" +
+                       DAT.FechaHora + "'," +
+                       DAT.CantidadLitros + ",'" +
+                       DAT.TipoCombustible + "','" +
+                       DAT.Observaciones + "','" +
+                       DAT.Nplaca + "'," +
+                       DAT.CodigoPlaca + ",'" +
+                       DAT.GPS + "'," +
+                       DAT.Kilometraje + "," +
+                       DAT.Maria + ", '" +
+                       DAT.Dispensador + "', '" +
+                        DAT.Chofer + "','" +
+                        DAT.Ruta + "' );SELECT SCOPE_IDENTITY();";
+                    if (EJECUTAR_LORDATROScalar(conslt) != -1)
+                    {
+                        await App.Database.PoneProcesadoSuministroCombustibleAsync(DAT.ID);
+                    }
+                }
+            }
+            return true;
+        }
+
+        public static async Task<bool> EscribeProveedoresLite(Entry mensaje)
+        {
+            var lista = new List<Cls_PROVEEDORES_COMB>();
+            string SQLCONSULTA = "SELECT * FROM  comb_proveedores where(ELIMINADO =0)AND(ID_COMPANIA = 1);";
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_PROVEEDORES_COMB lasFlotas = new Cls_PROVEEDORES_COMB
+                            {
+                                ID = reader.GetInt32(0),
+                                CODIGO = (string)reader["CODIGO"],
+                                NOMBRE = (string)reader["NOMBRE"],
+                                ALIAS = (string)reader["ALIAS"]
+
+                            };
+
+                            lista.Add(lasFlotas);
+
+                        }
+
+                    }
+                }
+                conexion.Close();
+                try
+                {
+                    foreach (Cls_PROVEEDORES_COMB lasFlotas in lista)
+                    {
+                        if (lasFlotas != null)
+                        {
+                            await App.Database.GuardaPROVEEDORESAsync(lasFlotas);
+                        }
+                    }
+                    try
+                    {
+                        mensaje.Text = "Proveedores Actualizados...";
+                    }
+                    catch (Exception ex)
+                    {
+
+                    }
+
+                }
+                catch (Exception e)
+                {
+                    try
+                    {
+                        mensaje.Text = "Flotas Actualizados...";
+                    }
+                    catch (Exception ex)
+                    {
+
+                    }
+
+                }
+            }
+
+            return true;
+        }
+
+        public static async Task<bool> EscribeCombustiblesLite(Entry mensaje)
+        {
+            var lista = new List<Cls_COMBUSTIBLES>();
+            string SQLCONSULTA = "SELECT * FROM  comb_tipo_combustible where(ELIMINADO =0)AND(ID_COMPANIA = 1);";
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_COMBUSTIBLES lasFlotas = new Cls_COMBUSTIBLES
+                            {
+                                ID = reader.GetInt32(0),
+                                CODIGO = (string)reader["CODIGO"],
+                                NOMBRE = (string)reader["NOMBRE"],
+
+                            };
+
+                            lista.Add(lasFlotas);
+
+                        }
+
+                    }
+                }
+                conexion.Close();
+                try
+                {
+                    foreach (Cls_COMBUSTIBLES lasFlotas in lista)
+                    {
+                        if (lasFlotas != null)
+                        {
+                            await App.Database.GuardaCOMBUSTIBLEAsync(lasFlotas);
+                        }
+                    }
+                    try
+                    {
+                        mensaje.Text = "Combustibles Actualizados...";
+                    }
+                    catch (Exception ex)
+                    {
+
+                    }
+
+                }
+                catch (Exception e)
+                {
+                    try
+                    {
+                        mensaje.Text = "Combustibles Actualizados...";
+                    }
+                    catch (Exception ex)
+                    {
+
+                    }
+
+                }
+            }
+
+            return true;
+        }
+
+        public static async Task<bool> EscribeUSUARIOSLite(Entry mensaje)
+        {
+            var lista = new List<Cls_USUARIOS>();
+            string SQLCONSULTA = "SELECT * FROM  SEG_USUARIOS where ID_COMPANIA=1  and ELIMINADO =0;";
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_USUARIOS losAyudantes = new Cls_USUARIOS
+                            {
+                                CODIGO = (string)reader["CODIGO"],
+                                NOMBRE = (string)reader["NOMBRE"],
+                                PASSWORD = (string)reader["PASSWORD"],
+                                CORREO = (string)reader["CORREO"],
+                                CEDULA = (string)reader["CEDULA"],
+                            };
+                            lista.Add(losAyudantes);
+                        }
+                    }
+                }
+                conexion.Close();
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Escribir en el servidor SQL los archivos adjuntos pendientes
+        /// </summary>
+        public static async Task<bool> Escribe_Adjuntos_SQL(Entry mensaje)
+        {
+            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
+            {
+                return false;
+            }
+            List<Cls_AJUNTO_IMAGEN> adjuntos = await App.Database.GetAdjuntosAsync();
+            if (adjuntos != null)
+            {
+                foreach (Cls_AJUNTO_IMAGEN DAT in adjuntos)
+                {
+                    string conslt = "insert into LordaTro_imagenes values('" + DAT.ArchivoFoto +
+                        "','" + DAT.FechaGeneracion.ToString("yyyy-MM-dd HH:mm:ss") + "','"
+                        + "','"
+                        + DAT.Referencia + "','"
+                        + DAT.Tipo + "','"
+                        + DAT.Usuario +
+                        "');SELECT SCOPE_IDENTITY();";
+
+                    if (EJECUTAR_LORDATROScalar(conslt) != -1)
+                    {
+                        await App.Database.ActualizaProcesadoAdjuntoAsync(DAT.ID);
+                    }
+                }                
+            }
+            return true;
+        }
+
+
+        public static void Escribe_Bitacora(Cls_Bitacora_Sincronizacion b)
+        {
+            
+            string conslt = "insert into LordaTro_Bitacora_Sincronizacion(" +
+                "UsuarioIntGrado,IdRutaIntegrado,IdDispositivo, Fecha, Tipo)" +
+                "values('" +
+                b.UsuarioIntGrado+ "','" +
+                b.IdRutaIntegrado+ "','" +
+                b.IdDispositivo+ "','" +  
+                b.Fecha.ToString("yyyy-MM-dd HH:mm:ss") + "','" +
+                b.Tipo+ "');SELECT SCOPE_IDENTITY();";                    
+            EJECUTAR_LORDATROScalar(conslt);
+            return;
+
+        }
+
+        public static List<Cls_USUARIOS> ObtenerUSUARIOS()
+        {
+            var lista = new List<Cls_USUARIOS>();
+            string SQLCONSULTA = "SELECT * FROM  SEG_USUARIOS where ID_COMPANIA=1  and ELIMINADO =0;";
+
+            using (SqlConnection conexion = new SqlConnection(cadenaConexion))
+            {
+                conexion.Open();
+                using (var comando = new SqlCommand(SQLCONSULTA, conexion))
+                {
+                    using (var reader = comando.ExecuteReader())
+                    {
+                        while (reader.Read())
+                        {
+                            Cls_USUARIOS losUsuarios = new Cls_USUARIOS
+                            {
+                                CODIGO = (string)reader["CODIGO"],
+                                NOMBRE = (string)reader["NOMBRE"],
+                                PASSWORD = (string)reader["PASSWORD"],
+                                CORREO = (string)reader["CORREO"],
+                                CEDULA = (string)reader["CEDULA"]
+                            };
+                            lista.Add(losUsuarios);
+                        }
+                    }
+                }
+                conexion.Close();
+                return lista;
+            }
+        }
+        
+    }
+}

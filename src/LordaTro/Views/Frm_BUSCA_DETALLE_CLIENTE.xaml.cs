@@ -1,0 +1,51 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using LordaTro.Clases;
+
+namespace LordaTro.Views
+{
+    public partial class Frm_BUSCA_DETALLE_CLIENTE : ContentPage
+    {
+        public LordaTro.Clases.Cls_CLIENTES detalleCLIENTE;
+        public Frm_BUSCA_DETALLE_CLIENTE()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            BindingContext = detalleCLIENTE;
+        }
+
+        async void btnGuardar_Click(object sender, EventArgs a)
+        {
+            Cls_CLIENTES tienda = (Cls_CLIENTES)this.BindingContext;
+            await App.Database.SaveCLIENTESAsync(tienda);
+            await Navigation.PopAsync();
+        }
+
+        async void btnEliminar_Click(object sender, EventArgs a)
+        {
+            Cls_CLIENTES tienda = (Cls_CLIENTES)this.BindingContext;
+            await App.Database.DeleteCLIENTESAsync(tienda);
+            await Navigation.PopAsync();
+        }
+
+        async void OnSaveButtonClicked(object sender, EventArgs e)
+        {
+            var note = (Cls_CLIENTES)BindingContext;
+            await App.Database.SaveCLIENTESAsync(note);
+            await Navigation.PopAsync();
+        }
+
+        async void OnDeleteButtonClicked(object sender, EventArgs e)
+        {
+            var note = (Cls_CLIENTES)BindingContext;
+            await App.Database.DeleteCLIENTESAsync(note);
+            await Navigation.PopAsync();
+        }
+    }
+}

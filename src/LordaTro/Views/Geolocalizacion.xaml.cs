@@ -1,0 +1,68 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Essentials;
+using System.Threading;
+using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+
+using LordaTro.Services.Implementaciones;
+using LordaTro.Services.Clases;
+
+
+namespace LordaTro.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Geolocalizacion : ContentPage
+    {
+        Placemark placemark = new Placemark
+        {
+            CountryName = "United States",
+            AdminArea = "WA",
+            Thoroughfare = "Microsoft Building 25",
+            Locality = "Redmond"
+        };
+        public Geolocalizacion()
+        {
+            InitializeComponent();
+        }
+
+        async void geo(object sender, EventArgs e)
+        {
+            try
+            {
+                Location location = await Geolocation.GetLastKnownLocationAsync();
+                if (location == null)
+                {
+                    location = await Geolocation.GetLocationAsync(new GeolocationRequest
+                    {
+                        DesiredAccuracy = GeolocationAccuracy.High,
+                        Timeout = TimeSpan.FromSeconds(30)
+                    });
+                }
+                if(location == null)
+                {
+                    LabelLocation.Text = "no GPS";
+                }
+                else
+                {
+                    LabelLocation.Text = string.Format(" {0} {1}", location.Latitude, location.Longitude);
+                }
+                latitud.Text = string.Format(" {0}", location.Latitude);
+                longitud.Text = string.Format(" {0}", location.Longitude);
+
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+
+        private async void Button_Clicked(object sender, EventArgs e)
+        {
+            if (!double.TryParse(longitud.Text, out double value) || !double.TryParse(latitud.Text, out double latitude))
+                return;
+            await Map.OpenAsync(latitude, value);
+        }
+
+    }
+}

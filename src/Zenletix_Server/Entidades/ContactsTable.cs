@@ -1,0 +1,9 @@
+namespace LordaTro.Clases
+{
+    class ContactsTable
+    {
+        public ContactsTable()
+        {
+        }
+    }
+}
