@@ -231,15 +231,14 @@ namespace LordaTro.Clases
                     using (SqlCommand SQLCommand = new SqlCommand(sql, SQLConnection))
                     using (SqlDataReader rdr = SQLCommand.ExecuteReader())
                     {
-                        await App.Database.DeleteTodos_Gastos_ReasonAsync();
+                        await App.Database.DeleteTodasListaGastosAsync();
                         while (rdr.Read())
                         {
                             Cls_Lista_Gastos clase = new Cls_Lista_Gastos();
-                            clase.ID = Convert.ToInt32(rdr["ID"]);
-                            clase.Codigo = rdr["CODIGO"] as string;
+                            clase.Codigo = Convert.ToInt32(rdr["ID"]);
                             clase.NombreGasto = rdr["Nombre"] as string;
-                            clase.Tipo = rdr["Tipo"] as string;
-                            await App.Database.SincronizaTodos_Gastos_ReasionAsync(clase);
+                            clase.Auditoria = rdr["Tipo"] as string;
+                            await App.Database.SincronizaListaGastosAsync(clase);
 
                             lista.Add(clase);
                         }

@@ -323,8 +323,8 @@ namespace LordaTro.Clases
                         {
                             Cls_RUTAS lasRutas = new Cls_RUTAS
                             {
-                                VAL_CAMPOS_USUARIO = reader["VAL_CAMPOS_USUARIO"] as string,
-                                ID_VENDEDOR = reader["ID_VENDEDOR"] as string
+                                NOMBRERUTA = reader["VAL_CAMPOS_USUARIO"] as string,
+                                CODIGORUTA = reader["ID_VENDEDOR"] as string
                             };
                             lista.Add(lasRutas);
                         }
@@ -332,7 +332,7 @@ namespace LordaTro.Clases
                         {
                             foreach (Cls_RUTAS lasRutas in lista)
                             {
-                                await App.Database.GuardaRutasAsync(lasRutas);
+                                await App.Database.SaveRUTASAsync(lasRutas);
                             }
                         }
 
@@ -358,9 +358,8 @@ namespace LordaTro.Clases
                         {
                             Cls_AYUDANTES losAyudantes = new Cls_AYUDANTES
                             {
-                                CODIGO = (string)reader["Codigo"],
-                                NOMBRE = (string)reader["Nombre"],
-                                TELEFONO = (string)reader["Tel1"],
+                                Cedula = (string)reader["Codigo"],
+                                Nombre = (string)reader["Nombre"],
                             };
                             lista.Add(losAyudantes);
                         }
@@ -373,7 +372,7 @@ namespace LordaTro.Clases
                     {
                         if (losAyudantes2 != null)
                         {
-                            await App.Database.GuardaAyudantesAsync(losAyudantes2);
+                            await App.Database.SincronizaAyudantesAsync(losAyudantes2);
                         }
                     }
                     try
@@ -427,15 +426,11 @@ namespace LordaTro.Clases
                         {
                             Cls_RUTAS lasRutas = new Cls_RUTAS
                             {
-                                ID = (string)reader["CODIGO"],
-                                ID_PROCESO = (System.Int32)reader["ID_PROCESO"],
-                                VENDEDOR = (string)reader["VENDEDOR"],
-                                CODIGO_RUTA = (string)reader["CODIGO_RUTA"],
-                                NOMBRE_RUTA = (string)reader["NOMBRE_RUTA"],
-                                TIPO_FA_LORDATRO = (string)reader["TIPO_FA_LORDATRO"],
-                                EMPLEADO = (string)reader["EMPLEADO"],
-                                CODIGO_CEDI = (string)reader["CODIGO_CEDI"],
-                                NOMBRE_CEDI = (string)reader["NOMBRE_CEDI"],
+                                CODIGORUTA = (string)reader["CODIGO_RUTA"],
+                                NOMBRERUTA = (string)reader["NOMBRE_RUTA"],
+                                tipo_fact = Convert.ToInt32(reader["TIPO_FA_LORDATRO"]),
+                                CODIGOCEDI = (string)reader["CODIGO_CEDI"],
+                                NOMBRECEDI = (string)reader["NOMBRE_CEDI"],
                             };
                             lista.Add(lasRutas);
                         }
@@ -445,7 +440,7 @@ namespace LordaTro.Clases
                             {
                                 foreach (Cls_RUTAS lasRutas in lista)
                                 {
-                                    await App.Database.GuardaRutasAsync(lasRutas);
+                                    await App.Database.SaveRUTASAsync(lasRutas);
                                 }
                                 try
                                 {
@@ -520,7 +515,7 @@ namespace LordaTro.Clases
                     {
                         if (losCedis2 != null)
                         {
-                            await App.Database.GuardaCEDISAsync(losCedis2);
+                            await App.Database.SincronizaCEDISAsync(losCedis2);
                         }
                     }
                     try
@@ -601,7 +596,7 @@ namespace LordaTro.Clases
                     {
                         if (losPrecios2 != null)
                         {
-                            await App.Database.GuardaPRECIOSAsync(losPrecios2);
+                            await App.Database.SincronizaPRECIOAsync(losPrecios2);
                         }
                     }
                     try
@@ -625,7 +620,7 @@ namespace LordaTro.Clases
         public static async Task<bool> EscribeFlotasLite(Entry mensaje, string RESPONSABLE)
         {
 
-            var lista = new List<Cls_FLOTAS>();
+            var lista = new List<Cls_FLOTA>();
             string SQLCONSULTA = "SELECT * FROM  ADN_FLOTAS where(RESPONSABLE IN(" + RESPONSABLE + "))AND ELIMINADO =0;";
             using (SqlConnection conexion = new SqlConnection(cadenaConexion))
             {
@@ -636,13 +631,13 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Cls_FLOTAS lasFlotas = new Cls_FLOTAS
+                            Cls_FLOTA lasFlotas = new Cls_FLOTA
                             {
-                                ID = reader.GetInt32(0),
-                                REF_PLACA = reader.GetInt32(3),
+                                CODIGO = reader.GetInt32(0),
+                                ID_UNIDAD = reader.GetInt32(3),
                                 RESPONSABLE = reader["RESPONSABLE"] as string,
-                                FLOTA = reader["FLOTA"] as string,
-                                DETALLE = reader["DETALLE"] as string,
+                                PLACA = reader["FLOTA"] as string,
+                                NUMERO_UNIDAD = reader["DETALLE"] as string,
 
                             };
 
@@ -655,11 +650,11 @@ namespace LordaTro.Clases
                 conexion.Close();
                 try
                 {
-                    foreach (Cls_FLOTAS lasFlotas in lista)
+                    foreach (Cls_FLOTA lasFlotas in lista)
                     {
                         if (lasFlotas != null)
                         {
-                            await App.Database.GuardaFlotaAsync(lasFlotas);
+                            await App.Database.SincronizaFLOTASAsync(lasFlotas);
                         }
                     }
                     try
@@ -840,7 +835,7 @@ namespace LordaTro.Clases
 
         public static async Task<bool> EscribeProveedoresLite(Entry mensaje)
         {
-            var lista = new List<Cls_PROVEEDORES_COMB>();
+            var lista = new List<Cls_Proveedores>();
             string SQLCONSULTA = "SELECT * FROM  comb_proveedores where(ELIMINADO =0)AND(ID_COMPANIA = 1);";
             using (SqlConnection conexion = new SqlConnection(cadenaConexion))
             {
@@ -851,12 +846,11 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Cls_PROVEEDORES_COMB lasFlotas = new Cls_PROVEEDORES_COMB
+                            Cls_Proveedores lasFlotas = new Cls_Proveedores
                             {
                                 ID = reader.GetInt32(0),
-                                CODIGO = (string)reader["CODIGO"],
+                                Codigo = Convert.ToInt32(reader["CODIGO"]),
                                 NOMBRE = (string)reader["NOMBRE"],
-                                ALIAS = (string)reader["ALIAS"]
 
                             };
 
@@ -869,11 +863,11 @@ namespace LordaTro.Clases
                 conexion.Close();
                 try
                 {
-                    foreach (Cls_PROVEEDORES_COMB lasFlotas in lista)
+                    foreach (Cls_Proveedores lasFlotas in lista)
                     {
                         if (lasFlotas != null)
                         {
-                            await App.Database.GuardaPROVEEDORESAsync(lasFlotas);
+                            await App.Database.SincronizaListaProveedoresAsync(lasFlotas);
                         }
                     }
                     try
@@ -905,7 +899,7 @@ namespace LordaTro.Clases
 
         public static async Task<bool> EscribeCombustiblesLite(Entry mensaje)
         {
-            var lista = new List<Cls_COMBUSTIBLES>();
+            var lista = new List<Cls_Tipo_Combustible>();
             string SQLCONSULTA = "SELECT * FROM  comb_tipo_combustible where(ELIMINADO =0)AND(ID_COMPANIA = 1);";
             using (SqlConnection conexion = new SqlConnection(cadenaConexion))
             {
@@ -916,10 +910,10 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Cls_COMBUSTIBLES lasFlotas = new Cls_COMBUSTIBLES
+                            Cls_Tipo_Combustible lasFlotas = new Cls_Tipo_Combustible
                             {
                                 ID = reader.GetInt32(0),
-                                CODIGO = (string)reader["CODIGO"],
+                                Codigo = Convert.ToInt32(reader["CODIGO"]),
                                 NOMBRE = (string)reader["NOMBRE"],
 
                             };
@@ -933,11 +927,11 @@ namespace LordaTro.Clases
                 conexion.Close();
                 try
                 {
-                    foreach (Cls_COMBUSTIBLES lasFlotas in lista)
+                    foreach (Cls_Tipo_Combustible lasFlotas in lista)
                     {
                         if (lasFlotas != null)
                         {
-                            await App.Database.GuardaCOMBUSTIBLEAsync(lasFlotas);
+                            await App.Database.SincronizaListaCombustibleAsync(lasFlotas);
                         }
                     }
                     try
@@ -1006,22 +1000,22 @@ namespace LordaTro.Clases
             {
                 return false;
             }
-            List<Cls_AJUNTO_IMAGEN> adjuntos = await App.Database.GetAdjuntosAsync();
+            List<Cls_Archivos_Adjuntos> adjuntos = await App.Database.GetAdjuntoSinProcesarAsync();
             if (adjuntos != null)
             {
-                foreach (Cls_AJUNTO_IMAGEN DAT in adjuntos)
+                foreach (Cls_Archivos_Adjuntos DAT in adjuntos)
                 {
-                    string conslt = "insert into LordaTro_imagenes values('" + DAT.ArchivoFoto +
-                        "','" + DAT.FechaGeneracion.ToString("yyyy-MM-dd HH:mm:ss") + "','"
+                    string conslt = "insert into LordaTro_imagenes values('" + Convert.ToBase64String(DAT.Imagen) +
+                        "','" + App.Database.GetAdjustedDateTime().ToString("yyyy-MM-dd HH:mm:ss") + "','"
                         + "','"
-                        + DAT.Referencia + "','"
+                        + DAT.CodigoNube + "','"
                         + DAT.Tipo + "','"
-                        + DAT.Usuario +
+                        + App.UsuarioActualApp.IDUSUARIOINTEGRADO +
                         "');SELECT SCOPE_IDENTITY();";
 
                     if (EJECUTAR_LORDATROScalar(conslt) != -1)
                     {
-                        await App.Database.ActualizaProcesadoAdjuntoAsync(DAT.ID);
+                        await App.Database.PoneProcesadoAdjuntolAsync(DAT.ID);
                     }
                 }                
             }

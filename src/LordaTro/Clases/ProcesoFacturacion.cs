@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Text;
 using System.Threading.Tasks;
-using LordaTro.DataBase;
-using LordaTro.VENTAS;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -283,20 +281,19 @@ namespace LordaTro.Clases
 
                     using (SqlDataReader reader = command.ExecuteReader())
                     {
-                        await App.Database.DeleteTodasFLOTAAsync();
+                        await App.Database.DeleteTodasFLOTASAsync();
                         while (reader.Read())
                         {
                             Cls_FLOTA nuevo = new Cls_FLOTA()
                             {
-                                ID_VEHICULOS = reader.GetInt32(0),
-                                CODIGO = reader.GetString(1),
-                                VEHICULO = reader.GetString(2),
+                                CODIGO = reader.GetInt32(0),
+                                NUMERO_UNIDAD = reader.GetString(1),
+                                PLACA = reader.GetString(2),
                                 RESPONSABLE = reader.GetString(3),
-                                ELIMINADO = reader.GetInt32(4)
 
 
                             };
-                            await App.Database.SincronizaFLOTAAsync(nuevo);
+                            await App.Database.SincronizaFLOTASAsync(nuevo);
                             LISTA.Add(nuevo);
 
                         }

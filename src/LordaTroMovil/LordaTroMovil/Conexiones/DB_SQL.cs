@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Threading.Tasks;
-using LordaTro.Cls;
 using Xamarin.Forms;
 
 
@@ -155,7 +154,7 @@ namespace LordaTro.Clases
                     int IDNube = EJECUTAR_LORDATROScalar(Instruccion);
                     if (IDNube != -1)
                     {
-                        await App.Database.PoneProcesadoClientesLorveVanAsync(item.ID);
+                        await App.Database.PoneProcesadoClientesTomsAppAsync(item.ID);
                     }
                 }
             }

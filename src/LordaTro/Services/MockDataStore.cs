@@ -1,0 +1,6 @@
+namespace LordaTro.Services
+{
+    public class MockDataStore
+    {
+    }
+}

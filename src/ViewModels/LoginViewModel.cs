@@ -1,0 +1,6 @@
+namespace LordaTro.ViewModels
+{
+    public class LoginViewModel
+    {
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the Android head's platform services (what MainActivity registers with DependencyService),
+// and the phone's provisioning: the app's server setting points at this machine (PHONE_SERVER, default
+// 127.0.0.1) whenever the app has none stored, so the fixed addresses in the code are never contacted.
+using System;
+using LordaTro.Clases;
+
+namespace PhoneStandIn
+{
+    static class Platform
+    {
+        public static void Register()
+        {
+            if (LordaTro.App.Database.GetListaServidorAsync().Result.Count == 0)
+            {
+                var server = Environment.GetEnvironmentVariable("PHONE_SERVER");
+                LordaTro.App.Database.SaveServidoresAsync(new Cls_Conexion { SERVIDOR = string.IsNullOrWhiteSpace(server) ? "127.0.0.1" : server.Trim() }).Wait();
+            }
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using LordaTro;
+using PhoneStandIn;
+using Xamarin.Forms.StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace LordaTro.Tests
+{
+    /// <summary>Starts the app through the phone stand-in on a fresh local data folder, as a new install.</summary>
+    public static class TestPhone
+    {
+        public const string Server = "127.0.0.1,1";
+        static readonly string Root = Path.Combine(Path.GetTempPath(), "lordatro-tests-" + Process.GetCurrentProcess().Id);
+
+        public static string DataFolder { get; private set; }
+
+        /// <summary>A fresh phone: new data folder, default settings; `prepare` runs before the app starts.</summary>
+        public static Phone Start(Action prepare = null)
+        {
+            NewDataFolder();
+            prepare?.Invoke();
+            return Phone.Start();
+        }
+
+        public static void NewDataFolder()
+        {
+            DataFolder = Path.Combine(Root, Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataFolder);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
+            Environment.SetEnvironmentVariable("PHONE_SERVER", Server);
+            Environment.SetEnvironmentVariable("PHONE_NETWORK", "on");
+            Environment.SetEnvironmentVariable("PHONE_DEVICE_ID", "TEST-DEVICE-1");
+            Environment.SetEnvironmentVariable("PHONE_GPS", "9.93,-84.08");
+            typeof(App).GetField("databaseLite", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        public static string Alert(this Phone phone) => phone.Alert?.Message;
+
+        /// <summary>Runs the phone stand-in as its own process on the given data folder, typing the lines; returns what it printed.</summary>
+        public static string RunChild(string dataFolder, params string[] lines)
+        {
+            var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Phone.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            psi.Environment["XDG_DATA_HOME"] = dataFolder;
+            psi.Environment["PHONE_SERVER"] = Server;
+            using (var p = Process.Start(psi))
+            {
+                foreach (var l in lines) p.StandardInput.WriteLine(l);
+                p.StandardInput.Close();
+                var output = p.StandardOutput.ReadToEnd();
+                if (!p.WaitForExit(60000)) { p.Kill(); throw new TimeoutException(output); }
+                return output;
+            }
+        }
+    }
+}
