@@ -32,7 +32,7 @@ namespace LordaTro.Views
             }
             DB_SQL.ActualizaPass(varCedula, varPass, VarNewPass);
             await DisplayAlert("Alert", "La nueva contraseña se guardó correctamente.", "OK");
-            await DB_SQL.EscribeUSUARIOSLite(mensaje);
+            await DB_SQL.SINCRONIZAUSUARIOSAsync(mensaje);
             await Shell.Current.GoToAsync("//LoginPage");
         }
     }

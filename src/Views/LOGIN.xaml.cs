@@ -91,7 +91,7 @@ namespace LordaTro.Views
                 {
                     try
                     {
-                        cargando.IsVisible = false; await DB_SQL.EscribeUSUARIOSLite(mensaje);
+                        cargando.IsVisible = false; await DB_SQL.SINCRONIZAUSUARIOSAsync(mensaje);
                     }
                     catch
                     {
@@ -111,7 +111,7 @@ namespace LordaTro.Views
         {
             cargando.IsVisible = true;
 
-            if (!await DB_SQL.EscribeUSUARIOSLite(mensaje))
+            if (!await DB_SQL.SINCRONIZAUSUARIOSAsync(mensaje))
             {
                 await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000);
                 cargando.IsVisible = false;
@@ -160,7 +160,7 @@ namespace LordaTro.Views
                     return;
                 }
                         
-                if (!await DB_SQL.EscribeUSUARIOSLite(mensaje))
+                if (!await DB_SQL.SINCRONIZAUSUARIOSAsync(mensaje))
                 {
                     await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000);
                     cargando.IsVisible = false;

@@ -2,6 +2,9 @@
 // shows the current page as text and carries out the user's typing and taps. Tests use the same driver.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
+using System.Runtime.ExceptionServices;
+using System.Threading;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -34,10 +37,25 @@ namespace PhoneStandIn
         /// <summary>Runs an action on the UI thread, then waits until the app is idle or waits for the user.</summary>
         public void Run(Action action)
         {
-            Exception error = null;
+            Exception error = null, crash = null;
             Host.Post(() => { try { action(); } catch (Exception e) { error = e; } });
-            Host.Ui.RunUntilIdle(Timeout);
+            using (var done = new ManualResetEventSlim())
+            {
+                UiThread.Add(() => { try { Host.Ui.RunUntilIdle(Timeout); } catch (Exception e) { crash = e; } finally { done.Set(); } });
+                done.Wait();
+            }
+            if (crash != null) ExceptionDispatchInfo.Capture(crash).Throw();
             if (error != null) throw new InvalidOperationException(error.Message, error);
+        }
+
+        /// <summary>The phone's main thread: the only one that runs the app's UI work.</summary>
+        static readonly BlockingCollection<Action> UiThread = StartUiThread();
+
+        static BlockingCollection<Action> StartUiThread()
+        {
+            var work = new BlockingCollection<Action>();
+            new Thread(() => { foreach (var a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true, Name = "UI" }.Start();
+            return work;
         }
 
         public Page Page => App.VisiblePage;

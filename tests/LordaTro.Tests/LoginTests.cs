@@ -11,7 +11,7 @@ namespace LordaTro.Tests
 {
     public class LoginTests
     {
-        static void StoreUser() => App.Database.SincronizaUSUARIOSAsync(new Cls_USUARIOS
+        static void StoreUser() => App.Database.SaveUSUARIOSAsync(new Cls_USUARIOS
         { CODIGO = "7", NOMBRE = "Ana Mora", CEDULA = "101110111", PASSWORD = "clave", CORREO = "ana@example.com" }).Wait();
 
         [Fact]
@@ -26,7 +26,6 @@ namespace LordaTro.Tests
         public void J1_login_refuses_an_empty_user_list()
         {
             var phone = TestPhone.Start();
-            phone.Answer("OK");
             phone.Tap("Ingresar");
             Assert.StartsWith("Lista de usuarios vacía", phone.Alert());
         }
@@ -62,7 +61,7 @@ namespace LordaTro.Tests
             => new SQLite.SQLiteConnection(Path.Combine(folder, "NornetraLordaTro.db3"), true);
 
         static string OpenServerPage(string folder, params string[] then)
-            => TestPhone.RunChild(folder, new[] { "answer OK", "tap config.png", "answer si" }.Concat(then).ToArray());
+            => TestPhone.RunChild(folder, new[] { "tap config.png", "answer si" }.Concat(then).ToArray());
 
         [Fact]
         public void J10_server_address_is_checked_stored_and_used_at_the_next_start()

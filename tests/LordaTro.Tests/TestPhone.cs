@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using LordaTro;
 using PhoneStandIn;
+using SqlServerStandIn;
 using Xamarin.Forms.StandIn;
 using Xunit;
 
@@ -16,8 +17,20 @@ namespace LordaTro.Tests
     /// <summary>Starts the app through the phone stand-in on a fresh local data folder, as a new install.</summary>
     public static class TestPhone
     {
-        public const string Server = "127.0.0.1,1";
         static readonly string Root = Path.Combine(Path.GetTempPath(), "lordatro-tests-" + Process.GetCurrentProcess().Id);
+        static readonly TdsServer Sql = new TdsServer(Path.Combine(Root, "sqlserver"));
+
+        /// <summary>The SQL Server stand-in, started once for the test run (the app's connection strings are fixed at first use).</summary>
+        public static readonly string Server = StartServer();
+
+        static string StartServer()
+        {
+            Sql.Start();
+            return "127.0.0.1," + Sql.Port;
+        }
+
+        /// <summary>A statement on the server, as its administrator runs it.</summary>
+        public static QueryResult Exec(string catalog, string sql) => Sql.Exec(catalog, sql);
 
         public static string DataFolder { get; private set; }
 
@@ -25,6 +38,7 @@ namespace LordaTro.Tests
         public static Phone Start(Action prepare = null)
         {
             NewDataFolder();
+            Sql.Reset();
             prepare?.Invoke();
             return Phone.Start();
         }

@@ -108,7 +108,7 @@ namespace LordaTro.Views
            
             if (await DisplayAlert("Pregunta?", "Desea sincronizar los Usuarios", "si", "No"))
             {
-                await DB_SQL.EscribeUSUARIOSLite(mensaje);
+                await DB_SQL.SINCRONIZAUSUARIOSAsync(mensaje);
             }
 
         }
@@ -258,7 +258,7 @@ namespace LordaTro.Views
 
 
 
-                bool instanciaI = await DB_SQL.EscribeUSUARIOSLite(mensaje);
+                bool instanciaI = await DB_SQL.SINCRONIZAUSUARIOSAsync(mensaje);
                 if (!instanciaI) { await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000); cargando.IsVisible = false; this.IsEnabled = true; return; }
 
             
