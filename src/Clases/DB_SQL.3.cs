@@ -9,7 +9,7 @@ namespace LordaTro.Clases
     {
         #region SINCRONIZACION
 
-        public async static Task<bool> Sincronizar_Gastos(Xamarin.Forms.Entry mensaje)
+        public async static Task<bool> EscribeGastosLite(Xamarin.Forms.Entry mensaje)
         {
             List<Cls_Lista_Gastos> ListaGG = new List<Cls_Lista_Gastos>();
             string Sql = "SELECT * FROM  LordaTro_TIPOS_GASTOS";
@@ -39,7 +39,7 @@ namespace LordaTro.Clases
                 return true;
             }
         }
-        public async static Task<bool> Sincronizar_Bancos(Xamarin.Forms.Entry mensaje)
+        public async static Task<bool> EscribeBancosLite(Xamarin.Forms.Entry mensaje)
         {
             List<Cls_lista_Bancos> ListaGG = new List<Cls_lista_Bancos>();
             string Sql = "SELECT * FROM  LordaTro_Bancos";
@@ -69,7 +69,7 @@ namespace LordaTro.Clases
                 return true;
             }
         }
-        public async static Task<bool> Sincronizar_MotivosNOCompra(Xamarin.Forms.Entry mensaje)
+        public async static Task<bool> EscribeMotivoNOCompraLite(Xamarin.Forms.Entry mensaje)
         {
             List<Cls_MOTIVOS_NOCOMPRA> ListaGG = new List<Cls_MOTIVOS_NOCOMPRA>();
             string Sql = "SELECT * FROM  LordaTro_MOTIVOS_NOCOMPRA";
@@ -99,7 +99,7 @@ namespace LordaTro.Clases
                 return true;
             }
         }
-        public async static Task<bool> Sincronizar_Tanques(Xamarin.Forms.Entry mensaje, string Var_ID_Ruta)
+        public async static Task<bool> EscribetanquesLite(Xamarin.Forms.Entry mensaje, string Var_ID_Ruta)
         {
             List<Cls_Registra_Tanque> ListaGG = new List<Cls_Registra_Tanque>();
             string Sql = "SELECT * FROM  LordaTro_Tanques WHERE IDCLIENTE IN(SELECT CODIGO FROM IntGrado.dbo.CTG_CLIENTES WHERE ID_COMPANIA=1 AND ID_VENDEDOR ='" + (Var_ID_Ruta ?? "").Replace("'", "''") + "')  ";
@@ -144,7 +144,7 @@ namespace LordaTro.Clases
                 return true;
             }
         }
-        public async static Task<bool> Sincronizar_Tanques_ConsultaTanque(Xamarin.Forms.Entry mensaje, string SerieTanque)
+        public async static Task<bool> EscribetanqueSerie(Xamarin.Forms.Entry mensaje, string SerieTanque)
         {
             List<Cls_Registra_Tanque> ListaGG = new List<Cls_Registra_Tanque>();
             string Sql = "SELECT * FROM  LordaTro_Tanques WHERE  SerieTanque ='" + (SerieTanque ?? "").Replace("'", "''") + "'  ";

@@ -7,7 +7,7 @@ namespace LordaTro.Clases
 {
     public static partial class DB_SQL
 {
-        public static async Task<bool> SincronizaTODA_VISITA_POCISIONAsync(Xamarin.Forms.Entry mensaje)
+        public static async Task<bool> EscribeCLIENTESLite(Xamarin.Forms.Entry mensaje)
         {
             try
             {
@@ -67,7 +67,7 @@ namespace LordaTro.Clases
 
         }
 
-        public static async Task<bool> SincronizaGhostCLIENTESAsync(string Var_ID_Ruta, Xamarin.Forms.Entry mensaje)
+        public static async Task<bool> EscribeClientesPorRutaLite(Xamarin.Forms.Entry mensaje, string Var_ID_Ruta)
         {
             try
             {
@@ -141,7 +141,7 @@ namespace LordaTro.Clases
 
 
         }
-        public static async Task<bool> SincronizaCarrosCapacidadesAsync(Xamarin.Forms.Entry mensaje)
+        public static async Task<bool> EscribeCapacidadesLite(Xamarin.Forms.Entry mensaje)
         {
             try
             {
@@ -180,7 +180,7 @@ namespace LordaTro.Clases
 
 
         }
-        public static async Task<bool> SincronizaCarroTiposRemesasAsync(Xamarin.Forms.Entry mensaje)
+        public static async Task<bool> Escribe_Tipos_remesas_Lite(Xamarin.Forms.Entry mensaje)
         {
             try
             {

@@ -25,8 +25,8 @@ namespace LordaTro.Views
             BindingContext = EncabezadoFact;
             var Verifica = await App.Database.DevuelveEncabezado(TxtID.Text);
             string Var_NomCliente = Verifica[0].NOMBRECOMERCIAL;
-            int Var_idcliente = Verifica[0].IDCLIENTEINTEGRADO;
-            string Var_fecha = Verifica[0].FECHA;
+            string Var_idcliente = Verifica[0].IDCLIENTEINTEGRADO;
+            DateTime Var_fecha = Verifica[0].FECHA;
             string Var_ordcompra= Verifica[0].ORDENCOMPRA;
             string Var_TOM= Verifica[0].TOM;
             double Var_descuento=Verifica[0].DESCUENTO;
@@ -35,7 +35,7 @@ namespace LordaTro.Views
             double Var_dias = Verifica[0].DIAS;
             string Var_compania = Verifica[0].Compania;
             string Var_MIGO = Verifica[0].MIGO;
-            int Var_ImprimeTramite = Verifica[0].ImprimeTramite;
+            string Var_ImprimeTramite = Verifica[0].ImprimeTramite;
 
 
             if (Var_MIGO == null)

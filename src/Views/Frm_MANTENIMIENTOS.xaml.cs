@@ -1,6 +1,5 @@
 using DevExpress.XamarinForms.Editors;
 using System;
-using LordaTro.Models;
 using LordaTro.ViewModels;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;

@@ -1,6 +1,7 @@
-// Stand-in for the Android head's platform services (what MainActivity registers with DependencyService),
-// and the phone's provisioning: the app's server setting points at this machine (PHONE_SERVER, default
-// 127.0.0.1) whenever the app has none stored, so the fixed addresses in the code are never contacted.
+// Stand-in for the Android head's platform services (what MainActivity registers with DependencyService: the
+// Bluetooth printer, BluetoothPrinter.cs), and the phone's provisioning: the app's server setting points at this
+// machine (PHONE_SERVER, default 127.0.0.1) whenever the app has none stored, so the fixed addresses in the code
+// are never contacted.
 using System;
 using LordaTro.Clases;
 
@@ -10,6 +11,7 @@ namespace PhoneStandIn
     {
         public static void Register()
         {
+            Xamarin.Forms.DependencyService.Register<LordaTro.DependencyServices.IBlueToothService, BluetoothPrinter>();
             if (LordaTro.App.Database.GetListaServidorAsync().Result.Count == 0)
             {
                 var server = Environment.GetEnvironmentVariable("PHONE_SERVER");

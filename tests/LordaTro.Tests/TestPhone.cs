@@ -25,6 +25,7 @@ namespace LordaTro.Tests
 
         static string StartServer()
         {
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(Root, true); } catch (IOException) { } };
             Sql.Start();
             return "127.0.0.1," + Sql.Port;
         }
@@ -52,6 +53,8 @@ namespace LordaTro.Tests
             Environment.SetEnvironmentVariable("PHONE_NETWORK", "on");
             Environment.SetEnvironmentVariable("PHONE_DEVICE_ID", "TEST-DEVICE-1");
             Environment.SetEnvironmentVariable("PHONE_GPS", "9.93,-84.08");
+            Environment.SetEnvironmentVariable("PHONE_PRINTERS", null);
+            Environment.SetEnvironmentVariable("PHONE_PRINTER_DIR", null);
             typeof(App).GetField("databaseLite", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 

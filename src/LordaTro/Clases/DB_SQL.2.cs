@@ -9,7 +9,7 @@ namespace LordaTro.Clases
     public static partial class DB_SQL
     {
         //******************************  SE ACTUALIZA LA TABLA Cls_ENCABEZADO_FACTURA_HACIENDA  ********************
-        public async static Task<bool> SP_ConsultaFacturasHacienda(string TOM, Entry mensaje)
+        public async static Task<bool> EscribeFacturaElectronica(Entry mensaje, string TOM)
         {
             List<Cls_Encabezado_Hacienda> Listado = new List<Cls_Encabezado_Hacienda>();
 
@@ -55,7 +55,7 @@ namespace LordaTro.Clases
             }
         }
         //******************************  SE ACTUALIZA LA TABLA Cls_VERSION  ********************
-        public async static Task<bool> SP_ConsultaVersion(Entry mensaje)
+        public async static Task<bool> EscribeVersionLite(Entry mensaje)
         {
             List<Cls_Version> Listado = new List<Cls_Version>();
 

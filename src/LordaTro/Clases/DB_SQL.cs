@@ -699,7 +699,7 @@ namespace LordaTro.Clases
                        "values('" +
                        DAT.UsuarioIntGrado + "'," +
                        DAT.Flota + ", '" +
-                       DAT.Fecha.ToString("yyyy - MM - dd HH: mm: ss") + "','" +
+                       DAT.Fecha.ToString("yyyy-MM-dd HH:mm:ss") + "','" +
                        DAT.ID_Tipo_verificacion + "','" +
                        DAT.Placa + "','" +
                        DAT.Observaciones + "');SELECT SCOPE_IDENTITY();";

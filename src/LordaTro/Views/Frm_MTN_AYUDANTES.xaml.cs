@@ -1,5 +1,4 @@
 using LordaTro.Clases;
-using LordaTro.Database;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,9 @@
+using System;
+using System.Linq;
+using System.Reflection;
 using DevExpress.XamarinForms.Editors;
+using LordaTro.Clases;
+using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -44,10 +49,41 @@ namespace LordaTro.Views
         private MultilineEdit TxtObservaciones;
         private ImageButton guardar;
         private Entry mensaje;
+        private string placa;
+        private int codigo;
 
         public Frm_Verificacion_Instalacion_Vehicular()
         {
             InitializeComponent();
+        }
+
+        public Frm_Verificacion_Instalacion_Vehicular(string placa, int codigo) : this()
+        {
+            this.placa = placa;
+            this.codigo = codigo;
+        }
+
+        private async void BTNGUARDA(object sender, EventArgs e)
+        {
+            var tipos = GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+                .Where(campo => campo.FieldType == typeof(CheckBox) && ((CheckBox)campo.GetValue(this)).IsChecked)
+                .Select(campo => campo.Name.Substring(3));
+
+            Cls_Verificacion_Instalacion_Vehicular Detalle = new Cls_Verificacion_Instalacion_Vehicular();
+            Detalle.UsuarioIntGrado = App.UsuarioActualApp.IDUSUARIOINTEGRADO;
+            Detalle.Fecha = App.Database.GetAdjustedDateTime();
+            Detalle.Flota = codigo;
+            Detalle.Placa = placa;
+            Detalle.ID_Tipo_verificacion = string.Join(",", tipos);
+            Detalle.Observaciones = TxtObservaciones.Text;
+            await App.Database.SaveVerificacionInstalacionVehicularAsync(Detalle);
+
+            if (!await DB_SQL.Escribe_Verificacion_Instalacion_Vehicular_SQL(mensaje))
+            {
+                await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000);
+            }
+            await DisplayAlert("Alert", "El registro se guardo correctamente", "OK");
+            await Navigation.PopAsync();
         }
 
         private void InitializeComponent()

@@ -5,8 +5,6 @@ using Xamarin.Essentials;
 using System.Threading;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
-using LordaTro.Services.Implementaciones;
-using LordaTro.Services.Clases;
 
 
 namespace LordaTro.Views

@@ -4,8 +4,6 @@ using Xamarin.Forms.Xaml;
 using ZXing.Net.Mobile.Forms;
 using ZXing;
 using ZXing.Common;
-using LordaTro.Services.Implementaciones;
-using LordaTro.Security;
 
 namespace LordaTro.Views
 {

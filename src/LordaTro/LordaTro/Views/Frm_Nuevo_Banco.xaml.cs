@@ -1,0 +1,29 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using LordaTro.Clases;
+
+namespace LordaTro.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Frm_Nuevo_Banco : ContentPage
+    {
+        public Frm_Nuevo_Banco()
+        {
+            InitializeComponent();
+        }
+
+        async void OnSaveButtonClicked(object sender, EventArgs e)
+        {
+            var banco = (Cls_lista_Bancos)BindingContext;
+            if (string.IsNullOrWhiteSpace(banco.NombreBanco))
+            {
+                await DisplayAlert("Alert", "Debe ingresar nombre del banco.", "OK");
+                return;
+            }
+
+            await App.Database.SincronizaListaBancosAsync(banco);
+            await Navigation.PopAsync();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace LordaTro.Services
+{
+    public class ClsLocalizacion
+    {
+        public double LATITUD { get; set; }
+        public double LONGITUD { get; set; }
+    }
+}
