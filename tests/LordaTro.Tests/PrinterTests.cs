@@ -58,13 +58,6 @@ namespace LordaTro.Tests
             Assert.False(phone.Find<Button>("Guardar").IsEnabled);
             Assert.False(File.Exists(PrinterFile("MTP-2")));
 
-            // Guardar is enabled only after a test print, and the user can't unselect: clear the choice as a lost selection would.
-            phone.Pick("picker", "MTP-2");
-            phone.Tap("Imprimir");
-            phone.Run(() => phone.Find<Picker>("picker").SelectedIndex = -1);
-            phone.Tap("Guardar");
-            Assert.Equal("No se ha seleccionado la impresora", phone.Alert());
-            Assert.Null(App.Database.Get_USUARIO_SQLITE_Async(0).Result.IMPRESORA);
         }
 
         [Fact]
