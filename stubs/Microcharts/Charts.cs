@@ -22,6 +22,9 @@ namespace Microcharts
     {
         public IEnumerable<ChartEntry> Entries { get; set; } = Enumerable.Empty<ChartEntry>();
         public float LabelTextSize { get; set; } = 16;
+
+        /// <summary>What the phone's screen shows of the chart: its kind and entries.</summary>
+        public override string ToString() => GetType().Name + ": " + string.Join("; ", Entries.Select(e => e.Label + " " + (e.ValueLabel ?? e.Value.ToString())));
     }
 
     public class BarChart : Chart

@@ -87,7 +87,8 @@ namespace PhoneStandIn
             var all = Elements.OfType<T>().Cast<Element>().ToList();
             var hit = all.FirstOrDefault(e => e.StyleId == nameOrText)
                    ?? all.FirstOrDefault(e => string.Equals(e.StyleId, nameOrText, StringComparison.OrdinalIgnoreCase))
-                   ?? all.FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), nameOrText.Trim(), StringComparison.OrdinalIgnoreCase));
+                   ?? all.FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), nameOrText.Trim(), StringComparison.OrdinalIgnoreCase))
+                   ?? all.FirstOrDefault(e => string.Equals((e.GetType().GetProperty("LabelText")?.GetValue(e) as string)?.Trim(), nameOrText.Trim(), StringComparison.OrdinalIgnoreCase));
             if (hit == null) throw new ArgumentException($"Nothing called '{nameOrText}' on the screen.");
             return hit as T;
         }
@@ -188,6 +189,7 @@ namespace PhoneStandIn
         public void Toggle(string name)
         {
             var target = Find<View>(name);
+            if (target is Label) target = target.Parent?.LogicalChildren.OfType<CheckBox>().FirstOrDefault() ?? target; // the box beside its text
             Run(() =>
             {
                 if (target is Switch s) s.IsToggled = !s.IsToggled;
@@ -276,7 +278,7 @@ namespace PhoneStandIn
                 case "answer": Answer(string.Join(" ", words.Skip(1))); break;
                 case "back": Back(); break;
                 case "open": Open(string.Join(" ", words.Skip(1))); break;
-                case "scan": Scan(string.Join(" ", words.Skip(1))); break;
+                case "scan": Scan(line.Trim().Substring(4).Trim()); break; // the code as typed, quotes included
                 case "sign": Sign(words.Count > 1 ? words[1] : null); break;
                 case "wait": Run(() => { }); break;
                 default: throw new ArgumentException($"Unknown command '{words[0]}': see 'help'.");
@@ -290,12 +292,12 @@ namespace PhoneStandIn
   pick NAME ITEM|#N     pick an item of a picker or combo box
   select LIST ROW|TEXT  tap a row of a list (by number from 1 or by its text)
   swipe LIST ROW [ITEM] tap a swipe item of a row
-  toggle NAME           flip a switch or check box
+  toggle NAME|TEXT      flip a switch or check box (by name, or the box beside a text)
   date NAME yyyy-MM-dd  set a date
   answer CHOICE|N       answer the alert on screen
   back                  back button (closes a popup, a modal page, a pushed page)
   open ENTRY|N          open a flyout entry or menu item
-  scan TEXT             point the camera at a code (scanner page)
+  scan TEXT             point the camera at a code (scanner page; the rest of the line, as typed)
   sign [NAME]           sign on the signature pad
   wait                  let the app finish its work
   help, quit";
@@ -407,7 +409,7 @@ namespace PhoneStandIn
         static string Editor(Element c)
         {
             var parts = new List<string>();
-            foreach (var n in new[] { "LabelText", "Text", "Value", "Date", "Time", "SelectedItem", "IsBlank" })
+            foreach (var n in new[] { "LabelText", "Text", "Value", "Date", "Time", "SelectedItem", "IsBlank", "Chart" })
             {
                 var p = c.GetType().GetProperty(n);
                 if (p == null) continue;
@@ -418,6 +420,12 @@ namespace PhoneStandIn
                 parts.Add($"{n}={v}");
             }
             var items = c.GetType().GetProperty("ItemsSource")?.GetValue(c) as IEnumerable;
+            if (c is DevExpress.XamarinForms.DataGrid.DataGridView grid && items != null) // a grid: its visible columns, a line per row
+            {
+                var cols = grid.Columns.Where(col => col.IsVisible).ToList();
+                return string.Join("\n    ", new[] { string.Join(" | ", cols.Select(col => col.Caption)) }
+                    .Concat(items.Cast<object>().Take(30).Select(o => string.Join(" | ", cols.Select(col => o?.GetType().GetProperty(col.FieldName)?.GetValue(o))))));
+            }
             if (items != null)
             {
                 var display = c.GetType().GetProperty("DisplayMember")?.GetValue(c) as string;

@@ -375,7 +375,6 @@ namespace Xamarin.Forms
         public ScrollOrientation Orientation { get; set; }
     }
 
-    [ContentProperty("RightItems")]
     public class SwipeView : ContentView
     {
         public SwipeItems RightItems

@@ -16,6 +16,7 @@ namespace Xamarin.Forms.StandIn
         readonly BlockingCollection<(SendOrPostCallback, object)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
         int operations;
         Thread thread;
+        static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(50);
 
         public int PendingOperations => Volatile.Read(ref operations);
         public override void OperationStarted() => Interlocked.Increment(ref operations);
@@ -37,7 +38,7 @@ namespace Xamarin.Forms.StandIn
         public override SynchronizationContext CreateCopy() => this;
 
         /// <summary>Runs the posted work on the calling thread (the UI thread) until the app is idle:
-        /// nothing queued and no handler running, or a dialog waiting for the user. An exception that
+        /// nothing queued and no handler running but those waiting on a dialog for the user. An exception that
         /// escapes the app's handlers is rethrown here, as it would crash the app on the phone.</summary>
         public void RunUntilIdle(TimeSpan timeout)
         {
@@ -50,7 +51,14 @@ namespace Xamarin.Forms.StandIn
                 while (true)
                 {
                     while (queue.TryTake(out var item)) item.Item1(item.Item2);
-                    if (PendingOperations <= 0 || Host.WaitingForUser) return;
+                    // Idle once no handler runs (or only those waiting on a dialog) and nothing more arrives for a moment:
+                    // work the app starts without awaiting it (an async Task nobody awaits) posts back here too.
+                    if (PendingOperations <= 0 || Host.WaitingForUser && PendingOperations <= Host.Alerts.Count + Host.Popups.Count)
+                    {
+                        if (!queue.TryTake(out var late, Quiet)) return;
+                        late.Item1(late.Item2);
+                        continue;
+                    }
                     var left = deadline - DateTime.UtcNow;
                     if (left <= TimeSpan.Zero) throw new TimeoutException("The app is still busy.");
                     if (queue.TryTake(out var next, left < TimeSpan.FromMilliseconds(50) ? left : TimeSpan.FromMilliseconds(50)))
