@@ -133,6 +133,7 @@ namespace LordaTro.Clases
                                 Ruta = reader["Ruta"] as string,
                                 IdIntgrado = reader["IdIntgrado"] as string,
                                 IdDispositivo = reader["IdDispositivo"] as string,
+                                NombreComercial = reader["NombreNegocio"] as string,
                                 PROCESADO = true
                             };
                             await App.Database.SincronizaListaTanquesAsync(GG);
@@ -177,6 +178,7 @@ namespace LordaTro.Clases
                                 Ruta = reader["Ruta"] as string,
                                 IdIntgrado = reader["IdIntgrado"] as string,
                                 IdDispositivo = reader["IdDispositivo"] as string,
+                                NombreComercial = reader["NombreNegocio"] as string,
                                 PROCESADO = true
                             };
                             await App.Database.SincronizaListaTanquesAsync(GG);

@@ -217,12 +217,13 @@ namespace LordaTro.Clases
                                 Registros.META_FECHA = 0;
                             }
 
+                            Registros.META_FECHA_CILINDROS = Registros.META_FECHA / _factor;
                             Registros.DIF_META_FECHA = Registros.META_FECHA - Registros.TOTAL_KILOS_VENDIDOS;
-                            Registros.DIF_META_MES_CILINDROS = Registros.DIF_META_FECHA / _factor;
+                            Registros.DIF_META_FECHA_CILINDROS = Registros.DIF_META_FECHA / _factor;
 
                             if (Registros.META_FECHA != 0)
                             {
-                                Registros.PORCENTAJE_CUMPLIDO_FECHA = Registros.TOTAL_KILOS_VENDIDOS / Registros.META_MES * 100;
+                                Registros.PORCENTAJE_CUMPLIDO_FECHA = Registros.TOTAL_KILOS_VENDIDOS / Registros.META_FECHA * 100;
                             }
                             else
                             {

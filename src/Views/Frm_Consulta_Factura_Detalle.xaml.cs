@@ -108,7 +108,7 @@ namespace LordaTro.Views
             var VarId = UltFactura[0].ID;
             var VarFacturaActual = int.Parse(TxtID.Text);
 
-            if (int.Parse(TxtID.Text)==VarFacturaActual)
+            if (VarId == VarFacturaActual)
             {
                 if (App.UsuarioActualApp.IMPRESORA == null)
                 {
@@ -189,7 +189,7 @@ namespace LordaTro.Views
             var UltFactura = await App.Database.GetUltimaFactura();
             var VarId = UltFactura[0].ID;
             var VarFacturaActual = int.Parse(TxtID.Text);
-            if (int.Parse(TxtID.Text) == VarFacturaActual)
+            if (VarId == VarFacturaActual)
             {
                 if (App.UsuarioActualApp.IMPRESORA == null)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
@@ -25,6 +26,7 @@ namespace LordaTro.Views
         Frm_Popup_Impresiones _myModalPage;
         public bool EstoyProcesando = false;
         PruebaImprimir _myModalPageGuardaImpresora;
+        private Task ClienteCargado;
 
         public Frm_FACTURACION(string N, string C, string cual)
         {
@@ -33,11 +35,11 @@ namespace LordaTro.Views
             CargaDetalleFactura();
             txtNOMBRE.Text = N;
             txtcodigo.Text = C;
-            CargaCliente();
+            ClienteCargado = CargaCliente();
             Predeterminapantalla(cual);
         }
 
-        private async void CargaCliente()
+        private async Task CargaCliente()
         {
             List<Cls_CLIENTES> busqueda = await App.Database.DevuelveCliente(txtcodigo.Text);
             ClienteFactura = busqueda[0];
@@ -119,6 +121,7 @@ namespace LordaTro.Views
                 await Navigation.PushModalAsync(_myModalPageGuardaImpresora);
             }
 
+            await ClienteCargado;
             if (!ClienteFactura.ACTIVO)
             {
                 await DisplayAlert("Cliente Inactivo", ClienteFactura.ComentarioCXC, "OK");
@@ -432,9 +435,11 @@ namespace LordaTro.Views
 
         private async void Predeterminapantalla(string cual)
         {
+            await ClienteCargado;
             switch (cual)
             {
                 case "CILZA":
+                case "GARDATRA":
                     Console.WriteLine("Case 1");
                     CILZA.IsVisible = true;
                     TxTipoFactura.Text = "2";

@@ -30,7 +30,7 @@ namespace LordaTro.Clases
                     while (reader.Read())
                     {
                         Cls_Encabezado_Hacienda consulta = new Cls_Encabezado_Hacienda();
-                        consulta.ID_COMPANIA = reader["ID_COMPANIA"] as string;
+                        consulta.ID_COMPANIA = Convert.ToInt32(reader["ID_COMPANIA"]).ToString("00");
                         consulta.CODIGO = reader["CODIGO"] as string;
                         consulta.NO_DOCUMENTO_HACIENDA = reader["NO_DOCUMENTO"] as string;
                         consulta.NO_ORDEN_COMPRA = reader["NO_ORDEN_COMPRA"] as string;

@@ -592,6 +592,7 @@ namespace LordaTro.Clases
                 conexion.Close();
                 try
                 {
+                    await App.Database.DeleteTodasPRECIOAsync();
                     foreach (Cls_PRECIO_PRODUCTOS losPrecios2 in lista)
                     {
                         if (losPrecios2 != null)
@@ -650,6 +651,7 @@ namespace LordaTro.Clases
                 conexion.Close();
                 try
                 {
+                    await App.Database.DeleteTodasFLOTASAsync();
                     foreach (Cls_FLOTA lasFlotas in lista)
                     {
                         if (lasFlotas != null)
@@ -863,6 +865,7 @@ namespace LordaTro.Clases
                 conexion.Close();
                 try
                 {
+                    await App.Database.Delete_Proveedores();
                     foreach (Cls_Proveedores lasFlotas in lista)
                     {
                         if (lasFlotas != null)
@@ -927,6 +930,7 @@ namespace LordaTro.Clases
                 conexion.Close();
                 try
                 {
+                    await App.Database.Delete_Tipo_Combustible();
                     foreach (Cls_Tipo_Combustible lasFlotas in lista)
                     {
                         if (lasFlotas != null)

@@ -113,10 +113,10 @@ namespace LordaTro.Data
 
         }
 
-        public Task<int> SincronizaListaProveedoresAsync(Cls_Proveedores Detalle)
+        public async Task<int> SincronizaListaProveedoresAsync(Cls_Proveedores Detalle)
         {
-            _database.DeleteAsync(Detalle);
-            return _database.InsertAsync(Detalle);
+            await _database.DeleteAsync(Detalle);
+            return await _database.InsertAsync(Detalle);
         }
 
         public Task<int> Save_Suministro_Combustible(Cls_Suministro_Combustible_Unidades detalle)
@@ -166,15 +166,15 @@ namespace LordaTro.Data
                 return _database.InsertAsync(ruta);
             }
         }
-        public Task<int> SincronizaRUTASAsync(Cls_RUTAS ruta)
+        public async Task<int> SincronizaRUTASAsync(Cls_RUTAS ruta)
         {
-            _database.DeleteAsync(ruta);
-            return _database.InsertAsync(ruta);
+            await _database.DeleteAsync(ruta);
+            return await _database.InsertAsync(ruta);
         }
-        public Task<int> SincronizaAyudantesAsync(Cls_AYUDANTES ruta)
+        public async Task<int> SincronizaAyudantesAsync(Cls_AYUDANTES ruta)
         {
-            _database.DeleteAsync(ruta);
-            return _database.InsertAsync(ruta);
+            await _database.DeleteAsync(ruta);
+            return await _database.InsertAsync(ruta);
         }
 
 
@@ -187,10 +187,10 @@ namespace LordaTro.Data
         {
             return _database.ExecuteAsync("DELETE FROM Cls_Tipo_Combustible");
         }
-        public Task<int> SincronizaListaCombustibleAsync(Cls_Tipo_Combustible Detalle)
+        public async Task<int> SincronizaListaCombustibleAsync(Cls_Tipo_Combustible Detalle)
         {
-            _database.DeleteAsync(Detalle);
-            return _database.InsertAsync(Detalle);
+            await _database.DeleteAsync(Detalle);
+            return await _database.InsertAsync(Detalle);
         }
 
         public Task<int> DeleteTodasRUTASAsync()
@@ -235,10 +235,10 @@ namespace LordaTro.Data
         {
             return _database.DeleteAsync(cedi);
         }
-        public Task<int> SincronizaCEDISAsync(Cls_CEDIS cedi)
+        public async Task<int> SincronizaCEDISAsync(Cls_CEDIS cedi)
         {
-            _database.DeleteAsync(cedi);
-            return _database.InsertAsync(cedi);
+            await _database.DeleteAsync(cedi);
+            return await _database.InsertAsync(cedi);
         }
         public Task<int> DeleteTodasCEDISAsync()
         {
@@ -249,10 +249,10 @@ namespace LordaTro.Data
             return _database.ExecuteAsync("DELETE FROM Cls_FLOTA");
         }
 
-        public Task<int> SincronizaFLOTASAsync(Cls_FLOTA FLOTA)
+        public async Task<int> SincronizaFLOTASAsync(Cls_FLOTA FLOTA)
         {
-            _database.DeleteAsync(FLOTA);
-            return _database.InsertAsync(FLOTA);
+            await _database.DeleteAsync(FLOTA);
+            return await _database.InsertAsync(FLOTA);
         }
 
         public async Task<List<RegistroCambioDetalle>> GetRegistroCambioDetallesAsync(DateTime FechaHoy, string IdUsuario)
@@ -306,10 +306,10 @@ namespace LordaTro.Data
         {
             return _database.DeleteAsync(producto);
         }
-        public Task<int> SincronizaPRECIOAsync(Cls_PRECIO_PRODUCTOS producto)
+        public async Task<int> SincronizaPRECIOAsync(Cls_PRECIO_PRODUCTOS producto)
         {
-            _database.DeleteAsync(producto);
-            return _database.InsertAsync(producto);
+            await _database.DeleteAsync(producto);
+            return await _database.InsertAsync(producto);
         }
         public Task<int> DeleteTodasPRECIOAsync()
         {
@@ -383,10 +383,10 @@ namespace LordaTro.Data
                 return _database.InsertAsync(usuario);
             }
         }
-        public Task<int> SincronizaUSUARIOSAsync(Cls_USUARIOS usuario)
+        public async Task<int> SincronizaUSUARIOSAsync(Cls_USUARIOS usuario)
         {
-            _database.DeleteAsync(usuario);
-            return _database.InsertAsync(usuario);
+            await _database.DeleteAsync(usuario);
+            return await _database.InsertAsync(usuario);
         }
         public Task<int> DeleteTodasUSUARIOSAsync()
         {
@@ -490,10 +490,10 @@ namespace LordaTro.Data
                 return _database.InsertAsync(cliente);
             }
         }
-        public Task<int> SincronizaCLIENTESAsync(Cls_CLIENTES cliente)
+        public async Task<int> SincronizaCLIENTESAsync(Cls_CLIENTES cliente)
         {
-            _database.DeleteAsync(cliente);
-            return _database.InsertAsync(cliente);
+            await _database.DeleteAsync(cliente);
+            return await _database.InsertAsync(cliente);
         }
 
 
@@ -639,6 +639,7 @@ namespace LordaTro.Data
             DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 0);
             varFechaInicio = varFechaInicio.AddDays(1);
             DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            varFechaFinal = varFechaFinal.AddDays(1);
             if (DateTime.IsLeapYear(FechaHoy.Year))
             {
                 varFechaFinal = varFechaFinal.AddSeconds(1);
@@ -699,10 +700,10 @@ namespace LordaTro.Data
                 return _database.InsertAsync(detalle);
             }
         }
-        public Task<int> SincronizaDetalleFacturaAsync(Cls_DETALLE_FACTURA detalle)
+        public async Task<int> SincronizaDetalleFacturaAsync(Cls_DETALLE_FACTURA detalle)
         {
-            _database.DeleteAsync(detalle);
-            return _database.InsertAsync(detalle);
+            await _database.DeleteAsync(detalle);
+            return await _database.InsertAsync(detalle);
         }
         public Task<int> DeleteTodasDetalleFacturaAsync()
         {
@@ -743,10 +744,10 @@ namespace LordaTro.Data
         {
             return _database.DeleteAsync(placa);
         }
-        public Task<int> SincronizaPlacaAsync(Cls_placa placa)
+        public async Task<int> SincronizaPlacaAsync(Cls_placa placa)
         {
-            _database.DeleteAsync(placa);
-            return _database.InsertAsync(placa);
+            await _database.DeleteAsync(placa);
+            return await _database.InsertAsync(placa);
         }
         public Task<int> DeleteTodasPlacasAsync()
         {
@@ -782,10 +783,10 @@ namespace LordaTro.Data
         {
             return _database.DeleteAsync(ayudante);
         }
-        public Task<int> SincronizaAyudanteAsync(Cls_AYUDANTES ayudante)
+        public async Task<int> SincronizaAyudanteAsync(Cls_AYUDANTES ayudante)
         {
-            _database.DeleteAsync(ayudante);
-            return _database.InsertAsync(ayudante);
+            await _database.DeleteAsync(ayudante);
+            return await _database.InsertAsync(ayudante);
         }
         public Task<int> DeleteTodasAyudanteAsync()
         {
@@ -814,10 +815,10 @@ namespace LordaTro.Data
         {
             return _database.DeleteAsync(INFO_INICIAL);
         }
-        public Task<int> Sincroniza_INFO_INICIAL_Async(Cls_Info_Inicial_Cilindros_Granel INFO_INICIAL)
+        public async Task<int> Sincroniza_INFO_INICIAL_Async(Cls_Info_Inicial_Cilindros_Granel INFO_INICIAL)
         {
-            _database.DeleteAsync(INFO_INICIAL);
-            return _database.InsertAsync(INFO_INICIAL);
+            await _database.DeleteAsync(INFO_INICIAL);
+            return await _database.InsertAsync(INFO_INICIAL);
         }
         public Task<int> DeleteTodas_INFO_INICIAL_Async(Cls_Info_Inicial_Cilindros_Granel detalle)
         {
@@ -870,10 +871,10 @@ namespace LordaTro.Data
             return _database.ExecuteAsync("DELETE FROM Cls_CAPACIDAD_CILINDROS");
         }
 
-        public Task<int> SincronizaListaCapacidadesAsync(Cls_CAPACIDAD_CILINDROS Detalle)
+        public async Task<int> SincronizaListaCapacidadesAsync(Cls_CAPACIDAD_CILINDROS Detalle)
         {
-            _database.DeleteAsync(Detalle);
-            return _database.InsertAsync(Detalle);
+            await _database.DeleteAsync(Detalle);
+            return await _database.InsertAsync(Detalle);
         }
 
         public Task<int> DeleteTodasTiposRemesasAsync()
@@ -881,10 +882,10 @@ namespace LordaTro.Data
             return _database.ExecuteAsync("DELETE FROM Cls_TIPO_CILINDRO_REMESA");
         }
 
-        public Task<int> SincronizaListaTiposRemesasAsync(Cls_TIPO_CILINDRO_REMESA Detalle)
+        public async Task<int> SincronizaListaTiposRemesasAsync(Cls_TIPO_CILINDRO_REMESA Detalle)
         {
-            _database.DeleteAsync(Detalle);
-            return _database.InsertAsync(Detalle);
+            await _database.DeleteAsync(Detalle);
+            return await _database.InsertAsync(Detalle);
         }
 
 
@@ -918,10 +919,10 @@ namespace LordaTro.Data
         {
             return _database.DeleteAsync(usuario);
         }
-        public Task<int> Sincroniza_USUARIO_SQLITE_Async(Cls_USUARIO_SQLITE usuario)
+        public async Task<int> Sincroniza_USUARIO_SQLITE_Async(Cls_USUARIO_SQLITE usuario)
         {
-            _database.DeleteAsync(usuario);
-            return _database.InsertAsync(usuario);
+            await _database.DeleteAsync(usuario);
+            return await _database.InsertAsync(usuario);
         }
         public Task<int> DeleteTodas_USUARIO_SQLITE_Async(Cls_USUARIO_SQLITE detalle)
         {
@@ -938,7 +939,7 @@ namespace LordaTro.Data
         public Task<List<Cls_PRECIO_PRODUCTOS>> DevuelvePrecioValido(string VarID_PRECIO, string VarID_ARTICULO)
         {
             string sql;
-            sql = "SELECT * FROM Cls_PRECIO_PRODUCTOS where ID_PRECIO = ? and ID_ARTICULO=?";
+            sql = "SELECT * FROM Cls_PRECIO_PRODUCTOS where TIPO_PRECIO = ? and ID_ARTICULO=?";
             return _database.QueryAsync<Cls_PRECIO_PRODUCTOS>(sql, VarID_PRECIO, VarID_ARTICULO);
         }
         public Task<List<Cls_ENCABEZADO_FACTURA>> GetENCABEZADOAsync()
@@ -1132,10 +1133,10 @@ namespace LordaTro.Data
         {
             return _database.DeleteAsync(ENCABEZADO);
         }
-        public Task<int> SincronizaENCABEZADOAsync(Cls_ENCABEZADO_FACTURA ENCABEZADO)
+        public async Task<int> SincronizaENCABEZADOAsync(Cls_ENCABEZADO_FACTURA ENCABEZADO)
         {
-            _database.DeleteAsync(ENCABEZADO);
-            return _database.InsertAsync(ENCABEZADO);
+            await _database.DeleteAsync(ENCABEZADO);
+            return await _database.InsertAsync(ENCABEZADO);
         }
         public Task<int> DeleteTodasENCABEZADOAsync()
         {
@@ -1292,10 +1293,10 @@ namespace LordaTro.Data
         {
             return _database.DeleteAsync(FORMA_PAGO);
         }
-        public Task<int> SincronizaFORMA_PAGOAsync(Cls_FORMA_PAGO FORMA_PAGO)
+        public async Task<int> SincronizaFORMA_PAGOAsync(Cls_FORMA_PAGO FORMA_PAGO)
         {
-            _database.DeleteAsync(FORMA_PAGO);
-            return _database.InsertAsync(FORMA_PAGO);
+            await _database.DeleteAsync(FORMA_PAGO);
+            return await _database.InsertAsync(FORMA_PAGO);
         }
         public Task<int> DeleteTodasFORMA_PAGOAsync()
         {
@@ -1333,10 +1334,10 @@ namespace LordaTro.Data
         {
             return _database.DeleteAsync(gastos);
         }
-        public Task<int> SincronizaGASTOSAsync(Cls_GASTOS gastos)
+        public async Task<int> SincronizaGASTOSAsync(Cls_GASTOS gastos)
         {
-            _database.DeleteAsync(gastos);
-            return _database.InsertAsync(gastos);
+            await _database.DeleteAsync(gastos);
+            return await _database.InsertAsync(gastos);
         }
         public Task<int> DeleteTodasGASTOSAsync()
         {
@@ -1403,10 +1404,10 @@ namespace LordaTro.Data
             return _database.InsertAsync(version);
         }
 
-        public Task<int> SincronizaListaTanquesAsync(Cls_Registra_Tanque motivos)
+        public async Task<int> SincronizaListaTanquesAsync(Cls_Registra_Tanque motivos)
         {
-            _database.DeleteAsync(motivos);
-            return _database.InsertAsync(motivos);
+            await _database.DeleteAsync(motivos);
+            return await _database.InsertAsync(motivos);
         }
         public Task<int> SincronizaFacturasHaciendaAsync(Cls_Encabezado_Hacienda encabezado)
         {
@@ -1590,10 +1591,10 @@ namespace LordaTro.Data
         {
             return _database.DeleteAsync(BILLETES);
         }
-        public Task<int> SincronizaBILLETESAsync(ClsBilletesMonedas BILLETES)
+        public async Task<int> SincronizaBILLETESAsync(ClsBilletesMonedas BILLETES)
         {
-            _database.DeleteAsync(BILLETES);
-            return _database.InsertAsync(BILLETES);
+            await _database.DeleteAsync(BILLETES);
+            return await _database.InsertAsync(BILLETES);
         }
         public Task<int> DeleteTodasBILLETESAsync()
         {
@@ -1631,10 +1632,10 @@ namespace LordaTro.Data
                 return _database.InsertAsync(detalle);
             }
         }
-        public Task<int> SincronizaDetalleDescargaDirectaAsync(Cls_DETALLE_DESCARGA_DIRECTA detalle)
+        public async Task<int> SincronizaDetalleDescargaDirectaAsync(Cls_DETALLE_DESCARGA_DIRECTA detalle)
         {
-            _database.DeleteAsync(detalle);
-            return _database.InsertAsync(detalle);
+            await _database.DeleteAsync(detalle);
+            return await _database.InsertAsync(detalle);
         }
         public Task<int> DeleteTodasDetalleDescargaDirectaAsync()
         {

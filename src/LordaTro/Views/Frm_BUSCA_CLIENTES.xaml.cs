@@ -71,7 +71,7 @@ namespace LordaTro.Views
         {
             await Navigation.PushAsync(new Frm_BUSCA_DETALLE_CLIENTE
             {
-                BindingContext = new Cls_CLIENTES()
+                detalleCLIENTE = new Cls_CLIENTES()
             });
         }
         private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)

@@ -209,6 +209,7 @@ namespace LordaTro.Views
                 catch (Exception)
                 {
                 }
+                DB_SQL.ActualizaGPScliente(xcliente, TxtGPS.Text);
                 string xruta = App.UsuarioActualApp.RUTA;
 
                 await DB_SQL.EscribeClientesPorRutaLite(mensaje, xruta);

@@ -81,7 +81,7 @@ namespace LordaTro.Clases
                 foreach (var item in listado)
                 {
                     string Instruccion = "insert into LordaTro_VisitasClientes(idCliente,Cliente, Fecha, GPS, MotivoNoCompra,Observaciones,IdRutaIntegrado ,idUsuarioIntgrado ,IdDispositivo)values(";
-                    Instruccion = Instruccion + item.IdCliente + ",'" + item.Cliente + "','" + item.fecha.ToString("yyyy-MM-dd HH:mm:ss") + "', '" + item.GPS + "', '" + item.MotivoNoCompra + "','" + item.Observaciones + "','" + item.IdRutaIntegrado + "','" + item.IDintGrado + "','" + item.IdDispositivo + "');SELECT SCOPE_IDENTITY();";
+                    Instruccion = Instruccion + "'" + item.IdCliente + "','" + item.Cliente + "','" + item.fecha.ToString("yyyy-MM-dd HH:mm:ss") + "', '" + item.GPS + "', '" + item.MotivoNoCompra + "','" + item.Observaciones + "','" + item.IdRutaIntegrado + "','" + item.IDintGrado + "','" + item.IdDispositivo + "');SELECT SCOPE_IDENTITY();";
                     int IDNube = EJECUTAR_LORDATROScalar(Instruccion);
                     if (IDNube != -1)
                     {
@@ -150,7 +150,7 @@ namespace LordaTro.Clases
                 foreach (var item in listado)
                 {
                     string Instruccion = "insert into LordaTro_CLIENTES(TELEFONO,NOMBRE, IDENTIFICACION, TIPO_IDENTIFICACION, NOMBRE_COMERCIAL,DIRECCION,EMAIL ,DIAS_CREDITO ,LIMITE_CREDITO,GPS, RUTA, PROVINCIA,Observaciones)values(";
-                    Instruccion = Instruccion + item.TELEFONO + ",'" + item.NOMBRE + "'," + item.IDENTIFICACION + ", '" + item.TIPO_IDENTIFICACION + "', '" + item.NOMBRE_COMERCIAL + "','" + item.DIRECCION + "','" + item.EMAIL + "'," + item.DIAS_CREDITO.ToString() + "," + item.LIMITE_CREDITO.ToString() + ",'" + item.GPS + "','" + item.RUTA + "','" + item.Provincia + "','" + item.Observaciones + "');SELECT SCOPE_IDENTITY();";
+                    Instruccion = Instruccion + "'" + item.TELEFONO + "','" + item.NOMBRE + "','" + item.IDENTIFICACION + "', '" + item.TIPO_IDENTIFICACION + "', '" + item.NOMBRE_COMERCIAL + "','" + item.DIRECCION + "','" + item.EMAIL + "'," + item.DIAS_CREDITO.ToString() + "," + item.LIMITE_CREDITO.ToString() + ",'" + item.GPS + "','" + item.RUTA + "','" + item.Provincia + "','" + item.Observaciones + "');SELECT SCOPE_IDENTITY();";
                     int IDNube = EJECUTAR_LORDATROScalar(Instruccion);
                     if (IDNube != -1)
                     {
@@ -413,7 +413,7 @@ namespace LordaTro.Clases
                 conexion.Close();
             }
 
-            App.Database.EliminarGastosqlite(VarIDNUBE);
+            App.Database.EliminarGastosqlite(VarIDNUBE).Wait();
 
         }
         public static void version(string Version)
