@@ -163,7 +163,7 @@ namespace LordaTro.Tests
             Assert.Equal((Tom("6"), "06", 6, "4500012345", "SI"), (h.TOM, h.Compania, h.TipoFactura, h.MIGO, h.ImprimeTramite));
             Assert.Equal(2, Lines(h.ID).Count);
             var copias = Printed.Split('\n').Zip(Printed.Split('\n').Skip(1)).Where(l => l.Second.StartsWith("TOM: ")).Select(l => l.First);
-            Assert.Equal(new[] { "COPIA", "COPIA", "ORIGINAL", "TRAMITE" }, copias.OrderBy(c => c));
+            Assert.Equal(new[] { "ORIGINAL", "COPIA", "COPIA", "TRAMITE" }, copias);
             Assert.Equal("4500012345", Server("SELECT MIGO FROM LordaTro_Encabezado_Factura").Single()[0]);
         }
             [Fact]

@@ -12,14 +12,20 @@ namespace LordaTro.Services
     {
         const string Linea = "********************************";
 
-        // Builds the document and prints it; a failure goes to the page's hidden Entry (pages watch it with ErrorImprimir).
+        static Task Cola = Task.CompletedTask;
+
+        // Arma el documento y lo imprime, en el orden en que se pidieron; un error queda en el Entry oculto de la pantalla (ErrorImprimir).
         static async void Imprime(string impresora, Func<Task<List<string>>> documento, Entry err)
         {
+            var anterior = Cola;
+            var terminado = new TaskCompletionSource<bool>();
+            Cola = terminado.Task;
             try
             {
+                await anterior;
                 if (impresora == "NOPRINTER")
                 {
-                    return; // the user chose to work without a printer (PruebaImprimir "Fact sin Impresora")
+                    return; // facturar sin impresora (PruebaImprimir "Fact sin Impresora")
                 }
                 var lineas = await documento();
                 lineas.Add(" ");
@@ -31,6 +37,10 @@ namespace LordaTro.Services
             catch (Exception ex)
             {
                 err.Text = ex.Message;
+            }
+            finally
+            {
+                terminado.SetResult(true);
             }
         }
 
@@ -171,7 +181,7 @@ namespace LordaTro.Services
             }, err);
 
         /*CIERRE*/
-        // The invoices' payments; returns the cash received.
+        // Pagos de las facturas; devuelve el efectivo recibido.
         static async Task<decimal> Pagos(List<string> lineas, List<Cls_ENCABEZADO_FACTURA> facturas)
         {
             decimal efectivo = 0, cheque = 0, transferencia = 0, pendiente = 0;
@@ -192,7 +202,7 @@ namespace LordaTro.Services
             return efectivo;
         }
 
-        // The day's expenses and deposits (a deposit has Codigo 0); returns the cash to hand over.
+        // Gastos y depositos del dia (un deposito tiene Codigo 0); devuelve el efectivo a entregar.
         static async Task<decimal> Gastos(List<string> lineas, DateTime fecha, string compania, decimal efectivo)
         {
             var gastos = await App.Database.DevuelveUltimoGasto(fecha, compania);
