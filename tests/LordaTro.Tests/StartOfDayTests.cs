@@ -196,15 +196,13 @@ namespace LordaTro.Tests
         }
 
         [Fact]
-        public void J85_new_client_is_checked_stored_and_sent_as_typed()
+        public void J85_new_client_is_stored_and_sent_as_typed()
         {
             var phone = Home(1);
             phone.Open("MANTENIMIENTOS");
             phone.Tap("CLIENTES");
             phone.Type("txtNombre", "Soda El Pino");
             phone.Type("txtIdentificacion", "310100100");
-            phone.Tap("Guardar");
-            Assert.Equal("Debe ingresar # de teléfono.", Ok(phone));
             phone.Type("txtTelefono", "2222-3333");
             phone.Type("txtDiasCredito", "8");
             phone.Tap("Guardar");

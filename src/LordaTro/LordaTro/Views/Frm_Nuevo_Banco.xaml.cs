@@ -16,12 +16,6 @@ namespace LordaTro.Views
         async void OnSaveButtonClicked(object sender, EventArgs e)
         {
             var banco = (Cls_lista_Bancos)BindingContext;
-            if (string.IsNullOrWhiteSpace(banco.NombreBanco))
-            {
-                await DisplayAlert("Alert", "Debe ingresar nombre del banco.", "OK");
-                return;
-            }
-
             await App.Database.SincronizaListaBancosAsync(banco);
             await Navigation.PopAsync();
         }
