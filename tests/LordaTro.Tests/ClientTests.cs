@@ -49,12 +49,7 @@ namespace LordaTro.Tests
         {
             var phone = TestPhone.Start(() =>
             {
-                Seed.SessionUser(tipoFactura, "R01", "MTP-2");
-                App.Database.SincronizaListaBancosAsync(new Cls_lista_Bancos { Codigo = 1, NombreBanco = "Banco Uno" }).Wait();
-                App.Database.SincronizaListaMotivoNOCompraAsync(new Cls_MOTIVOS_NOCOMPRA { Codigo = 1, Nombre = "Cerrado" }).Wait();
-                App.Database.SincronizaListaGastosAsync(new Cls_Lista_Gastos { Codigo = 1, NombreGasto = "Combustible" }).Wait();
-                App.Database.Save_INFO_INICIAL_Async(new Cls_Info_Inicial_Cilindros_Granel
-                { TIPO = tipoFactura == 1 ? "CILINDROS" : "GRANEL", Nplaca = "CL-100", KMInicial = 1000, Date = App.Database.GetAdjustedDateTime(), Ruta = "R01" }).Wait();
+                Seed.DayStarted(tipoFactura);
                 prepare?.Invoke();
             });
             phone.Tap("CONTINUAR");

@@ -17,12 +17,7 @@ namespace LordaTro.Tests
         /// <summary>A started day on route R01 with printer MTP-2: catalogues, start of day, the route, prices, client C001 and its tank, as the syncs and pages leave them.</summary>
         static Phone StartDay(int tipoFactura, Action prepare = null) => TestPhone.Start(() =>
         {
-            Seed.SessionUser(tipoFactura, "R01", "MTP-2");
-            App.Database.SincronizaListaBancosAsync(new Cls_lista_Bancos { Codigo = 1, NombreBanco = "Banco Uno" }).Wait();
-            App.Database.SincronizaListaMotivoNOCompraAsync(new Cls_MOTIVOS_NOCOMPRA { Codigo = 1, Nombre = "Cerrado" }).Wait();
-            App.Database.SincronizaListaGastosAsync(new Cls_Lista_Gastos { Codigo = 1, NombreGasto = "Combustible" }).Wait();
-            App.Database.Save_INFO_INICIAL_Async(new Cls_Info_Inicial_Cilindros_Granel
-            { TIPO = tipoFactura == 1 ? "CILINDROS" : "GRANEL", Nplaca = "CL-100", KMInicial = 1000, Date = Today, Ruta = "R01" }).Wait();
+            Seed.DayStarted(tipoFactura);
             App.Database.SaveRUTASAsync(new Cls_RUTAS { CODIGORUTA = "R01", NOMBRERUTA = "Ruta Norte", tipo_fact = tipoFactura }).Wait();
             foreach (var (articulo, monto) in new[] { ("Kdegas", 700.0), ("Ldegas", 400.0) })
                 App.Database.SincronizaPRECIOAsync(new Cls_PRECIO_PRODUCTOS { ID_ARTICULO = articulo, MONTO = monto, ID_PRECIO = "", TIPO_PRECIO = "1" }).Wait();

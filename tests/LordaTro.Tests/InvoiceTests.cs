@@ -19,12 +19,7 @@ namespace LordaTro.Tests
         {
             var phone = TestPhone.Start(() =>
             {
-                Seed.SessionUser(tipoFactura, "R01", "MTP-2");
-                App.Database.SincronizaListaBancosAsync(new Cls_lista_Bancos { Codigo = 1, NombreBanco = "Banco Uno" }).Wait();
-                App.Database.SincronizaListaMotivoNOCompraAsync(new Cls_MOTIVOS_NOCOMPRA { Codigo = 1, Nombre = "Cerrado" }).Wait();
-                App.Database.SincronizaListaGastosAsync(new Cls_Lista_Gastos { Codigo = 1, NombreGasto = "Combustible" }).Wait();
-                App.Database.Save_INFO_INICIAL_Async(new Cls_Info_Inicial_Cilindros_Granel
-                { TIPO = tipoFactura == 1 ? "CILINDROS" : "GRANEL", Nplaca = "CL-100", KMInicial = 1000, Date = App.Database.GetAdjustedDateTime(), Ruta = "R01" }).Wait();
+                Seed.DayStarted(tipoFactura);
                 App.Database.SaveRUTASAsync(new Cls_RUTAS { CODIGORUTA = "R01", NOMBRERUTA = "Ruta Norte", tipo_fact = tipoFactura, CODIGOCEDI = "C1", NOMBRECEDI = "Cedi Central" }).Wait();
                 foreach (var (articulo, monto) in new[] { ("25libPre", 8500.0), ("10libRos", 4000.0), ("25LibPrez", 9000.0), ("25InsRosz", 5000.0), ("Kdegas", 700.0), ("Ldegas", 400.0) })
                     App.Database.SincronizaPRECIOAsync(new Cls_PRECIO_PRODUCTOS { ID_ARTICULO = articulo, MONTO = monto, MONTO_VIEJO = monto - 500, ID_PRECIO = "", TIPO_PRECIO = "1" }).Wait();

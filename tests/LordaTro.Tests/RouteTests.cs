@@ -55,13 +55,6 @@ namespace LordaTro.Tests
             Assert.Equal(2, phone.Find<Picker>("ComboRuta").Items.Count);
         }
 
-        static void Catalogs()
-        {
-            App.Database.SincronizaListaBancosAsync(new Cls_lista_Bancos { Codigo = 1, NombreBanco = "Banco Uno" }).Wait();
-            App.Database.SincronizaListaMotivoNOCompraAsync(new Cls_MOTIVOS_NOCOMPRA { Codigo = 1, Nombre = "Cerrado" }).Wait();
-            App.Database.SincronizaListaGastosAsync(new Cls_Lista_Gastos { Codigo = 1, NombreGasto = "Combustible" }).Wait();
-        }
-
         static Cls_Info_Inicial_Cilindros_Granel StartOfDay(string tipo) => new Cls_Info_Inicial_Cilindros_Granel
         { TIPO = tipo, Nplaca = "CL-100", KMInicial = 1000, Date = App.Database.GetAdjustedDateTime(), Ruta = "R01" };
 
@@ -73,7 +66,7 @@ namespace LordaTro.Tests
             Assert.StartsWith("catálogo de bancos se encuentra vacío", phone.Alert());
             phone.Answer("OK");
 
-            Catalogs();
+            Seed.Catalogs();
             phone.Tap("CONTINUAR");
             Assert.Equal("Debe ingresar información inicial antes de continuar.", phone.Alert());
         }

@@ -25,6 +25,23 @@ namespace LordaTro.Tests
                 IDDispositivo = "TEST-DEVICE-1", Compania = "00", TipoFactura = tipoFactura, RUTA = ruta, IMPRESORA = impresora,
             }).Wait();
 
+        /// <summary>The catalogues the home page checks (banks, no-purchase reasons, expense types), as the data sync stores them.</summary>
+        public static void Catalogs()
+        {
+            App.Database.SincronizaListaBancosAsync(new Cls_lista_Bancos { Codigo = 1, NombreBanco = "Banco Uno" }).Wait();
+            App.Database.SincronizaListaMotivoNOCompraAsync(new Cls_MOTIVOS_NOCOMPRA { Codigo = 1, Nombre = "Cerrado" }).Wait();
+            App.Database.SincronizaListaGastosAsync(new Cls_Lista_Gastos { Codigo = 1, NombreGasto = "Combustible" }).Wait();
+        }
+
+        /// <summary>A started day on route R01 with printer MTP-2: the catalogues and today's start-of-day row (plate CL-100, 1000 km).</summary>
+        public static void DayStarted(int tipoFactura)
+        {
+            SessionUser(tipoFactura, "R01", "MTP-2");
+            Catalogs();
+            App.Database.Save_INFO_INICIAL_Async(new Cls_Info_Inicial_Cilindros_Granel
+            { TIPO = tipoFactura == 1 ? "CILINDROS" : "GRANEL", Nplaca = "CL-100", KMInicial = 1000, Date = App.Database.GetAdjustedDateTime(), Ruta = "R01" }).Wait();
+        }
+
         /// <summary>A user who logged in on an approved device, as LOGIN leaves it.</summary>
         public static void LoggedIn(int tipoFactura = 0, string ruta = null)
         {

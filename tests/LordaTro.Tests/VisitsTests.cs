@@ -32,12 +32,8 @@ namespace LordaTro.Tests
         {
             var phone = TestPhone.Start(() =>
             {
-                Seed.SessionUser(1, "R01", "MTP-2");
-                Local.SincronizaListaBancosAsync(new Cls_lista_Bancos { Codigo = 1, NombreBanco = "Banco Uno" }).Wait();
-                Local.SincronizaListaMotivoNOCompraAsync(new Cls_MOTIVOS_NOCOMPRA { Codigo = 1, Nombre = "Cerrado" }).Wait();
+                Seed.DayStarted(1);
                 Local.SincronizaListaMotivoNOCompraAsync(new Cls_MOTIVOS_NOCOMPRA { Codigo = 2, Nombre = "Tiene producto" }).Wait();
-                Local.SincronizaListaGastosAsync(new Cls_Lista_Gastos { Codigo = 1, NombreGasto = "Combustible" }).Wait();
-                Local.Save_INFO_INICIAL_Async(new Cls_Info_Inicial_Cilindros_Granel { TIPO = "CILINDROS", Nplaca = "CL-100", KMInicial = 1000, Date = Hoy, Ruta = "R01" }).Wait();
                 Local.SaveCLIENTESAsync(new Cls_CLIENTES { CODIGO = "C001", NOMBRE = "Pulperia Uno", NOMBRE_COMERCIAL = "La Uno", ID_VENDEDOR = "R01", DiasVisita = "LKMJVSD", ACTIVO = true }).Wait();
                 Local.SincronizaListaTanquesAsync(new Cls_Registra_Tanque { IdNube = 1, IdCliente = "C001", SerieTanque = "T-77", PROCESADO = true }).Wait();
                 Local.SincronizaListaCapacidadesAsync(new Cls_CAPACIDAD_CILINDROS { Codigo = 1, NOMBRE = "25 lb", Equivalencia = 11.6 }).Wait();
