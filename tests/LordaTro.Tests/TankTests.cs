@@ -15,7 +15,7 @@ namespace LordaTro.Tests
         /// <summary>The tank as the server's administrator registered it.</summary>
         static void ServerTank(string contrato = "'C-77'") => TestPhone.Exec("LORDATRO",
             "INSERT INTO LordaTro_Tanques (IdCliente,NombreCliente,NumeroContrato,MarcaTanque,Posicion,SerieTanque,Fabricante,ContratoActivo,EstadoTanque,Provincia,GPS,Ruta,IdIntgrado,IdDispositivo,NombreNegocio,CapacidadLitros,FechaClave,idUbicacion) VALUES " +
-            $"('2001','Hotel Sol',{contrato},'Trinity','Horizontal','TS-500','Trinity Ind','Si','Buen estado','2','LAT: 10|LONGI: -84|g: 0','R01','7','OLD-DEV','Hotel Sol SA',1000,'2023-01-05 00:00:00',3)");
+            $"('C2001','Hotel Sol',{contrato},'Trinity','Horizontal','TS-500','Trinity Ind','Si','Buen estado','2','LAT: 10|LONGI: -84|g: 0','R01','7','OLD-DEV','Hotel Sol SA',1000,'2023-01-05 00:00:00',3)");
 
         static object[] ServerRow(string columns) => TestPhone.Exec("LORDATRO", $"SELECT {columns} FROM LordaTro_Tanques").Rows.Single();
 
@@ -60,7 +60,7 @@ namespace LordaTro.Tests
             phone.Answer("OK");
 
             Assert.IsType<Frm_Menu_Info_GRANEL_CILINDROS>(phone.Page);
-            Assert.Equal(new object[] { "2001", "C-78", "Excelente estado", "2", "LAT: 9.93|LONGI: -84.08|g: 0", "R01", "7", "TEST-DEVICE-1", "Hotel Sol SA", 7 },
+            Assert.Equal(new object[] { "C2001", "C-78", "Excelente estado", "2", "LAT: 9.93|LONGI: -84.08|g: 0", "R01", "7", "TEST-DEVICE-1", "Hotel Sol SA", 7 },
                          ServerRow("IdCliente,NumeroContrato,EstadoTanque,Provincia,GPS,Ruta,IdIntgrado,IdDispositivo,NombreNegocio,idUbicacion"));
             Assert.Empty(App.Database.GetTanques().Result);
         }

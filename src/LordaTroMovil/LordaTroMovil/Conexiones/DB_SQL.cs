@@ -111,7 +111,7 @@ namespace LordaTro.Clases
 
                 foreach (var item in listado)
                 {
-                    string Instruccion = "UPDATE LordaTro_Tanques SET idCliente = " + item.IdCliente + " , NombreCliente = '" + item.NombreCliente + "', NumeroContrato = '" +
+                    string Instruccion = "UPDATE LordaTro_Tanques SET idCliente = '" + item.IdCliente + "' , NombreCliente = '" + item.NombreCliente + "', NumeroContrato = '" +
                                           item.NumeroContrato + "', MarcaTanque = '" + item.MarcaTanque + "', Posicion ='" + item.Posicion + "',CapacidadLitros = " + item.CapacidadLitros.ToString() +
                                           " ,Fabricante = '" + item.Fabricante + "' , FechaClave = '" + item.FechaClave.ToString("yyyy-MM-dd HH:mm:ss") + "',ContratoActivo = '"
                                           + item.ContratoActivo + "',EstadoTanque = '" + item.EstadoTanque + "',Provincia = '" + item.Provincia + "',GPS = '" + item.GPS +
