@@ -16,6 +16,12 @@ using XctPopup = Xamarin.CommunityToolkit.UI.Views.Popup;
 
 namespace PhoneStandIn
 {
+    /// <summary>An exception of the app's own code reached the phone: on a phone the app stops.</summary>
+    public sealed class AppStoppedException : Exception
+    {
+        public AppStoppedException(Exception e) : base(e.Message, e) { }
+    }
+
     public sealed class Phone
     {
         public static TimeSpan Timeout = TimeSpan.FromSeconds(60);
@@ -44,8 +50,8 @@ namespace PhoneStandIn
                 UiThread.Add(() => { try { Host.Ui.RunUntilIdle(Timeout); } catch (Exception e) { crash = e; } finally { done.Set(); } });
                 done.Wait();
             }
-            if (crash != null) ExceptionDispatchInfo.Capture(crash).Throw();
-            if (error != null) throw new InvalidOperationException(error.Message, error);
+            if (crash is TimeoutException) ExceptionDispatchInfo.Capture(crash).Throw();
+            if ((crash ?? error) != null) throw new AppStoppedException(crash ?? error);
         }
 
         /// <summary>The phone's main thread: the only one that runs the app's UI work.</summary>
@@ -114,7 +120,9 @@ namespace PhoneStandIn
             var target = Find<VisualElement>(name);
             var prop = target.GetType().GetProperty("Text") ?? target.GetType().GetProperty("Value") ?? target.GetType().GetProperty("Date");
             if (prop == null) throw new ArgumentException($"'{name}' takes no typing.");
-            Run(() => prop.SetValue(target, ValueConverter.Convert(text, prop.PropertyType)));
+            Enabled(target, name);
+            var value = ValueConverter.Convert(text, prop.PropertyType);
+            Run(() => prop.SetValue(target, value));
         }
 
         public void Tap(string nameOrText)
@@ -130,7 +138,7 @@ namespace PhoneStandIn
                 target = p.ToolbarItems.FirstOrDefault(t => string.Equals(t.Text, nameOrText, StringComparison.OrdinalIgnoreCase)
                                                          || string.Equals(((t.Icon ?? t.IconImageSource) as FileImageSource)?.File, nameOrText, StringComparison.OrdinalIgnoreCase));
             if (target == null) throw new ArgumentException($"No button '{nameOrText}' on the screen.");
-            if (target is VisualElement ve && !ve.IsEnabled) throw new InvalidOperationException($"'{nameOrText}' is disabled.");
+            Enabled(target, nameOrText);
             Run(() =>
             {
                 switch (target)
@@ -142,9 +150,16 @@ namespace PhoneStandIn
             });
         }
 
+        /// <summary>A disabled control takes no touch.</summary>
+        static void Enabled(Element target, string name)
+        {
+            if (target is VisualElement ve && !ve.IsEnabled) throw new InvalidOperationException($"'{name}' is disabled.");
+        }
+
         public void Pick(string name, string item)
         {
             var target = Find<View>(name);
+            Enabled(target, name);
             if (target is Picker picker)
             {
                 int index = picker.Items.Select(i => i?.Trim()).ToList().FindIndex(i => string.Equals(i, item.Trim(), StringComparison.OrdinalIgnoreCase));
@@ -190,11 +205,12 @@ namespace PhoneStandIn
         {
             var target = Find<View>(name);
             if (target is Label) target = target.Parent?.LogicalChildren.OfType<CheckBox>().FirstOrDefault() ?? target; // the box beside its text
+            if (!(target is Switch || target is CheckBox)) throw new ArgumentException($"'{name}' is not a switch.");
+            Enabled(target, name);
             Run(() =>
             {
                 if (target is Switch s) s.IsToggled = !s.IsToggled;
                 else if (target is CheckBox c) c.IsChecked = !c.IsChecked;
-                else throw new ArgumentException($"'{name}' is not a switch.");
             });
         }
 
@@ -203,10 +219,16 @@ namespace PhoneStandIn
             var d = DateTime.ParseExact(date, new[] { "yyyy-MM-dd", "yyyy-MM-dd HH:mm" }, CultureInfo.InvariantCulture, DateTimeStyles.None);
             var target = Find<View>(name);
             var prop = target.GetType().GetProperty("Date") ?? target.GetType().GetProperty("Time");
-            Run(() => prop.SetValue(target, ValueConverter.Convert(d, prop.PropertyType)));
+            var value = ValueConverter.Convert(d, prop.PropertyType);
+            Run(() => prop.SetValue(target, value));
         }
 
-        public void Answer(string choice) => Run(() => Host.AnswerAlert(choice));
+        /// <summary>Answers the alert on screen (a choice it does not offer is the user's mistake); the app then goes on.</summary>
+        public void Answer(string choice)
+        {
+            Host.AnswerAlert(choice);
+            Run(() => { });
+        }
 
         /// <summary>The back button: closes a popup, else pops a modal page, else the navigation stack.</summary>
         public void Back()

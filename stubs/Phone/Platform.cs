@@ -11,6 +11,8 @@ namespace PhoneStandIn
     {
         public static void Register()
         {
+            // The local application data folder (XDG_DATA_HOME) made first, so the app's file lands there on a new phone.
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
             Xamarin.Forms.DependencyService.Register<LordaTro.DependencyServices.IBlueToothService, BluetoothPrinter>();
             if (LordaTro.App.Database.GetListaServidorAsync().Result.Count == 0)
             {

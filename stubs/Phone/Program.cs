@@ -21,7 +21,7 @@ namespace PhoneStandIn
                 if (line.Trim() == "help") { Console.WriteLine(Phone.Help); continue; }
                 if (line.Trim().Length == 0) { Console.Write(phone.Screen()); continue; }
                 try { phone.Do(line); }
-                catch (InvalidOperationException e) when (e.InnerException != null)
+                catch (AppStoppedException e)
                 {
                     Console.WriteLine("The app stopped: " + e.InnerException);
                     return 1;

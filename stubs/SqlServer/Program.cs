@@ -21,7 +21,7 @@ namespace SqlServerStandIn
             int port = 1433;
             string data = Environment.GetEnvironmentVariable("LORDATRO_SQLSERVER_DATA");
             if (string.IsNullOrEmpty(data))
-                data = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "LordaTroSqlServer");
+                data = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "LordaTroSqlServer");
             string catalog = null, sql = null;
             for (int i = 0; i < args.Length; i++)
             {

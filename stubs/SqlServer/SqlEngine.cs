@@ -231,6 +231,7 @@ namespace SqlServerStandIn
             {
                 session.ScopeIdentity = null; // SCOPE_IDENTITY() is per batch / per sp_executesql
                 using var db = Open(DbPath(session.Catalog), session);
+                if (session.Catalog == "LORDATRO") Run(db, $"ATTACH DATABASE '{DbPath("INTGRADO").Replace("'", "''")}' AS \"INTGRADO\";" + FleetView);
                 foreach (var stmt in Split(Lex(sql ?? "")))
                 {
                     try { results.Add(RunStatement(db, session, stmt, parameters)); }
@@ -243,6 +244,18 @@ namespace SqlServerStandIn
             }
             return results;
         }
+
+        // LordaTro_FLOTA is, on the company's server, LORDATRO's view of INTGRADO's ADN_FLOTAS (PLACA = FLOTA, CODIGO = ID,
+        // NUMERO_UNIDAD = DETALLE, ID_UNIDAD = REF_PLACA): one fleet, whichever name a statement uses. SQLite keeps a view
+        // over another file for one connection only, so each LORDATRO connection attaches INTGRADO and makes it.
+        const string FleetView =
+            "CREATE TEMP VIEW LordaTro_FLOTA AS SELECT NULL AS ID_COMPANIA, ID AS CODIGO, NULL AS ID_TIPO, REF_PLACA AS ID_UNIDAD, DETALLE AS NUMERO_UNIDAD," +
+            " RESPONSABLE, FLOTA AS PLACA, NULL AS ANO, NULL AS MODELO, NULL AS FECHA_COMPRA, NULL AS ID_RUTA, NULL AS CAPACIDAD, NULL AS MARCA FROM INTGRADO.ADN_FLOTAS;" +
+            "CREATE TEMP TRIGGER LordaTro_FLOTA_ins INSTEAD OF INSERT ON LordaTro_FLOTA BEGIN INSERT INTO ADN_FLOTAS (ID,FLOTA,DETALLE,REF_PLACA,RESPONSABLE)" +
+            " VALUES (IFNULL(NEW.CODIGO,0),NEW.PLACA,NEW.NUMERO_UNIDAD,IFNULL(NEW.ID_UNIDAD,0),NEW.RESPONSABLE); END;" +
+            "CREATE TEMP TRIGGER LordaTro_FLOTA_upd INSTEAD OF UPDATE ON LordaTro_FLOTA BEGIN UPDATE ADN_FLOTAS SET ID=IFNULL(NEW.CODIGO,0),FLOTA=NEW.PLACA," +
+            "DETALLE=NEW.NUMERO_UNIDAD,REF_PLACA=IFNULL(NEW.ID_UNIDAD,0),RESPONSABLE=NEW.RESPONSABLE WHERE ID=OLD.CODIGO AND FLOTA IS OLD.PLACA; END;" +
+            "CREATE TEMP TRIGGER LordaTro_FLOTA_del INSTEAD OF DELETE ON LordaTro_FLOTA BEGIN DELETE FROM ADN_FLOTAS WHERE ID=OLD.CODIGO AND FLOTA IS OLD.PLACA; END;";
 
         static int ErrorNumber(Exception e)
         {
@@ -316,7 +329,8 @@ namespace SqlServerStandIn
                 t[i] = new Tok(TK.Word, "tds_dt");
             }
             string attached = null;
-            if (other != null) { Run(db, $"ATTACH DATABASE '{DbPath(other).Replace("'", "''")}' AS \"{other}\""); attached = other; }
+            // (a LORDATRO connection has INTGRADO attached already, for the fleet)
+            if (other != null && s.Catalog != "LORDATRO") { Run(db, $"ATTACH DATABASE '{DbPath(other).Replace("'", "''")}' AS \"{other}\""); attached = other; }
             try
             {
                 // INSERT [INTO] T VALUES(...) with no column list: the values go to the non-identity columns.

@@ -20,12 +20,9 @@ namespace LordaTro.Tests
             App.Database.SaveayudanteAsync(new Cls_AYUDANTES { Nombre = "Luis Solano", Cedula = "202220222", IDUSUARIOINTEGRADO = "E9" }).Wait();
         }
 
-        /// <summary>The plate on the server (LordaTro_FLOTA) and in the fleet the download reads (ADN_FLOTAS) for the user.</summary>
-        static void ServerFleet()
-        {
-            TestPhone.Exec("LORDATRO", "INSERT INTO LordaTro_FLOTA (ID_COMPANIA,CODIGO,ID_TIPO,ID_UNIDAD,NUMERO_UNIDAD,RESPONSABLE,PLACA) VALUES (1,15,1,3,'Unidad 15','','CL-150')");
-            TestPhone.Exec("INTGRADO", "INSERT INTO ADN_FLOTAS (ID,FLOTA,DETALLE,REF_PLACA,RESPONSABLE,ELIMINADO) VALUES (15,'CL-150','Camion 15',3,'101110111',0),(16,'CL-160','Camion 16',4,'999',0)");
-        }
+        /// <summary>The company's fleet (ADN_FLOTAS, which LordaTro_FLOTA shows): plates not yet the user's.</summary>
+        static void ServerFleet() =>
+            TestPhone.Exec("INTGRADO", "INSERT INTO ADN_FLOTAS (ID,FLOTA,DETALLE,REF_PLACA,RESPONSABLE,ELIMINADO) VALUES (15,'CL-150','Camion 15',3,'',0),(16,'CL-160','Camion 16',4,'999',0)");
 
         static Phone Home(int tipoFactura, Action more = null) => TestPhone.Start(() => { Seed.LoggedIn(tipoFactura, "R01"); more?.Invoke(); });
 
@@ -109,7 +106,7 @@ namespace LordaTro.Tests
             Environment.SetEnvironmentVariable("PHONE_NETWORK", "off");
             phone.Tap("Asignar");
             Assert.Equal("No hay Internet Verifique Conexión", Host.Toasts.Last());
-            Assert.Equal("", TestPhone.Exec("LORDATRO", "SELECT RESPONSABLE FROM LordaTro_FLOTA").Rows.Single()[0]);
+            Assert.Equal("", TestPhone.Exec("LORDATRO", "SELECT RESPONSABLE FROM LordaTro_FLOTA WHERE PLACA='CL-150'").Rows.Single()[0]);
 
             Environment.SetEnvironmentVariable("PHONE_NETWORK", "on");
             phone.Tap("Asignar");

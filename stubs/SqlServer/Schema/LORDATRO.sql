@@ -307,21 +307,7 @@ CREATE TABLE LordaTro_Archivos_Adjuntos (
     CodigoNube     int
 );
 
-CREATE TABLE LordaTro_FLOTA (
-    ID_COMPANIA    real,
-    CODIGO         int,
-    ID_TIPO        int,
-    ID_UNIDAD      int,
-    NUMERO_UNIDAD  nvarchar(100) COLLATE NOCASE,
-    RESPONSABLE    nvarchar(100) COLLATE NOCASE,
-    PLACA          nvarchar(100) COLLATE NOCASE,
-    ANO            nvarchar(100) COLLATE NOCASE,
-    MODELO         nvarchar(100) COLLATE NOCASE,
-    FECHA_COMPRA   nvarchar(100) COLLATE NOCASE,
-    ID_RUTA        nvarchar(100) COLLATE NOCASE,
-    CAPACIDAD      nvarchar(100) COLLATE NOCASE,
-    MARCA          nvarchar(100) COLLATE NOCASE
-);
+-- LordaTro_FLOTA is a view of INTGRADO's ADN_FLOTAS, made on each connection (SqlEngine.FleetView).
 
 CREATE TABLE LordaTro_CilindrosEquivalencias (
     ID                  int NOT NULL DEFAULT 0,
