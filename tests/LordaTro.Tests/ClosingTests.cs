@@ -570,6 +570,7 @@ namespace LordaTro.Tests
                 Invoice("01", "T4", 8500, eliminado: true);
                 Expense(1, 2000);
                 Expense(0, 1000);
+                TwoDischarges();
             });
             phone.Tap("CONTINUAR");
             phone.Tap("RESUMEN VENTAS");
@@ -582,18 +583,22 @@ namespace LordaTro.Tests
             Assert.StartsWith("Compañia: PRIVETIX\nRuta: R01\n", porRuta);
             Assert.Contains("25 Pre: 3.00\n", porRuta);
             Assert.Contains("Efectivo: 5,000.00\nTransferencia: 0.00\nCheque: 0.00\nPendientes: 3,500.00\n", porRuta);
+            Assert.Contains("Litros: 200.00", phone.Find<Label>("LblResultadoDescargaDirecta").Text);
             phone.Tap("Imprimir");
             Assert.StartsWith("**Ventas por Ruta**", Printed);
             Assert.Contains("Ruta: R01\n****", Printed);
             Assert.Contains("Q25: 3.00\n", Printed);
+            Assert.Contains("Descarga Directa:\nLTS: 200.00\n", Printed);
 
             phone.Tap("VENTAS DEL DÍA");
             phone.Tap("Consultar");
             var porDia = phone.Find<Label>("LblResultado").Text.Replace(Environment.NewLine, "\n");
             Assert.Contains("25 Pre: 4.00\n", porDia);
             Assert.Contains("Gastos: 2,000.00\nDepositos: 1,000.00\nContado: 8,500.00\nCrédito : 25,500.00\n \nEfectivo a Entregar : 2,000.00\nTotal : 34,000.00\n", porDia);
+            Assert.Contains("Litros: 200.00", phone.Find<Label>("LblResultadoDescargaDirecta").Text);
             phone.Tap("Imprimir ventas del Día");
             Assert.Contains("**Ventas del Dia**", Printed);
+            Assert.Equal(2, Printed.Split("Descarga Directa:\nLTS: 200.00\n").Length - 1);
             Assert.Contains("Q25: 4.00\n", Printed);
             Assert.Contains("Efectivo a Entregar: 2,000.00\nContado: 8,500.00\nCredito: 25,500.00\nTotal: 34,000.00\n", Printed);
         }

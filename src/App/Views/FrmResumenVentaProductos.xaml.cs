@@ -254,7 +254,7 @@ namespace LordaTro.Views
             decimal TKilosDescargaDirecta = 0;
 
             List<Cls_Descarga_Directa> lstEncabezadoFacturaDescargaDirecta = new List<Cls_Descarga_Directa>();
-            lstEncabezadoFacturaDescargaDirecta = await App.Database.DevuelveUltimoSinEliminadoDescargaDirectaXRuta(fecha, Compania, IDRUTA);
+            lstEncabezadoFacturaDescargaDirecta = await App.Database.DevuelveUltimoSinEliminadoDescargaDirectaXRuta(fecha, "08", IDRUTA);
             foreach (Cls_Descarga_Directa Item in lstEncabezadoFacturaDescargaDirecta)
             {
 
@@ -555,7 +555,7 @@ namespace LordaTro.Views
             decimal TKilosDescargaDirecta = 0;
 
             List<Cls_Descarga_Directa> lstEncabezadoFacturaDescargaDirecta = new List<Cls_Descarga_Directa>();
-            lstEncabezadoFacturaDescargaDirecta = await App.Database.DevuelveUltimoSinEliminadoDescargaDirecta(fecha, Compania);
+            lstEncabezadoFacturaDescargaDirecta = await App.Database.DevuelveUltimoSinEliminadoDescargaDirecta(fecha, "08");
             foreach (Cls_Descarga_Directa Item in lstEncabezadoFacturaDescargaDirecta)
             {
 

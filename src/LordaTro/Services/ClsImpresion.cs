@@ -351,11 +351,11 @@ namespace LordaTro.Services
         public static void ImprimeVentasXRuta(DateTime fecha, string compania, string idRuta, Entry err)
             => Imprime(App.UsuarioActualApp.IMPRESORA, async () => await Ventas(fecha, compania, idRuta,
                 await App.Database.DevuelveUltimoSinEliminadoXRuta(fecha, compania, idRuta),
-                await App.Database.DevuelveUltimoSinEliminadoDescargaDirectaXRuta(fecha, compania, idRuta)), err);
+                await App.Database.DevuelveUltimoSinEliminadoDescargaDirectaXRuta(fecha, "08", idRuta)), err);
 
         public static void ImprimeVentasXDia(DateTime fecha, string compania, Entry err)
             => Imprime(App.UsuarioActualApp.IMPRESORA, async () => await Ventas(fecha, compania, null,
                 await App.Database.DevuelveUltimoSinEliminado(fecha, compania),
-                await App.Database.DevuelveUltimoSinEliminadoDescargaDirecta(fecha, compania)), err);
+                await App.Database.DevuelveUltimoSinEliminadoDescargaDirecta(fecha, "08")), err);
     }
 }
