@@ -465,16 +465,24 @@ namespace LordaTro.Tests
         }
 
         [Fact]
-        public void J68_a_discharge_is_reprinted_original_and_copy()
+        public void J68_only_the_last_discharge_is_reprinted_original_and_copy()
         {
             var phone = OpenDischarges(TwoDischarges);
             phone.Select("lsvDetalle", "D1");
+            foreach (var boton in new[] { "ReImprimir Original", "ReImprimir Copia" })
+            {
+                phone.Tap(boton);
+                Assert.Equal("Este documento ya no tiene permitido reimprimir.", phone.Alert());
+                phone.Answer("OK");
+            }
+            phone.Back();
+            phone.Select("lsvDetalle", "D2");
             phone.Tap("ReImprimir Original");
             phone.Tap("ReImprimir Copia");
             Assert.Equal(2, Printed.Split("**Descarga Directa**").Length - 1);
-            Assert.Contains("ORIGINAL\nTOM: D1\n", Printed);
-            Assert.Contains("COPIA\nTOM: D1\n", Printed);
-            Assert.Contains("Tanque: TS-500\n", Printed);
+            Assert.Contains("ORIGINAL\nTOM: D2\n", Printed);
+            Assert.Contains("COPIA\nTOM: D2\n", Printed);
+            Assert.Contains("Tanque: TS-600\n", Printed);
         }
 
         [Fact]

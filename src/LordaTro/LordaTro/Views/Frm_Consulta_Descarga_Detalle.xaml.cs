@@ -85,11 +85,12 @@ namespace LordaTro.Views
             //VISUALIZA EL CONTROL DE ESPERA
             cargando.IsVisible = true;
 
+            List<Cls_Descarga_Directa> UltimaFactura = await App.Database.GetUltimaDescarga();
             int VarIdSinEditar;
 
             VarIdSinEditar = int.Parse(TxtID.Text);
 
-            if (int.Parse(TxtID.Text) == VarIdSinEditar)
+            if (UltimaFactura[0].ID == VarIdSinEditar)
             {
                 //VALIDACION QUE VALIDA QUE LA IMPRESORA ESTÉ EN LA TABLA DE USUARIOS, SI SE LA ENVIA OFRECE LA VENTANA DONDE ESCOGE Y GUARDA LA IMPRESORA
                 if (App.UsuarioActualApp.IMPRESORA == null)
@@ -149,7 +150,7 @@ namespace LordaTro.Views
 
             VarIdSinEditar = int.Parse(TxtID.Text);
 
-            if (int.Parse(TxtID.Text) == VarIdSinEditar)
+            if (UltimaFactura[0].ID == VarIdSinEditar)
             {
                 //VALIDACION QUE VALIDA QUE LA IMPRESORA ESTÉ EN LA TABLA DE USUARIOS, SI SE LA ENVIA OFRECE LA VENTANA DONDE ESCOGE Y GUARDA LA IMPRESORA
                 if (App.UsuarioActualApp.IMPRESORA == null)
@@ -172,7 +173,7 @@ namespace LordaTro.Views
                     MyRe[0].ID = VarId;
                 }
             }
-            else if (int.Parse(TxtID.Text) != VarIdSinEditar)
+            else if (UltimaFactura[0].ID != VarIdSinEditar)
             {
                 await DisplayAlert("Alert", "Este documento ya no tiene permitido reimprimir.", "OK");
             }
