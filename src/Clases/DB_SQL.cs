@@ -96,6 +96,7 @@ namespace LordaTro.Clases
                 Varlistadias  = Varlistadias + Desde.Day.ToString() + ",";
                 Desde = Desde.Date.AddDays(1);
             }
+            Desde = DiaFinal = DiaFinal.Date.AddDays(-1);
 
             var SQLString = "";
             var listaDiasHabiles = "";        

@@ -93,6 +93,13 @@ namespace LordaTro.Tests
         }
 
         [Fact]
+        public void J87_a_day_leaves_out_the_next_days_sales_and_the_months_last_day_reads_that_month()
+        {
+            Assert.Equal("Cilindros Vendidos 200", Lines(Goals("04/12/2024"))[0]);
+            Assert.Equal(new[] { "Cilindros Vendidos 243.1", "Meta Mes 1000" }, Lines(Goals("31/12/2024")).Take(2));
+        }
+
+        [Fact]
         public void J87_a_day_before_any_working_day_shows_no_result()
         {
             var phone = Goals("01/12/2024");
