@@ -119,7 +119,7 @@ namespace LordaTro.Tests
             Assert.Equal(("T-77", "La Esquina", 1), (tanque.SerieTanque, tanque.NombreComercial, Local.GetTanques().Result.Count));
             Assert.Equal("25 lb", Local.GetListaCapacidadesAsync().Result.Single().NOMBRE);
             Assert.Equal("Recarga", Local.GetListaTiposRemesaAsync().Result.Single().NOMBRE);
-            Assert.Equal("Pedro Vargas", Local.GetayudanteAsync().Result.Single().Nombre);
+            Assert.Equal(("Pedro Vargas", "E5"), Local.GetayudanteAsync().Result.Select(a => (a.Nombre, a.IDUSUARIOINTEGRADO)).Single());
             Assert.Equal("Diesel", Local.GetListaTipoCombustiblesAsync().Result.Single().NOMBRE);
             Assert.Equal("Bomba Uno", Local.GetListaProveedoresAsync().Result.Single().NOMBRE);
             Assert.Equal("CL-100", Server("SELECT Nplaca FROM LordaTro_Info_Inicial_Cilindros_Granel"));
@@ -136,6 +136,7 @@ namespace LordaTro.Tests
             Assert.Equal(5500.0, Local.GetPRECIOAsync().Result.Single().MONTO);
             Assert.Single(Local.GetListaProveedoresAsync().Result);
             Assert.Single(Local.GetListaTipoCombustiblesAsync().Result);
+            Assert.Single(Local.GetayudanteAsync().Result);
             Assert.Single(Local.GetCLIENTESAsync().Result);
             Assert.Equal(2, Local.GetRUTASAsync().Result.Count);
         }

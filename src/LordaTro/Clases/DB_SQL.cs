@@ -359,6 +359,7 @@ namespace LordaTro.Clases
                             Cls_AYUDANTES losAyudantes = new Cls_AYUDANTES
                             {
                                 Cedula = (string)reader["Codigo"],
+                                IDUSUARIOINTEGRADO = (string)reader["Codigo"],
                                 Nombre = (string)reader["Nombre"],
                             };
                             lista.Add(losAyudantes);

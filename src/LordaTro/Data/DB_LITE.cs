@@ -173,7 +173,7 @@ namespace LordaTro.Data
         }
         public async Task<int> SincronizaAyudantesAsync(Cls_AYUDANTES ruta)
         {
-            await _database.DeleteAsync(ruta);
+            await _database.ExecuteAsync("DELETE FROM Cls_AYUDANTES WHERE IDUSUARIOINTEGRADO=?", ruta.IDUSUARIOINTEGRADO);
             return await _database.InsertAsync(ruta);
         }
 
