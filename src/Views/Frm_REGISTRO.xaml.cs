@@ -13,6 +13,7 @@ namespace LordaTro.Views
         public Frm_REGISTRO()
         {
             InitializeComponent();
+            BindingContext = new Cls_USUARIOS();
         }
 
         async void OnSaveButtonClicked(object sender, EventArgs e)

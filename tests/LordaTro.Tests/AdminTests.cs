@@ -180,6 +180,10 @@ namespace LordaTro.Tests
             var phone = TestPhone.Start(() => { Seed.SessionUser(1, "R01"); LocalCatalogs(); });
             phone.Open("REGISTRO");
             Assert.IsType<Frm_REGISTRO>(phone.Page);
+            phone.Type("txtNombre", "Luis Mora");
+            phone.Type("txtCodigo", "9");
+            phone.Tap("REGISTRAR");
+            Assert.Contains(App.Database.GetUSUARIOSAsync().Result, u => (u.NOMBRE, u.CODIGO) == ("Luis Mora", "9"));
             phone.Open("Cambio Contadores");
             Assert.IsType<Frm_CambioContadores>(phone.Page);
             phone.Open("Rutas");
