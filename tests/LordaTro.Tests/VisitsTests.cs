@@ -402,17 +402,21 @@ namespace LordaTro.Tests
             });
             phone.Pick("ComboCompania", "PRIVETIX");
             Environment.SetEnvironmentVariable("PHONE_NETWORK", "off");
-            phone.Select("lsvDetalle", "A-2");
+            phone.Select("lsvDetalle", "A-1");
             Assert.Equal("No hay Internet Verifique Conexión", Host.Toasts.Single());
             Assert.Equal(2, Visits.Local.GetGASTOSAsync().Result.Count);
 
             Environment.SetEnvironmentVariable("PHONE_NETWORK", "on");
+            phone.Select("lsvDetalle", "A-2");
+            Visits.Alert(phone, "¿Deseas eliminar el registro seleccionado?");
+            Assert.Equal(new[] { "# Referencia: A-1" }, Referencias(phone));
+            Assert.Equal(("Gastos: 100.00", "Depositos: 0.00"), (phone.Find<Label>("totalGastos").Text, phone.Find<Label>("totalDeposito").Text));
+            Assert.Equal(new[] { "A-1" }, Visits.Local.GetGASTOSAsync().Result.Select(g => g.NumeroReferencia));
+            Assert.Equal(new[] { ("A-1", false), ("A-2", true) }, Visits.Server("SELECT Referencia, Eliminado FROM LordaTro_GASTOSDEPOSITOS ORDER BY IdNube").Select(r => ((string)r[0], (bool)r[1])));
             phone.Select("lsvDetalle", "A-1");
             Visits.Alert(phone, "¿Deseas eliminar el registro seleccionado?");
-            Assert.Equal(new[] { "# Referencia: A-2" }, Referencias(phone));
-            Assert.Equal(("Gastos: 0.00", "Depositos: 200.00"), (phone.Find<Label>("totalGastos").Text, phone.Find<Label>("totalDeposito").Text));
-            Assert.Equal(new[] { "A-2" }, Visits.Local.GetGASTOSAsync().Result.Select(g => g.NumeroReferencia));
-            Assert.Equal(new[] { ("A-1", true), ("A-2", false) }, Visits.Server("SELECT Referencia, Eliminado FROM LordaTro_GASTOSDEPOSITOS ORDER BY IdNube").Select(r => ((string)r[0], (bool)r[1])));
+            Assert.Empty(Referencias(phone));
+            Assert.All(Visits.Server("SELECT Eliminado FROM LordaTro_GASTOSDEPOSITOS"), r => Assert.True((bool)r[0]));
         }
 
         [Fact]

@@ -215,7 +215,7 @@ namespace LordaTro.Views
             if (e.SelectedItem != null)
             {
                 obj = e.SelectedItem as Cls_GASTOS;
-                int VarIDNUBE = obj.IdNubeFinal;
+                int VarIDNUBE = (await App.Database.GetGASTOSAsync(obj.ID)).IdNubeFinal;
                 if (await DisplayAlert("Pregunta?", "¿Deseas eliminar el registro seleccionado?", "si", "No"))
                 {
                     DB_SQL.EliminaGastoSQL(VarIDNUBE);
