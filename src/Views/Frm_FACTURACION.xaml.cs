@@ -1403,7 +1403,7 @@ namespace LordaTro.Views
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "45LibPrez"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
             busqDetAtm.NOMBREPRODUCTO = "Q45";
-            busqDetAtm.CODIGOPRODUCTO = "40libPre";
+            busqDetAtm.CODIGOPRODUCTO = "45libPre";
             busqDetAtm.PRECIOVENTA = precio[0].MONTO;
             busqDetAtm.PRECIOVIEJO = precio[0].MONTO_VIEJO;
             busqDetAtm.PermiteAnterior = ClienteFactura.PermiteAnterior;

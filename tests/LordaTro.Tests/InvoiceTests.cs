@@ -21,7 +21,7 @@ namespace LordaTro.Tests
             {
                 Seed.DayStarted(tipoFactura);
                 App.Database.SaveRUTASAsync(new Cls_RUTAS { CODIGORUTA = "R01", NOMBRERUTA = "Ruta Norte", tipo_fact = tipoFactura, CODIGOCEDI = "C1", NOMBRECEDI = "Cedi Central" }).Wait();
-                foreach (var (articulo, monto) in new[] { ("25libPre", 8500.0), ("10libRos", 4000.0), ("25LibPrez", 9000.0), ("25InsRosz", 5000.0), ("Kdegas", 700.0), ("Ldegas", 400.0) })
+                foreach (var (articulo, monto) in new[] { ("25libPre", 8500.0), ("10libRos", 4000.0), ("25LibPrez", 9000.0), ("25InsRosz", 5000.0), ("45LibPrez", 12000.0), ("Kdegas", 700.0), ("Ldegas", 400.0) })
                     App.Database.SincronizaPRECIOAsync(new Cls_PRECIO_PRODUCTOS { ID_ARTICULO = articulo, MONTO = monto, MONTO_VIEJO = monto - 500, ID_PRECIO = "", TIPO_PRECIO = "1" }).Wait();
                 var c = new Cls_CLIENTES
                 {
@@ -128,6 +128,17 @@ namespace LordaTro.Tests
             Assert.Contains("Transferencia: 14,000.00  #Pendiente", printed);
             Assert.Equal(new object[] { 14000m, "Pendiente", "02" },
                 Server("SELECT P.TRANSFERENCIAMONTO, P.TRANSFERENCIAREFERENCIA, E.Compania FROM LordaTro_FORMA_PAGO P JOIN LordaTro_Encabezado_Factura E ON E.IdNube=P.IdNubeFactura").Single());
+        }
+
+        [Fact]
+        public void J32_the_gardatra_q45_line_is_uploaded_as_45libPre()
+        {
+            var phone = OpenInvoice(1, "FACT GARDATRA");
+            Line(phone, "Q45R", "1");
+            phone.Tap("GUARDAR");
+            Finish(phone);
+            Assert.Equal("45libPre", Lines(Header.ID).Single().CODIGOPRODUCTO);
+            Assert.Equal("45libPre", Server("SELECT CODIGOPRODUCTO FROM LordaTro_Detalle_Factura").Single()[0]);
         }
 
         [Fact]
