@@ -150,12 +150,14 @@ namespace LordaTro.Tests
             phone.Tap("GUARDAR");
             phone.Answer("OK");
 
+            phone.Back();
             Assert.IsType<Frm_Popup_Impresiones>(phone.Popup);
             Assert.True(phone.Find<Switch>("TRAMITE").IsToggled);
             phone.Toggle("COPIA_DOS");
             phone.Tap("Imprimir");
             while (phone.Alert != null) phone.Answer("OK");
 
+            phone.Back();
             Assert.IsType<frmSolicitaMIGO>(phone.Popup);
             phone.Tap("Definir MIGO");
             Assert.Equal("El MIGO no es válido", phone.Find<Label>("lblError").Text);
