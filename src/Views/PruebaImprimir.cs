@@ -22,7 +22,7 @@ namespace LordaTro.Views
         private IList<string> _deviceList;
         private string _printMessage;
         private string _selectedDevice;
-        public Cls_USUARIO_SQLITE Data { get; set; }
+        public Cls_USUARIO_SQLITE Data { get; set; } = new Cls_USUARIO_SQLITE();
         public PruebaImprimir()
         {
             InitializeComponent();

@@ -36,7 +36,7 @@ namespace LordaTro.Tests
             phone.Tap("buscar.png");
             phone.Select("lsvDetalle", "C001");
             phone.Tap(menuButton);
-            Assert.IsType<Frm_FACTURACION>(phone.Page);
+            Assert.IsType(App.UsuarioActualApp.IMPRESORA == null ? typeof(PruebaImprimir) : typeof(Frm_FACTURACION), phone.Page);
             return phone;
         }
 
@@ -174,6 +174,17 @@ namespace LordaTro.Tests
             Assert.Equal(new[] { "ORIGINAL", "COPIA", "COPIA", "TRAMITE" }, copias);
             Assert.Equal("4500012345", Server("SELECT MIGO FROM LordaTro_Encabezado_Factura").Single()[0]);
         }
+
+        [Fact]
+        public void J41_J43_back_on_the_printer_selector_stores_no_printer_and_the_invoice_asks_again()
+        {
+            var phone = OpenInvoice(1, "Facturar Privetix", prepare: () =>
+            { var u = App.Database.Get_USUARIO_SQLITE_Async(0).Result; u.IMPRESORA = null; App.Database.Update_USUARIO_SQLITE_Async(u).Wait(); });
+            phone.Back();
+            Assert.Null(App.Database.Get_USUARIO_SQLITE_Async(0).Result.IMPRESORA);
+            Assert.IsType<PruebaImprimir>(Assert.Single(phone.Page.Navigation.ModalStack));
+        }
+
             [Fact]
         public void J34_granel_invoice_needs_both_tank_percentages_and_keeps_the_reading()
         {
