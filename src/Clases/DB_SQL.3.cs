@@ -102,14 +102,15 @@ namespace LordaTro.Clases
         public async static Task<bool> EscribetanquesLite(Xamarin.Forms.Entry mensaje, string Var_ID_Ruta)
         {
             List<Cls_Registra_Tanque> ListaGG = new List<Cls_Registra_Tanque>();
-            string Sql = "SELECT * FROM  LordaTro_Tanques WHERE IDCLIENTE IN(SELECT CODIGO FROM IntGrado.dbo.CTG_CLIENTES WHERE ID_COMPANIA=1 AND ID_VENDEDOR ='" + (Var_ID_Ruta ?? "").Replace("'", "''") + "')  ";
+            string Sql = "SELECT * FROM  LordaTro_Tanques WHERE IDCLIENTE IN(SELECT CODIGO FROM IntGrado.dbo.CTG_CLIENTES WHERE ID_COMPANIA=1 AND ID_VENDEDOR =@Ruta)  ";
 
-            mensaje.Text = EJECUTAR_LORDATRO(Sql);
+            mensaje.Text = EJECUTAR_LORDATRO(Sql, Parametro("@Ruta", Var_ID_Ruta));
             using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
             {
                 connection.Open();
                 using (SqlCommand command = new SqlCommand(Sql, connection))
                 {
+                    command.Parameters.Add(Parametro("@Ruta", Var_ID_Ruta));
                     using (SqlDataReader reader = command.ExecuteReader())
                     {
                         await App.Database.DeleteTodasTanquesAsync();
@@ -148,13 +149,14 @@ namespace LordaTro.Clases
         public async static Task<bool> EscribetanqueSerie(Xamarin.Forms.Entry mensaje, string SerieTanque)
         {
             List<Cls_Registra_Tanque> ListaGG = new List<Cls_Registra_Tanque>();
-            string Sql = "SELECT * FROM  LordaTro_Tanques WHERE  SerieTanque ='" + (SerieTanque ?? "").Replace("'", "''") + "'  ";
-            mensaje.Text = EJECUTAR_LORDATRO(Sql);
+            string Sql = "SELECT * FROM  LordaTro_Tanques WHERE  SerieTanque =@Serie  ";
+            mensaje.Text = EJECUTAR_LORDATRO(Sql, Parametro("@Serie", SerieTanque));
             using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
             {
                 connection.Open();
                 using (SqlCommand command = new SqlCommand(Sql, connection))
                 {
+                    command.Parameters.Add(Parametro("@Serie", SerieTanque));
                     using (SqlDataReader reader = command.ExecuteReader())
                     {
                         await App.Database.DeleteTodasTanquesAsync();

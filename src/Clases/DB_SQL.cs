@@ -63,7 +63,7 @@ namespace LordaTro.Clases
             }
             return true;
         }
-        private static string EJECUTAR(string comandoSQL)
+        private static string EJECUTAR(string comandoSQL, params SqlParameter[] parametros)
         {
             SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexion);
             SqlCommand comSql = new SqlCommand();
@@ -72,6 +72,10 @@ namespace LordaTro.Clases
                 conexion.Open();
                 SqlCommand cmd = new SqlCommand(comandoSQL, conexion);
                 cmd.CommandType = CommandType.Text;
+                if (parametros != null)
+                {
+                    cmd.Parameters.AddRange(parametros);
+                }
                 cmd.ExecuteNonQuery();
                 conexion.Close();
                 Console.WriteLine("Exito");

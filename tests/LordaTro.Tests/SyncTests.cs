@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using LordaTro.Clases;
 using Xamarin.Forms;
@@ -37,24 +38,24 @@ namespace LordaTro.Tests
             TestPhone.Exec("LORDATRO", "INSERT INTO LordaTro_Caracteristicas (TIPO,CODIGO,NOMBRE) VALUES ('TIPO_CILINDRO_REMESA',1,'Recarga')");
         }
 
-        /// <summary>One pending row of each kind J52 sends, stored as the pages store them.</summary>
-        static void PendingRows()
+        /// <summary>One pending row of each kind J52 sends, stored as the pages store them (the client's name and a fraction on the amounts as given).</summary>
+        static void PendingRows(string cliente = "Pulperia La Esquina", decimal fraccion = 0)
         {
             var hoy = Local.GetAdjustedDateTime();
-            var factura = new Cls_ENCABEZADO_FACTURA { FECHA = hoy, IDCLIENTEINTEGRADO = "2001", CLIENTE = "Pulperia La Esquina", IDRUTAINTEGRADO = "R01", FORMAPAGO = "Contado", TOM = "TOM-1", TOTAL = 5000, IDUSUARIOINTEGRADO = "7", IDDISPOSITIVO = "TEST-DEVICE-1", Compania = "01", TipoFactura = 1 };
+            var factura = new Cls_ENCABEZADO_FACTURA { FECHA = hoy, IDCLIENTEINTEGRADO = "2001", CLIENTE = cliente, IDRUTAINTEGRADO = "R01", FORMAPAGO = "Contado", TOM = "TOM-1", TOTAL = 5000, IDUSUARIOINTEGRADO = "7", IDDISPOSITIVO = "TEST-DEVICE-1", Compania = "01", TipoFactura = 1 };
             Local.SaveENCABEZADOAsync(factura).Wait();
             Local.SaveDetalleFacturaAsync(new Cls_DETALLE_FACTURA { IDFACTURA = factura.ID, CODIGOPRODUCTO = "10libRos", NOMBREPRODUCTO = "Q10R", CANTIDAD = 1, PRECIOVENTA = 5000, TOTAL = 5000 }).Wait();
-            Local.SaveFORMA_PAGOAsync(new Cls_FORMA_PAGO { IDFACTURA = factura.ID, EFECTIVO = 5000, CHEQUEFECHA = hoy, TRANSFERENCIAFECHA = hoy }).Wait();
-            Local.SaveClienteLordaTroAsync(new Cls_Clientes_LordaTro { NOMBRE = "Cliente Nuevo", IDENTIFICACION = "109870654", TELEFONO = "88887777", RUTA = "R01" }).Wait();
+            Local.SaveFORMA_PAGOAsync(new Cls_FORMA_PAGO { IDFACTURA = factura.ID, EFECTIVO = 5000 + fraccion, CHEQUEFECHA = hoy, TRANSFERENCIAFECHA = hoy }).Wait();
+            Local.SaveClienteLordaTroAsync(new Cls_Clientes_LordaTro { NOMBRE = cliente, IDENTIFICACION = "109870654", TELEFONO = "88887777", RUTA = "R01" }).Wait();
             Local.SaveGASTOSAsync(new Cls_GASTOS { Codigo = 1, TipoGasto = "Combustible", NumeroReferencia = "REF-9", monto = 2500, fecha = hoy, Compania = "01", IDintGrado = "7", Ruta = "R01" }).Wait();
-            Local.SaveMotivoNoCompraAsync(new Cls_VisitasClientes { IdCliente = "2001", Cliente = "Pulperia La Esquina", fecha = hoy, GPS = "LAT: 9.93|LONGI: -84.08|g: 0", MotivoNoCompra = "Cerrado", Observaciones = "sin gente", IdRutaIntegrado = "R01", IDintGrado = "7", IdDispositivo = "TEST-DEVICE-1" }).Wait();
+            Local.SaveMotivoNoCompraAsync(new Cls_VisitasClientes { IdCliente = "2001", Cliente = cliente, fecha = hoy, GPS = "LAT: 9.93|LONGI: -84.08|g: 0", MotivoNoCompra = "Cerrado", Observaciones = "sin gente", IdRutaIntegrado = "R01", IDintGrado = "7", IdDispositivo = "TEST-DEVICE-1" }).Wait();
             Local.Save_INFO_INICIAL_Async(new Cls_Info_Inicial_Cilindros_Granel { TIPO = "CILINDROS", Nplaca = "CL-100", CodigoPlaca = 5, KMInicial = 1000, Date = hoy, Ruta = "R01", UsuarioIntGrado = "7", Version = "1.0", Dispositivo = "TEST-DEVICE-1" }).Wait();
             TestPhone.Exec("LORDATRO", "INSERT INTO LordaTro_Tanques (IdCliente,SerieTanque,CapacidadLitros) VALUES ('2001','T-77',1000)");
-            Local.SaveRegistroTanqueAsync(new Cls_Registra_Tanque { IdNube = 1, IdCliente = "2001", NombreCliente = "Pulperia La Esquina", NumeroContrato = "K-1", MarcaTanque = "Tomza", Posicion = "HORIZONTAL", SerieTanque = "T-77", CapacidadLitros = 1200, FechaClave = hoy, idUbicacion = 7 }).Wait();
-            Local.SaveBILLETESAsync(new ClsBilletesMonedas { UsuarioIntgrado = "7", Fecha = hoy, Compania = "01" }).Wait();
-            var descarga = new Cls_Descarga_Directa { FECHA = hoy, IDCLIENTEINTEGRADO = "2001", IDRUTAINTEGRADO = "R01", CLIENTE = "Pulperia La Esquina", TOM = "DD-1", IDUSUARIOINTEGRADO = "7", IDDISPOSITIVO = "TEST-DEVICE-1", Compania = "01", InicialA = 10, FinalA = 20 };
+            Local.SaveRegistroTanqueAsync(new Cls_Registra_Tanque { IdNube = 1, IdCliente = "2001", NombreCliente = cliente, NumeroContrato = "K-1", MarcaTanque = "Tomza", Posicion = "HORIZONTAL", SerieTanque = "T-77", CapacidadLitros = 1200 + fraccion, FechaClave = hoy, idUbicacion = 7 }).Wait();
+            Local.SaveBILLETESAsync(new ClsBilletesMonedas { UsuarioIntgrado = "7", Fecha = hoy, Compania = "01", MontoEfectivo = 1500 + fraccion, KMFinal = 1234 + (float)fraccion }).Wait();
+            var descarga = new Cls_Descarga_Directa { FECHA = hoy, IDCLIENTEINTEGRADO = "2001", IDRUTAINTEGRADO = "R01", CLIENTE = cliente, TOM = "DD-1", IDUSUARIOINTEGRADO = "7", IDDISPOSITIVO = "TEST-DEVICE-1", Compania = "01", InicialA = 10 + fraccion, FinalA = 20 };
             Local.SaveDescargaDirectaAsync(descarga).Wait();
-            Local.SaveDetalleDescargaDirectaAsync(new Cls_DETALLE_DESCARGA_DIRECTA { IDDESCARGADIRECTA = descarga.ID, CODIGOPRODUCTO = "Ldegas", NOMBREPRODUCTO = "LTS", CANTIDAD = 10, PRECIOVENTA = 300, TOTAL = 3000 }).Wait();
+            Local.SaveDetalleDescargaDirectaAsync(new Cls_DETALLE_DESCARGA_DIRECTA { IDDESCARGADIRECTA = descarga.ID, CODIGOPRODUCTO = "Ldegas", NOMBREPRODUCTO = "LTS", CANTIDAD = 10 + fraccion, PRECIOVENTA = 300, TOTAL = 3000 }).Wait();
             var cambio = new Cls_Registro_cambios { UsuarioIntGrado = "7", GPS = "LAT: 9.93|LONGI: -84.08|g: 0", Fecha = hoy, IdDispositivo = "TEST-DEVICE-1", idClienteInteGrado = "2001", Cliente = "Pulperia La Esquina", IdRutaIntegrado = "R01", Tipo = "Cambio" };
             Local.SaveRegistroCambiosAsync(cambio).Wait();
             Local.SaveAdjuntoAsync(new Cls_Archivos_Adjuntos { FileName = "Firma Cliente", Tipo = "Registro_Cambio", CodigoRegistro = cambio.ID, Imagen = new byte[] { 1, 2, 3 } }).Wait();
@@ -175,7 +176,7 @@ namespace LordaTro.Tests
         [Fact]
         public void J52_enviar_datos_sends_every_pending_kind_and_marks_it_sent()
         {
-            var phone = SyncPage(PendingRows);
+            var phone = SyncPage(() => PendingRows());
             Assert.All(Pending(), n => Assert.Equal(1, n));
             Confirm(phone, "Enviar Datos", "Desea Enviar datos ");
             Assert.Empty(Host.Toasts);
@@ -185,6 +186,34 @@ namespace LordaTro.Tests
             Assert.Equal("1", Server("SELECT Referencia FROM LordaTro_imagenes"));
             Assert.Equal(("Tomza", 1200m), ((string)Server("SELECT MarcaTanque FROM LordaTro_Tanques"), (decimal)Server("SELECT CapacidadLitros FROM LordaTro_Tanques")));
             Assert.Equal("Sincronización completa", Server("SELECT Tipo FROM LordaTro_Bitacora_Sincronizacion"));
+        }
+
+        [Fact]
+        public void J52_names_with_a_quote_and_amounts_with_a_fraction_under_a_decimal_comma_culture_reach_the_server()
+        {
+            var phone = SyncPage(() =>
+            {
+                PendingRows("Soda D'Pino", 0.5m);
+                var factura = Local.GetENCABEZADOSinProcesarAsync().Result.Single();
+                factura.Eliminado = true;
+                factura.bitacora = "11/12/2026,Don D'Pino no lo quiso";
+                Local.SaveENCABEZADOAsync(factura).Wait();
+                Local.ActualizaFormaPagoSqlite(factura.ID, 5000.5m, 0, 0, "", "", "Banco D'Oro", "").Wait();
+            });
+            phone.Run(() => CultureInfo.CurrentCulture = new CultureInfo("es-CR"));
+            try { Confirm(phone, "Enviar Datos", "Desea Enviar datos "); }
+            finally { phone.Run(() => CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture); }
+
+            Assert.All(UploadTables, t => Assert.Equal(1L, Convert.ToInt64(Server("SELECT COUNT(*) FROM " + t))));
+            Assert.All(Pending(), n => Assert.Equal(0, n));
+            Assert.Empty(Local.GetENCABEZADOSinSinProcesarEliminadoAsync().Result);
+            Assert.Empty(Local.GetFORMA_PAGOSinSinProcesarEliminadoAsync().Result);
+            foreach (var sql in new[] { "SELECT Cliente FROM LordaTro_VisitasClientes", "SELECT NOMBRE FROM LordaTro_CLIENTES", "SELECT NombreCliente FROM LordaTro_Tanques", "SELECT Cliente FROM LordaTro_Descarga_Directa" })
+                Assert.Equal("Soda D'Pino", Server(sql));
+            Assert.Equal(new object[] { 1200.5m, 10.5m, 10.5m, 1500.5m, 1234.5 }, new[] { "CapacidadLitros FROM LordaTro_Tanques", "InicialA FROM LordaTro_Descarga_Directa",
+                "Cantidad FROM LordaTro_DetalleDescargaDirecta", "MontoEfectivo FROM LordaTro_BilletesMonedas", "KMFinal FROM LordaTro_BilletesMonedas" }.Select(c => Server("SELECT " + c)));
+            Assert.Equal(new object[] { "11/12/2026,Don D'Pino no lo quiso", 5000.5m, "Banco D'Oro", true },
+                TestPhone.Exec("LORDATRO", "SELECT E.bitacora, P.EFECTIVO, P.TRANSFERENCIABANCO, P.Eliminado FROM LordaTro_FORMA_PAGO P JOIN LordaTro_Encabezado_Factura E ON E.IdNube=P.IdNubeFactura").Rows.Single());
         }
 
         [Fact]

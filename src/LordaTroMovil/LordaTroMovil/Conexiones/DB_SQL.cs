@@ -49,9 +49,14 @@ namespace LordaTro.Clases
                 foreach (var item in listado)
                 {
                     string Instruccion = "insert into LordaTro_BilletesMonedas(UsuarioIntgrado,Fecha,Eliminado,Compania,V5,V10,V25,V50,V100,V500,VMIL,V2MIL,V5MIL,V10MIL,V20MIL,V50MIL,MontoEfectivo,MontoTotal,KMFinal )values(";
-                    Instruccion = Instruccion + item.UsuarioIntgrado + ",'" + item.Fecha.ToString("yyyy-MM-dd HH:mm:ss") + "', '" + item.Eliminado.ToString() + "', '" + item.Compania + "'," + item.V5.ToString() + "," + item.V10.ToString() + "," + item.V25.ToString() + "," + item.V50.ToString() + "," + item.V100.ToString() + "," + item.V500.ToString() + "," + item.VMIL.ToString() + "," + item.V2MIL.ToString() + "," + item.V5MIL.ToString() + "," + item.V10MIL.ToString() + "," + item.V20MIL.ToString() + "," + item.V50MIL.ToString() + "," + item.MontoEfectivo.ToString() + "," + item.MontoTotal.ToString() + "," + item.KMFinal.ToString() + ");SELECT SCOPE_IDENTITY();";
+                    Instruccion = Instruccion + "@UsuarioIntgrado,@Fecha,@Eliminado,@Compania,@V5,@V10,@V25,@V50,@V100,@V500,@VMIL,@V2MIL,@V5MIL,@V10MIL,@V20MIL,@V50MIL,@MontoEfectivo,@MontoTotal,@KMFinal);SELECT SCOPE_IDENTITY();";
 
-                    int IDNube = EJECUTAR_LORDATROScalar(Instruccion);
+                    int IDNube = EJECUTAR_LORDATROScalar(Instruccion,
+                        Parametro("@UsuarioIntgrado", item.UsuarioIntgrado), Parametro("@Fecha", item.Fecha.ToString("yyyy-MM-dd HH:mm:ss")), Parametro("@Eliminado", item.Eliminado.ToString()),
+                        Parametro("@Compania", item.Compania), Parametro("@V5", item.V5), Parametro("@V10", item.V10), Parametro("@V25", item.V25), Parametro("@V50", item.V50),
+                        Parametro("@V100", item.V100), Parametro("@V500", item.V500), Parametro("@VMIL", item.VMIL), Parametro("@V2MIL", item.V2MIL), Parametro("@V5MIL", item.V5MIL),
+                        Parametro("@V10MIL", item.V10MIL), Parametro("@V20MIL", item.V20MIL), Parametro("@V50MIL", item.V50MIL), Parametro("@MontoEfectivo", item.MontoEfectivo),
+                        Parametro("@MontoTotal", item.MontoTotal), Parametro("@KMFinal", item.KMFinal));
                     if (IDNube != -1)
                     {
                         await App.Database.PoneProcesadoDesgloseBilletesAsync(item.ID, IDNube);
@@ -81,8 +86,11 @@ namespace LordaTro.Clases
                 foreach (var item in listado)
                 {
                     string Instruccion = "insert into LordaTro_VisitasClientes(idCliente,Cliente, Fecha, GPS, MotivoNoCompra,Observaciones,IdRutaIntegrado ,idUsuarioIntgrado ,IdDispositivo)values(";
-                    Instruccion = Instruccion + "'" + item.IdCliente + "','" + item.Cliente + "','" + item.fecha.ToString("yyyy-MM-dd HH:mm:ss") + "', '" + item.GPS + "', '" + item.MotivoNoCompra + "','" + item.Observaciones + "','" + item.IdRutaIntegrado + "','" + item.IDintGrado + "','" + item.IdDispositivo + "');SELECT SCOPE_IDENTITY();";
-                    int IDNube = EJECUTAR_LORDATROScalar(Instruccion);
+                    Instruccion = Instruccion + "@idCliente,@Cliente,@Fecha,@GPS,@MotivoNoCompra,@Observaciones,@IdRutaIntegrado,@idUsuarioIntgrado,@IdDispositivo);SELECT SCOPE_IDENTITY();";
+                    int IDNube = EJECUTAR_LORDATROScalar(Instruccion,
+                        Parametro("@idCliente", item.IdCliente), Parametro("@Cliente", item.Cliente), Parametro("@Fecha", item.fecha.ToString("yyyy-MM-dd HH:mm:ss")),
+                        Parametro("@GPS", item.GPS), Parametro("@MotivoNoCompra", item.MotivoNoCompra), Parametro("@Observaciones", item.Observaciones),
+                        Parametro("@IdRutaIntegrado", item.IdRutaIntegrado), Parametro("@idUsuarioIntgrado", item.IDintGrado), Parametro("@IdDispositivo", item.IdDispositivo));
                     if (IDNube != -1)
                     {
                         await App.Database.PoneProcesadoVisitasClientesAsync(item.ID);
@@ -111,14 +119,17 @@ namespace LordaTro.Clases
 
                 foreach (var item in listado)
                 {
-                    string Instruccion = "UPDATE LordaTro_Tanques SET idCliente = '" + item.IdCliente + "' , NombreCliente = '" + item.NombreCliente + "', NumeroContrato = '" +
-                                          item.NumeroContrato + "', MarcaTanque = '" + item.MarcaTanque + "', Posicion ='" + item.Posicion + "',CapacidadLitros = " + item.CapacidadLitros.ToString() +
-                                          " ,Fabricante = '" + item.Fabricante + "' , FechaClave = '" + item.FechaClave.ToString("yyyy-MM-dd HH:mm:ss") + "',ContratoActivo = '"
-                                          + item.ContratoActivo + "',EstadoTanque = '" + item.EstadoTanque + "',Provincia = '" + item.Provincia + "',GPS = '" + item.GPS +
-                                          "',Ruta = '" + item.Ruta + "',IdIntgrado = '" + item.IdIntgrado + "',IdDispositivo ='" + item.IdDispositivo + "',idUbicacion = " + item.idUbicacion.ToString() +
-                                          ",NombreNegocio ='" + item.NombreComercial + "' where idNube = " + item.IdNube.ToString();
+                    string Instruccion = "UPDATE LordaTro_Tanques SET idCliente = @idCliente , NombreCliente = @NombreCliente, NumeroContrato = @NumeroContrato, MarcaTanque = @MarcaTanque, Posicion =@Posicion,CapacidadLitros = @CapacidadLitros" +
+                                          " ,Fabricante = @Fabricante , FechaClave = @FechaClave,ContratoActivo = @ContratoActivo,EstadoTanque = @EstadoTanque,Provincia = @Provincia,GPS = @GPS" +
+                                          ",Ruta = @Ruta,IdIntgrado = @IdIntgrado,IdDispositivo =@IdDispositivo,idUbicacion = @idUbicacion,NombreNegocio =@NombreNegocio where idNube = @idNube";
 
-                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion);
+                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion,
+                        Parametro("@idCliente", item.IdCliente), Parametro("@NombreCliente", item.NombreCliente), Parametro("@NumeroContrato", item.NumeroContrato),
+                        Parametro("@MarcaTanque", item.MarcaTanque), Parametro("@Posicion", item.Posicion), Parametro("@CapacidadLitros", item.CapacidadLitros),
+                        Parametro("@Fabricante", item.Fabricante), Parametro("@FechaClave", item.FechaClave.ToString("yyyy-MM-dd HH:mm:ss")), Parametro("@ContratoActivo", item.ContratoActivo),
+                        Parametro("@EstadoTanque", item.EstadoTanque), Parametro("@Provincia", item.Provincia), Parametro("@GPS", item.GPS), Parametro("@Ruta", item.Ruta),
+                        Parametro("@IdIntgrado", item.IdIntgrado), Parametro("@IdDispositivo", item.IdDispositivo), Parametro("@idUbicacion", item.idUbicacion),
+                        Parametro("@NombreNegocio", item.NombreComercial), Parametro("@idNube", item.IdNube));
 
                     if (mensaje.Text == "Exito")
                     {
@@ -150,8 +161,12 @@ namespace LordaTro.Clases
                 foreach (var item in listado)
                 {
                     string Instruccion = "insert into LordaTro_CLIENTES(TELEFONO,NOMBRE, IDENTIFICACION, TIPO_IDENTIFICACION, NOMBRE_COMERCIAL,DIRECCION,EMAIL ,DIAS_CREDITO ,LIMITE_CREDITO,GPS, RUTA, PROVINCIA,Observaciones)values(";
-                    Instruccion = Instruccion + "'" + item.TELEFONO + "','" + item.NOMBRE + "','" + item.IDENTIFICACION + "', '" + item.TIPO_IDENTIFICACION + "', '" + item.NOMBRE_COMERCIAL + "','" + item.DIRECCION + "','" + item.EMAIL + "'," + item.DIAS_CREDITO.ToString() + "," + item.LIMITE_CREDITO.ToString() + ",'" + item.GPS + "','" + item.RUTA + "','" + item.Provincia + "','" + item.Observaciones + "');SELECT SCOPE_IDENTITY();";
-                    int IDNube = EJECUTAR_LORDATROScalar(Instruccion);
+                    Instruccion = Instruccion + "@TELEFONO,@NOMBRE,@IDENTIFICACION,@TIPO_IDENTIFICACION,@NOMBRE_COMERCIAL,@DIRECCION,@EMAIL,@DIAS_CREDITO,@LIMITE_CREDITO,@GPS,@RUTA,@PROVINCIA,@Observaciones);SELECT SCOPE_IDENTITY();";
+                    int IDNube = EJECUTAR_LORDATROScalar(Instruccion,
+                        Parametro("@TELEFONO", item.TELEFONO), Parametro("@NOMBRE", item.NOMBRE), Parametro("@IDENTIFICACION", item.IDENTIFICACION),
+                        Parametro("@TIPO_IDENTIFICACION", item.TIPO_IDENTIFICACION), Parametro("@NOMBRE_COMERCIAL", item.NOMBRE_COMERCIAL), Parametro("@DIRECCION", item.DIRECCION),
+                        Parametro("@EMAIL", item.EMAIL), Parametro("@DIAS_CREDITO", item.DIAS_CREDITO), Parametro("@LIMITE_CREDITO", item.LIMITE_CREDITO), Parametro("@GPS", item.GPS),
+                        Parametro("@RUTA", item.RUTA), Parametro("@PROVINCIA", item.Provincia), Parametro("@Observaciones", item.Observaciones));
                     if (IDNube != -1)
                     {
                         await App.Database.PoneProcesadoClientesTomsAppAsync(item.ID);
@@ -178,9 +193,9 @@ namespace LordaTro.Clases
                 //GASTOS sqlite Cls_GASTOS
                 foreach (var item in listado)
                 {
-                    string Instruccion = "UPDATE LordaTro_GASTOSDEPOSITOS  SET ELIMINADO=1 WHERE IdNube=" + item.IdNubeFinal.ToString() + " and compania=" + item.Compania;
+                    string Instruccion = "UPDATE LordaTro_GASTOSDEPOSITOS  SET ELIMINADO=1 WHERE IdNube=@IdNube and compania=@Compania";
 
-                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion);
+                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion, Parametro("@IdNube", item.IdNubeFinal), Parametro("@Compania", item.Compania));
 
                     if (mensaje.Text == "Exito")
                     {
@@ -218,9 +233,9 @@ namespace LordaTro.Clases
 
                 foreach (var item in listadoENCABEZADO)
                 {
-                    string Instruccion = "UPDATE LordaTro_ENCABEZADO_FACTURA  SET ELIMINADO=1, bitacora='" + item.bitacora + "' WHERE IdNube=" + item.IdNubeFinal.ToString();
+                    string Instruccion = "UPDATE LordaTro_ENCABEZADO_FACTURA  SET ELIMINADO=1, bitacora=@bitacora WHERE IdNube=@IdNube";
 
-                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion);
+                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion, Parametro("@bitacora", item.bitacora), Parametro("@IdNube", item.IdNubeFinal));
 
                     if (mensaje.Text == "Exito")
                     {
@@ -258,10 +273,13 @@ namespace LordaTro.Clases
 
                 foreach (var item in listadoFormaPagoEliminado)
                 {
-                    string Instruccion = "UPDATE LordaTro_FORMA_PAGO SET  EFECTIVO=" + item.EFECTIVO.ToString() + ",CHEQUEMONTO=" + item.CHEQUEMONTO.ToString() + ",TRANSFERENCIAMONTO=" + item.TRANSFERENCIAMONTO.ToString() + ",TRANSFERENCIAREFERENCIA='" + item.TRANSFERENCIAREFERENCIA + "',CHEQUEREFERENCIA='" + item.CHEQUEREFERENCIA + "',TRANSFERENCIABANCO='" + item.TRANSFERENCIABANCO + "',CHEQUEBANCO ='" + item.CHEQUEBANCO + "', " +
-                        "ELIMINADO=1 WHERE IdNube=" + item.IdNubeFinal.ToString();
+                    string Instruccion = "UPDATE LordaTro_FORMA_PAGO SET  EFECTIVO=@EFECTIVO,CHEQUEMONTO=@CHEQUEMONTO,TRANSFERENCIAMONTO=@TRANSFERENCIAMONTO,TRANSFERENCIAREFERENCIA=@TRANSFERENCIAREFERENCIA,CHEQUEREFERENCIA=@CHEQUEREFERENCIA,TRANSFERENCIABANCO=@TRANSFERENCIABANCO,CHEQUEBANCO =@CHEQUEBANCO, " +
+                        "ELIMINADO=1 WHERE IdNube=@IdNube";
 
-                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion);
+                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion,
+                        Parametro("@EFECTIVO", item.EFECTIVO), Parametro("@CHEQUEMONTO", item.CHEQUEMONTO), Parametro("@TRANSFERENCIAMONTO", item.TRANSFERENCIAMONTO),
+                        Parametro("@TRANSFERENCIAREFERENCIA", item.TRANSFERENCIAREFERENCIA), Parametro("@CHEQUEREFERENCIA", item.CHEQUEREFERENCIA),
+                        Parametro("@TRANSFERENCIABANCO", item.TRANSFERENCIABANCO), Parametro("@CHEQUEBANCO", item.CHEQUEBANCO), Parametro("@IdNube", item.IdNubeFinal));
 
                     if (mensaje.Text == "Exito")
                     {
@@ -292,14 +310,20 @@ namespace LordaTro.Clases
 
 
 
-                    string Instruccion = "insert into LordaTro_Encabezado_Factura(ID, IDFACTURA, PROCESADO, CODIGOPRODUCTO, NOMBREPRODUCTO, CANTIDAD,PRECIOVENTA ,TOTAL ,EQUIVALENCIA ,CANTIDADREFERENCIA ,DESCUENTONOMINAL ,ContadorInicialA ,ContadorFinalA ,ContadorInicialB ,ContadorFinalB ,PORCENTAJEIVA )values(";
+                    string Instruccion = "insert into LordaTro_Detalle_Factura(ID, IDFACTURA, PROCESADO, CODIGOPRODUCTO, NOMBREPRODUCTO, CANTIDAD,PRECIOVENTA ,TOTAL ,EQUIVALENCIA ,CANTIDADREFERENCIA ,DESCUENTONOMINAL ,ContadorInicialA ,ContadorFinalA ,ContadorInicialB ,ContadorFinalB ,PORCENTAJEIVA )values(";
 
-                    Instruccion = Instruccion + item.ID.ToString() + "," + item.IDFACTURA.ToString() + ",'" + item.PROCESADO.ToString() + "','" + item.CODIGOPRODUCTO + "','" + item.NOMBREPRODUCTO + "'," + item.CANTIDAD.ToString() + "," + item.PRECIOVENTA.ToString() + "," + item.TOTAL.ToString() + ",'" + item.EQUIVALENCIA + "'," + item.CANTIDADREFERENCIA.ToString() + "," + item.DESCUENTONOMINAL.ToString() + "," + item.ContadorInicialA.ToString() + "," + item.ContadorFinalA.ToString() + "," + item.ContadorInicialB.ToString() + "," + item.ContadorFinalB.ToString() + "," + item.PORCENTAJEIVA.ToString() + ")";
-
-
+                    Instruccion = Instruccion + "@ID,@IDFACTURA,@PROCESADO,@CODIGOPRODUCTO,@NOMBREPRODUCTO,@CANTIDAD,@PRECIOVENTA,@TOTAL,@EQUIVALENCIA,@CANTIDADREFERENCIA,@DESCUENTONOMINAL,@ContadorInicialA,@ContadorFinalA,@ContadorInicialB,@ContadorFinalB,@PORCENTAJEIVA)";
 
 
-                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion);
+
+
+                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion,
+                        Parametro("@ID", item.ID), Parametro("@IDFACTURA", item.IDFACTURA), Parametro("@PROCESADO", item.PROCESADO.ToString()),
+                        Parametro("@CODIGOPRODUCTO", item.CODIGOPRODUCTO), Parametro("@NOMBREPRODUCTO", item.NOMBREPRODUCTO), Parametro("@CANTIDAD", item.CANTIDAD),
+                        Parametro("@PRECIOVENTA", item.PRECIOVENTA), Parametro("@TOTAL", item.TOTAL), Parametro("@EQUIVALENCIA", item.EQUIVALENCIA),
+                        Parametro("@CANTIDADREFERENCIA", item.CANTIDADREFERENCIA), Parametro("@DESCUENTONOMINAL", item.DESCUENTONOMINAL), Parametro("@ContadorInicialA", item.ContadorInicialA),
+                        Parametro("@ContadorFinalA", item.ContadorFinalA), Parametro("@ContadorInicialB", item.ContadorInicialB), Parametro("@ContadorFinalB", item.ContadorFinalB),
+                        Parametro("@PORCENTAJEIVA", item.PORCENTAJEIVA));
                 }
             }
 
@@ -320,14 +344,19 @@ namespace LordaTro.Clases
 
 
 
-                    string Instruccion = "insert into LordaTro_Encabezado_Factura(ID, PROCESADO, IDFACTURA,  EFECTIVO, CHEQUEFECHA , CHEQUEMONEDA ,CHEQUEBANCO  ,CHEQUEMONTO  ,CHEQUEREFERENCIA  ,TRANSFERENCIAFECHA  ,TRANSFERENCIAMONEDA  ,TRANSFERENCIABANCO  ,TRANSFERENCIAMONTO  ,TRANSFERENCIAREFERENCIA )values(";
+                    string Instruccion = "insert into LordaTro_FORMA_PAGO(ID, PROCESADO, IDFACTURA,  EFECTIVO, CHEQUEFECHA , CHEQUEMONEDA ,CHEQUEBANCO  ,CHEQUEMONTO  ,CHEQUEREFERENCIA  ,TRANSFERENCIAFECHA  ,TRANSFERENCIAMONEDA  ,TRANSFERENCIABANCO  ,TRANSFERENCIAMONTO  ,TRANSFERENCIAREFERENCIA )values(";
 
-                    Instruccion = Instruccion + item.ID.ToString() + ",'" + item.PROCESADO.ToString() + "'," + item.IDFACTURA.ToString() + "," + item.EFECTIVO.ToString() + ",'" + item.CHEQUEFECHA.ToString() + "','" + item.CHEQUEMONEDA + "','" + item.CHEQUEBANCO + "'," + item.CHEQUEMONTO.ToString() + ",'" + item.CHEQUEREFERENCIA + "','" + item.TRANSFERENCIAFECHA.ToString() + "','" + item.TRANSFERENCIAMONEDA + "','" + item.TRANSFERENCIABANCO + "'," + item.TRANSFERENCIAMONTO.ToString() + ",'" + item.TRANSFERENCIAREFERENCIA + "')";
-
-
+                    Instruccion = Instruccion + "@ID,@PROCESADO,@IDFACTURA,@EFECTIVO,@CHEQUEFECHA,@CHEQUEMONEDA,@CHEQUEBANCO,@CHEQUEMONTO,@CHEQUEREFERENCIA,@TRANSFERENCIAFECHA,@TRANSFERENCIAMONEDA,@TRANSFERENCIABANCO,@TRANSFERENCIAMONTO,@TRANSFERENCIAREFERENCIA)";
 
 
-                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion);
+
+
+                    mensaje.Text = EJECUTAR_LORDATRO(Instruccion,
+                        Parametro("@ID", item.ID), Parametro("@PROCESADO", item.PROCESADO.ToString()), Parametro("@IDFACTURA", item.IDFACTURA),
+                        Parametro("@EFECTIVO", item.EFECTIVO), Parametro("@CHEQUEFECHA", item.CHEQUEFECHA.ToString()), Parametro("@CHEQUEMONEDA", item.CHEQUEMONEDA),
+                        Parametro("@CHEQUEBANCO", item.CHEQUEBANCO), Parametro("@CHEQUEMONTO", item.CHEQUEMONTO), Parametro("@CHEQUEREFERENCIA", item.CHEQUEREFERENCIA),
+                        Parametro("@TRANSFERENCIAFECHA", item.TRANSFERENCIAFECHA.ToString()), Parametro("@TRANSFERENCIAMONEDA", item.TRANSFERENCIAMONEDA), Parametro("@TRANSFERENCIABANCO", item.TRANSFERENCIABANCO),
+                        Parametro("@TRANSFERENCIAMONTO", item.TRANSFERENCIAMONTO), Parametro("@TRANSFERENCIAREFERENCIA", item.TRANSFERENCIAREFERENCIA));
 
                 }
             }
@@ -468,9 +497,16 @@ namespace LordaTro.Clases
                     bool SeProcesoTodo = false;
 
                     string Instruccion = "insert into LordaTro_Descarga_Directa(ID,PROCESADO,FECHA,idClienteInteGrado,IdRutaIntegrado ,Cliente ,NombreComercial,CedulaCliente,TOM,idUsuarioInteGrado ,IdDispositivo ,Compania,GPS,InicialA,FinalA, PorcentajeInicial,PorcentajeFinal,Motivo,SerieTanque, Eliminado)values(";
-                    Instruccion = Instruccion + item.ID.ToString() + ",'" + item.PROCESADO.ToString() + "','" + item.FECHA.ToString("yyyy-MM-dd HH:mm:ss") + "','" + item.IDCLIENTEINTEGRADO + "','" + item.IDRUTAINTEGRADO + "','" + item.CLIENTE + "','" + item.NOMBRECOMERCIAL + "','" + item.CedulaCliente + "','" + item.TOM + "','" + item.IDUSUARIOINTEGRADO + "','" + item.IDDISPOSITIVO + "','" + item.Compania + "','" + item.GPS + "'," + item.InicialA.ToString() + "," + item.FinalA.ToString() + "," + item.PorcentajeInicial.ToString() + "," + item.PorcentajeFinal.ToString() + ",'" + item.Motivo + "','" + item.SerieTanque + "','" + item.Eliminado.ToString() + "');SELECT SCOPE_IDENTITY();";
+                    Instruccion = Instruccion + "@ID,@PROCESADO,@FECHA,@idClienteInteGrado,@IdRutaIntegrado,@Cliente,@NombreComercial,@CedulaCliente,@TOM,@idUsuarioInteGrado,@IdDispositivo,@Compania,@GPS,@InicialA,@FinalA,@PorcentajeInicial,@PorcentajeFinal,@Motivo,@SerieTanque,@Eliminado);SELECT SCOPE_IDENTITY();";
 
-                    int IDNube = EJECUTAR_LORDATROScalar(Instruccion);
+                    int IDNube = EJECUTAR_LORDATROScalar(Instruccion,
+                        Parametro("@ID", item.ID), Parametro("@PROCESADO", item.PROCESADO.ToString()), Parametro("@FECHA", item.FECHA.ToString("yyyy-MM-dd HH:mm:ss")),
+                        Parametro("@idClienteInteGrado", item.IDCLIENTEINTEGRADO), Parametro("@IdRutaIntegrado", item.IDRUTAINTEGRADO), Parametro("@Cliente", item.CLIENTE),
+                        Parametro("@NombreComercial", item.NOMBRECOMERCIAL), Parametro("@CedulaCliente", item.CedulaCliente), Parametro("@TOM", item.TOM),
+                        Parametro("@idUsuarioInteGrado", item.IDUSUARIOINTEGRADO), Parametro("@IdDispositivo", item.IDDISPOSITIVO), Parametro("@Compania", item.Compania),
+                        Parametro("@GPS", item.GPS), Parametro("@InicialA", item.InicialA), Parametro("@FinalA", item.FinalA), Parametro("@PorcentajeInicial", item.PorcentajeInicial),
+                        Parametro("@PorcentajeFinal", item.PorcentajeFinal), Parametro("@Motivo", item.Motivo), Parametro("@SerieTanque", item.SerieTanque),
+                        Parametro("@Eliminado", item.Eliminado.ToString()));
 
                     await Escribe_Info_Inicial_SQL(mensaje);
 
@@ -485,9 +521,14 @@ namespace LordaTro.Clases
                             foreach (var detalle in listadoDetalle)
                             {
                                 string InstruccionDetalle = "insert into LordaTro_DetalleDescargaDirecta(id, idFactura, procesado, CodigoProducto, NombreProducto, Cantidad,PRECIOVENTA ,TOTAL ,EQUIVALENCIA ,CANTIDADREFERENCIA ,DESCUENTONOMINAL  ,PORCENTAJEIVA, IdNubeFactura, Eliminado)values(";
-                                InstruccionDetalle = InstruccionDetalle + detalle.ID.ToString() + "," + detalle.IDDESCARGADIRECTA.ToString() + ",'" + detalle.PROCESADO.ToString() + "','" + detalle.CODIGOPRODUCTO + "','" + detalle.NOMBREPRODUCTO + "'," + detalle.CANTIDAD.ToString() + "," + detalle.PRECIOVENTA.ToString() + "," + detalle.TOTAL.ToString() + ",'" + detalle.EQUIVALENCIA + "'," + detalle.CANTIDADREFERENCIA.ToString() + "," + detalle.DESCUENTONOMINAL.ToString() + "," + detalle.PORCENTAJEIVA.ToString() + "," + IDNube.ToString() + ",'" + item.Eliminado.ToString() + "')";
+                                InstruccionDetalle = InstruccionDetalle + "@id,@idFactura,@procesado,@CodigoProducto,@NombreProducto,@Cantidad,@PRECIOVENTA,@TOTAL,@EQUIVALENCIA,@CANTIDADREFERENCIA,@DESCUENTONOMINAL,@PORCENTAJEIVA,@IdNubeFactura,@Eliminado)";
 
-                                mensaje.Text = EJECUTAR_LORDATRO(InstruccionDetalle);
+                                mensaje.Text = EJECUTAR_LORDATRO(InstruccionDetalle,
+                                    Parametro("@id", detalle.ID), Parametro("@idFactura", detalle.IDDESCARGADIRECTA), Parametro("@procesado", detalle.PROCESADO.ToString()),
+                                    Parametro("@CodigoProducto", detalle.CODIGOPRODUCTO), Parametro("@NombreProducto", detalle.NOMBREPRODUCTO), Parametro("@Cantidad", detalle.CANTIDAD),
+                                    Parametro("@PRECIOVENTA", detalle.PRECIOVENTA), Parametro("@TOTAL", detalle.TOTAL), Parametro("@EQUIVALENCIA", detalle.EQUIVALENCIA),
+                                    Parametro("@CANTIDADREFERENCIA", detalle.CANTIDADREFERENCIA), Parametro("@DESCUENTONOMINAL", detalle.DESCUENTONOMINAL), Parametro("@PORCENTAJEIVA", detalle.PORCENTAJEIVA),
+                                    Parametro("@IdNubeFactura", IDNube), Parametro("@Eliminado", item.Eliminado.ToString()));
 
                                 if (mensaje.Text != "Exito")
                                 {
