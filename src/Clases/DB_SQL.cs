@@ -437,6 +437,10 @@ namespace LordaTro.Clases
                         {
                             await App.Database.PoneProcesadoENCABEZADOAsync(item.ID, IDNube);
                         }
+                        else
+                        {
+                            DB_SQL.EJECUTAR_LORDATRO("delete from LordaTro_Encabezado_Factura where IdNube=@IdNube;delete from LordaTro_Detalle_Factura where IdNubeFactura=@IdNube;delete from LordaTro_FORMA_PAGO where IdNubeFactura=@IdNube", Parametro("@IdNube", IDNube));
+                        }
                     }
 
 

@@ -217,6 +217,23 @@ namespace LordaTro.Tests
         }
 
         [Fact]
+        public void J52_an_invoice_or_discharge_whose_lines_the_server_refused_is_sent_whole_once_at_the_next_upload()
+        {
+            var phone = SyncPage(() => PendingRows());
+            TestPhone.Exec("LORDATRO", "ALTER TABLE LordaTro_FORMA_PAGO RENAME TO FORMA_PAGO_FUERA; ALTER TABLE LordaTro_DetalleDescargaDirecta RENAME TO DETALLE_FUERA");
+            Confirm(phone, "Enviar Datos", "Desea Enviar datos ");
+            Assert.Equal((1, 1), (Local.GetENCABEZADOSinProcesarAsync().Result.Count, Local.GetDescargaSinProcesarAsync().Result.Count));
+            TestPhone.Exec("LORDATRO", "ALTER TABLE FORMA_PAGO_FUERA RENAME TO LordaTro_FORMA_PAGO; ALTER TABLE DETALLE_FUERA RENAME TO LordaTro_DetalleDescargaDirecta");
+
+            Confirm(phone, "Enviar Datos", "Desea Enviar datos ");
+            Assert.All(UploadTables, t => Assert.Equal(1L, Convert.ToInt64(Server("SELECT COUNT(*) FROM " + t))));
+            Assert.All(Pending(), n => Assert.Equal(0, n));
+            var factura = Server("SELECT IdNube FROM LordaTro_Encabezado_Factura");
+            Assert.Equal(new[] { factura, factura }, new[] { Server("SELECT IdNubeFactura FROM LordaTro_Detalle_Factura"), Server("SELECT IdNubeFactura FROM LordaTro_FORMA_PAGO") });
+            Assert.Equal(Server("SELECT IdNube FROM LordaTro_Descarga_Directa"), Server("SELECT IdNubeFactura FROM LordaTro_DetalleDescargaDirecta"));
+        }
+
+        [Fact]
         public void J51_J52_offline_each_sync_shows_its_toast_and_nothing_moves()
         {
             var phone = SyncPage(() => { ServerCatalogs(); PendingRows(); });

@@ -541,6 +541,10 @@ namespace LordaTro.Clases
                         {
                             await App.Database.PoneProcesadoDESCARGAAsync(item.ID, IDNube);
                         }
+                        else
+                        {
+                            EJECUTAR_LORDATRO("delete from LordaTro_Descarga_Directa where IdNube=@IdNube;delete from LordaTro_DetalleDescargaDirecta where IdNubeFactura=@IdNube", Parametro("@IdNube", IDNube));
+                        }
                     }
                 }
             }
