@@ -192,13 +192,13 @@ namespace LordaTro.Clases
                             Registros.ID_RUTA = (String)oDr["ID_RUTA"];
                             Registros.RUTA = (String)oDr["RUTA"];
                             Registros.DIAS_QUELLEVA = _DiasHabiles;
-                            Registros.DIAS_QUEQUEDAN = _Diastotales;
+                            Registros.DIAS_QUEQUEDAN = _Diastotales - _DiasHabiles;
                             Registros.TOTAL_KILOS_VENDIDOS = (Double)oDr["TOTAL_KILOS_VENDIDOS"];
                             Registros.TOTAL_CILINDROS_VENDIDOS = Registros.TOTAL_KILOS_VENDIDOS / _factor;
-                            Registros.META_MES = (Double)oDr["META_MES"];
+                            Registros.META_MES = (oDr["META_MES"] as Double?) ?? 0;
                             Registros.META_MES_CILINDROS = Registros.META_MES/ _factor;
 
-                            Registros.CILINDROS_VENDIDOS_X_DIA = Registros.META_MES / _factor / _DiasHabiles;
+                            Registros.CILINDROS_VENDIDOS_X_DIA = Registros.TOTAL_KILOS_VENDIDOS / _factor / _DiasHabiles;
                             Registros.META_MES_CILINDROS_X_DIA = Registros.META_MES / _factor / _Diastotales;
 
                             Registros.DIF_META_MES = Registros.META_MES - Registros.TOTAL_KILOS_VENDIDOS;

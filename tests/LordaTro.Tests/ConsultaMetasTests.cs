@@ -63,9 +63,9 @@ namespace LordaTro.Tests
                 "(1,'R01','2024-12-02 00:00:00',1160.7),(1,'R01','2024-12-03 00:00:00',1160.7),(1,'R01','2024-12-05 00:00:00',500),(1,'R02','2024-12-03 00:00:00',999)");
         }
 
-        static Phone Goals(string dia)
+        static Phone Goals(string dia, Action prepare = null)
         {
-            var phone = TestPhone.Start(() => { Seed.SessionUser(1, "R01"); ServerGoals(); });
+            var phone = TestPhone.Start(() => { Seed.SessionUser(1, "R01"); ServerGoals(); prepare?.Invoke(); });
             phone.Open("META VENTAS");
             Assert.Equal("R01", phone.Find<Entry>("Ruta").Text);
             phone.Type("Dia", dia);
@@ -106,6 +106,14 @@ namespace LordaTro.Tests
             Assert.Equal(new[] { "Cilindros Vendidos 0", "Meta Mes 0", "Diferencia Mes 0", "Meta a la Fecha 0", "Diferencia Fecha 0",
                                  "Porcentaje 0", "Porcentaje a Fecha 0", "Meta 105 0", "Dif Meta 105 x Dia 0" }, Lines(phone));
             Assert.All(phone.Find<ChartView>("chartViewBar").Chart.Entries, e => Assert.Equal(0, e.Value));
+        }
+
+        [Fact]
+        public void J87_a_route_with_sales_and_no_goal_row_shows_its_sales_against_no_goal()
+        {
+            var phone = Goals("03/12/2024", () => TestPhone.Exec("INTGRADO", "DELETE FROM CONSUL_MENTAS_VENTAS_PRODUCTOS"));
+            Assert.Equal(new[] { "Cilindros Vendidos 200", "Meta Mes 0", "Diferencia Mes -200", "Meta a la Fecha 0", "Diferencia Fecha -200",
+                                 "Porcentaje 100", "Porcentaje a Fecha 100", "Meta 105 0", "Dif Meta 105 x Dia -200" }, Lines(phone));
         }
     }
 }
