@@ -248,6 +248,21 @@ namespace LordaTro.Tests
             Assert.All(UploadTables, t => Assert.Equal(0L, Convert.ToInt64(Server("SELECT COUNT(*) FROM " + t))));
         }
 
+        [Fact]
+        public void J51_offline_the_phone_keeps_its_users_so_the_next_login_works()
+        {
+            var phone = SyncPage(() => Local.SaveUSUARIOSAsync(new Cls_USUARIOS { CODIGO = "7", NOMBRE = "Ana Mora", CEDULA = "101110111", PASSWORD = "clave" }).Wait());
+            Environment.SetEnvironmentVariable("PHONE_NETWORK", "off");
+            Load(phone);
+            Assert.Equal(new[] { "No hay Internet Verifique Conexión" }, Host.Toasts);
+            phone.Open("Cerrar Sesión");
+            phone.Tap("LOGIN");
+            phone.Type("txtusuario", "101110111");
+            phone.Type("txtcontrasena", "clave");
+            phone.Tap("Ingresar");
+            Assert.IsType<LordaTro.Views.Frm_CARGA_RUTA_CEDI>(phone.Page);
+        }
+
         static IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
 
         [Fact]

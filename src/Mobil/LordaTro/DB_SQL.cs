@@ -14,17 +14,18 @@ namespace LordaTro.Clases
         public static async Task<bool> SINCRONIZAFLOTASAsync(string RESPONSABLE, Entry mensaje)
         {
             List<Cls_FLOTA> lista = new List<Cls_FLOTA>();
-            string cmdText = "select * from LordaTro_FLOTA where RESPONSABLE = '" + (RESPONSABLE ?? string.Empty).Replace("'", "''") + "'";
+            string cmdText = "select * from LordaTro_FLOTA where RESPONSABLE = @RESPONSABLE";
 
             #region Ejecutamos consulta para obtener la lista de LordaTro_FLOTA de LordaTro
 
-            mensaje.Text = DB_SQL.EJECUTAR_LORDATRO(cmdText);
+            mensaje.Text = DB_SQL.EJECUTAR_LORDATRO(cmdText, Parametro("@RESPONSABLE", RESPONSABLE));
 
             using (SqlConnection con = new SqlConnection(DB_SQL.cadenaConexionLordaTro))
             {
                 con.Open();
                 using (SqlCommand cmd = new SqlCommand(cmdText, con))
                 {
+                    cmd.Parameters.Add(Parametro("@RESPONSABLE", RESPONSABLE));
                     using (SqlDataReader reader = cmd.ExecuteReader())
                     {
                         await App.Database.DeleteTodasFLOTASAsync();
@@ -132,8 +133,6 @@ namespace LordaTro.Clases
         }
         public static async Task<bool> SINCRONIZAUSUARIOSAsync(Entry mensaje)
         {
-            await App.Database.DeleteTodasUSUARIOSAsync();
-
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 List<Cls_USUARIOS> lista = new List<Cls_USUARIOS>();
@@ -148,6 +147,7 @@ namespace LordaTro.Clases
                     {
                         using (SqlDataReader reader = cmd.ExecuteReader())
                         {
+                            await App.Database.DeleteTodasUSUARIOSAsync();
                             while (reader.Read())
                             {
                                 Cls_USUARIOS cliente = new Cls_USUARIOS()
