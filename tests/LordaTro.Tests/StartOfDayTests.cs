@@ -96,6 +96,23 @@ namespace LordaTro.Tests
         }
 
         [Fact]
+        public void J19_a_cedula_written_with_dashes_gets_its_assigned_plate()
+        {
+            var phone = Home(1, () =>
+            {
+                ServerFleet();
+                var usuario = App.Database.Get_USUARIO_SQLITE_Async(0).Result;
+                usuario.CEDULA = "1-1011-0111";
+                App.Database.Update_USUARIO_SQLITE_Async(usuario).Wait();
+            });
+            phone.Tap("INFO INICIAL CILINDROS");
+            phone.Type("TxtBuscarFlota", "CL-150");
+            phone.Tap("Asignar");
+            Assert.Equal("La flota fue asignada correctamente.", Ok(phone));
+            Assert.Equal(new[] { "CL-150" }, phone.Find<Picker>("ComboPlaca").Items);
+        }
+
+        [Fact]
         public void J19_new_plate_page_needs_the_network_then_assigns_and_returns()
         {
             var phone = Home(1, ServerFleet);
@@ -164,7 +181,7 @@ namespace LordaTro.Tests
             phone.Toggle("Nivel de aceite del motor.");
             phone.Toggle("Derrames de aceite.");
             phone.Toggle("Escape Libre.");
-            phone.Type("Observaciones:", "Llanta baja");
+            phone.Type("Observaciones:", "Llanta del conductor's lado");
             phone.Tap("save.png");
             Assert.Equal("El registro se guardo correctamente", Ok(phone));
             Assert.IsType<Frm_Info_Inicial_Cilindros>(phone.Page);
@@ -172,7 +189,7 @@ namespace LordaTro.Tests
             var local = App.Database.GetVerificacion_Instalacion_VehicularAsync().Result;
             Assert.Empty(local);
             var row = TestPhone.Exec("LORDATRO", "SELECT UsuarioIntGrado, Flota, ID_Tipo_verificacion, Placa, Observaciones, Fecha FROM LordaTro_Verificacion_Instalacion_Vehicular").Rows.Single();
-            Assert.Equal(new object[] { "7", 15, "58,96,101", "CL-150", "Llanta baja" }, row.Take(5).ToArray());
+            Assert.Equal(new object[] { "7", 15, "58,96,101", "CL-150", "Llanta del conductor's lado" }, row.Take(5).ToArray());
             Assert.Equal(DateTime.Now.Date, ((DateTime)row[5]).Date);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using LordaTro.Clases;
@@ -478,6 +479,32 @@ namespace LordaTro.Tests
             Assert.Equal(new object[] { "7", "Bomba Uno", 45.5, "Diesel", "CL-100", 5, 120500.0, 3321.0, "Juan Perez", "Ana Mora", "R01" },
                 Visits.Server("SELECT UsuarioIntGrado, Proveedor, CantidadLitros, TipoCombustible, Nplaca, CodigoPlaca, Kilometraje, Maria, Dispensador, Chofer, Ruta FROM LordaTro_Suministro_Combustible_Unidades").Single());
             Assert.Equal(Visits.Hoy.Date, ((DateTime)Visits.Server("SELECT FechaHora FROM LordaTro_Suministro_Combustible_Unidades").Single()[0]).Date);
+        }
+
+        [Fact]
+        public void J77_litres_typed_with_a_decimal_comma_and_a_quoted_note_reach_the_server()
+        {
+            var phone = Visits.Shell("SUMINISTRO COMBUSTIBLE", Catalogos);
+            CultureInfo cultura = null;
+            phone.Run(() => { cultura = CultureInfo.CurrentCulture; CultureInfo.CurrentCulture = new CultureInfo("es-CR"); });
+            try
+            {
+                phone.Type("TxtDispensador", "Juan Perez");
+                phone.Type("TxtRuta", "R01");
+                phone.Pick("ComboFlota", "Camion 5");
+                phone.Pick("ComboProveedor", "Bomba Uno");
+                phone.Type("TxtCantidadLitros", "12,5");
+                phone.Pick("ComboTipoCombustible", "Diesel");
+                phone.Type("TxtKilometraje", "120500");
+                phone.Type("TxtMaria", "3321");
+                phone.Type("TxtObservaciones", "Factura a nombre de 'Transportes Mora'");
+                phone.Tap("guardar");
+                Visits.Alert(phone, "El registro se guardo correctamente");
+            }
+            finally { phone.Run(() => CultureInfo.CurrentCulture = cultura); }
+            Assert.Empty(Visits.Local.GetSuministroCombustibleAsync().Result);
+            Assert.Equal(new object[] { 12.5, "Factura a nombre de 'Transportes Mora'", 120500.0 },
+                Visits.Server("SELECT CantidadLitros, Observaciones, Kilometraje FROM LordaTro_Suministro_Combustible_Unidades").Single());
         }
 
         static void Suministro(DateTime fecha, float litros) => Visits.Local.Save_Suministro_Combustible(new Cls_Suministro_Combustible_Unidades

@@ -180,7 +180,7 @@ namespace LordaTro.Clases
             }
             catch (Exception Ex)
             {
-                return;
+                throw;
             }
 
         }
@@ -279,7 +279,7 @@ namespace LordaTro.Clases
             }
             catch (Exception Ex)
             {
-                return;
+                throw;
             }
 
 
@@ -623,12 +623,13 @@ namespace LordaTro.Clases
         {
 
             var lista = new List<Cls_FLOTA>();
-            string SQLCONSULTA = "SELECT * FROM  ADN_FLOTAS where(RESPONSABLE IN(" + RESPONSABLE + "))AND ELIMINADO =0;";
+            string SQLCONSULTA = "SELECT * FROM  ADN_FLOTAS where(RESPONSABLE IN(@RESPONSABLE))AND ELIMINADO =0;";
             using (SqlConnection conexion = new SqlConnection(cadenaConexion))
             {
                 conexion.Open();
                 using (var comando = new SqlCommand(SQLCONSULTA, conexion))
                 {
+                    comando.Parameters.AddWithValue("@RESPONSABLE", (object)RESPONSABLE ?? string.Empty);
                     using (var reader = comando.ExecuteReader())
                     {
                         while (reader.Read())
@@ -699,14 +700,10 @@ namespace LordaTro.Clases
                 {
                     string conslt = "insert into LordaTro_Verificacion_Instalacion_Vehicular(" +
                        "UsuarioIntGrado, Flota, Fecha, ID_Tipo_verificacion,Placa,Observaciones)" +
-                       "values('" +
-                       DAT.UsuarioIntGrado + "'," +
-                       DAT.Flota + ", '" +
-                       DAT.Fecha.ToString("yyyy-MM-dd HH:mm:ss") + "','" +
-                       DAT.ID_Tipo_verificacion + "','" +
-                       DAT.Placa + "','" +
-                       DAT.Observaciones + "');SELECT SCOPE_IDENTITY();";
-                    if (EJECUTAR_LORDATROScalar(conslt) != -1)
+                       "values(@UsuarioIntGrado,@Flota,@Fecha,@ID_Tipo_verificacion,@Placa,@Observaciones);SELECT SCOPE_IDENTITY();";
+                    if (EJECUTAR_LORDATROScalar(conslt,
+                        Parametro("@UsuarioIntGrado", DAT.UsuarioIntGrado), Parametro("@Flota", DAT.Flota), Parametro("@Fecha", DAT.Fecha.ToString("yyyy-MM-dd HH:mm:ss")),
+                        Parametro("@ID_Tipo_verificacion", DAT.ID_Tipo_verificacion), Parametro("@Placa", DAT.Placa), Parametro("@Observaciones", DAT.Observaciones)) != -1)
                     {
                         await App.Database.PoneProcesado_Verificacion_Instalacion_VehicularAsync(DAT.ID);
                     }
@@ -754,7 +751,7 @@ namespace LordaTro.Clases
         public static List<Cls_PRECIO_PRODUCTOS> ObtenerPRODUCTOS()
         {
             var lista = new List<Cls_PRECIO_PRODUCTOS>();
-            string SQLCONSULTA = "SELECT  CTG_VENDEDORES.CODIGO AS RUTA, CTG_VENDEDORES.NOMBRE AS NOMBRE_RUTA, CTG_VENDEDORES.ID_DIVISION AS CEDI, CTG_DIVISIONES.NOMBRE AS NOMBRE_CEDI, CTG_VENDEDORES.TIPO_FA_TOMZAAPP FROM            CTG_VENDEDORES INNER JOIN CTG_DIVISIONES ON CTG_VENDEDORES.ID_COMPANIA = CTG_DIVISIONES.ID_COMPANIA AND CTG_VENDEDORES.ID_DIVISION = CTG_DIVISIONES.CODIGO WHERE(CTG_VENDEDORES.CODIGO IN (SELECT        ID_VENDEDOR  FROM            PrivetixApp_USUARIOS_RUTAS WHERE(ID_USUARIO = '66'))) AND(CTG_VENDEDORES.ID_COMPANIA = 1)";
+            string SQLCONSULTA = "SELECT CTG_ARTICULOS_PRECIOS.ID_ARTICULO, COALESCE (CTG_ARTICULOS_PRECIOS.MONTO, 0) AS MONTO, COALESCE (CTG_ARTICULOS_PRECIOS.MontoViejo, 0) AS MONTO_VIEJO, CTG_ARTICULOS_PRECIOS.ID_PRECIO, CTG_PRECIOS.NOMBRE AS TIPO_PRECIO, CTG_ARTICULOS.NOMBRE AS NOMBRE_ARTICULO FROM CTG_ARTICULOS_PRECIOS INNER JOIN CTG_PRECIOS ON CTG_ARTICULOS_PRECIOS.ID_COMPANIA = CTG_PRECIOS.ID_COMPANIA AND CTG_ARTICULOS_PRECIOS.ID_PRECIO = CTG_PRECIOS.CODIGO INNER JOIN CTG_ARTICULOS ON CTG_ARTICULOS_PRECIOS.ID_COMPANIA = CTG_ARTICULOS.ID_COMPANIA AND CTG_ARTICULOS_PRECIOS.ID_ARTICULO = CTG_ARTICULOS.CODIGO WHERE (CTG_ARTICULOS_PRECIOS.ID_COMPANIA = 1) AND (CTG_ARTICULOS_PRECIOS.ID_ARTICULO IN ('10libRos', '20libPre', '25libPre', '25libRos', '30libPre', '35libPre', '40libPre', '45libPre', '50libPre', '60libRos', '100libRo', 'Ldegas', 'Kdegas','25LibPrez','25LibRosz','100LibRoz','25InsRosz','CobroRosz','35LibPrez','45LibPrez')) ORDER BY CTG_ARTICULOS_PRECIOS.ID_PRECIO, CTG_ARTICULOS_PRECIOS.ID_ARTICULO";
             using (SqlConnection conexion = new SqlConnection(cadenaConexion))
             {
                 conexion.Open();
@@ -812,22 +809,13 @@ namespace LordaTro.Clases
                 {
                     string conslt = "insert into LordaTro_Suministro_Combustible_Unidades(" +
                         "UsuarioIntGrado, Proveedor, FechaHora, CantidadLitros,TipoCombustible,Observaciones,Nplaca,CodigoPlaca,GPS,Kilometraje,Maria,Dispensador, Chofer, Ruta)" +
-                        "values('" +
-                       DAT.UsuarioIntGrado + "','" +
-                       DAT.Proveedor + "', '" +
-                       DAT.FechaHora + "'," +
-                       DAT.CantidadLitros + ",'" +
-                       DAT.TipoCombustible + "','" +
-                       DAT.Observaciones + "','" +
-                       DAT.Nplaca + "'," +
-                       DAT.CodigoPlaca + ",'" +
-                       DAT.GPS + "'," +
-                       DAT.Kilometraje + "," +
-                       DAT.Maria + ", '" +
-                       DAT.Dispensador + "', '" +
-                        DAT.Chofer + "','" +
-                        DAT.Ruta + "' );SELECT SCOPE_IDENTITY();";
-                    if (EJECUTAR_LORDATROScalar(conslt) != -1)
+                        "values(@UsuarioIntGrado,@Proveedor,@FechaHora,@CantidadLitros,@TipoCombustible,@Observaciones,@Nplaca,@CodigoPlaca,@GPS,@Kilometraje,@Maria,@Dispensador,@Chofer,@Ruta);SELECT SCOPE_IDENTITY();";
+                    if (EJECUTAR_LORDATROScalar(conslt,
+                        Parametro("@UsuarioIntGrado", DAT.UsuarioIntGrado), Parametro("@Proveedor", DAT.Proveedor), Parametro("@FechaHora", DAT.FechaHora),
+                        Parametro("@CantidadLitros", (decimal)DAT.CantidadLitros), Parametro("@TipoCombustible", DAT.TipoCombustible), Parametro("@Observaciones", DAT.Observaciones),
+                        Parametro("@Nplaca", DAT.Nplaca), Parametro("@CodigoPlaca", DAT.CodigoPlaca), Parametro("@GPS", DAT.GPS),
+                        Parametro("@Kilometraje", (decimal)DAT.Kilometraje), Parametro("@Maria", (decimal)DAT.Maria), Parametro("@Dispensador", DAT.Dispensador),
+                        Parametro("@Chofer", DAT.Chofer), Parametro("@Ruta", DAT.Ruta)) != -1)
                     {
                         await App.Database.PoneProcesadoSuministroCombustibleAsync(DAT.ID);
                     }
@@ -1010,15 +998,11 @@ namespace LordaTro.Clases
             {
                 foreach (Cls_Archivos_Adjuntos DAT in adjuntos)
                 {
-                    string conslt = "insert into LordaTro_imagenes values('" + Convert.ToBase64String(DAT.Imagen) +
-                        "','" + App.Database.GetAdjustedDateTime().ToString("yyyy-MM-dd HH:mm:ss") + "','"
-                        + "','"
-                        + DAT.CodigoNube + "','"
-                        + DAT.Tipo + "','"
-                        + App.UsuarioActualApp.IDUSUARIOINTEGRADO +
-                        "');SELECT SCOPE_IDENTITY();";
+                    string conslt = "insert into LordaTro_imagenes values(@ArchivoFoto,@FechaGeneracion,'',@Referencia,@Tipo,@Usuario);SELECT SCOPE_IDENTITY();";
 
-                    if (EJECUTAR_LORDATROScalar(conslt) != -1)
+                    if (EJECUTAR_LORDATROScalar(conslt,
+                        Parametro("@ArchivoFoto", Convert.ToBase64String(DAT.Imagen)), Parametro("@FechaGeneracion", App.Database.GetAdjustedDateTime().ToString("yyyy-MM-dd HH:mm:ss")),
+                        Parametro("@Referencia", DAT.CodigoNube.ToString()), Parametro("@Tipo", DAT.Tipo), Parametro("@Usuario", App.UsuarioActualApp.IDUSUARIOINTEGRADO)) != -1)
                     {
                         await App.Database.PoneProcesadoAdjuntolAsync(DAT.ID);
                     }
@@ -1033,13 +1017,10 @@ namespace LordaTro.Clases
             
             string conslt = "insert into LordaTro_Bitacora_Sincronizacion(" +
                 "UsuarioIntGrado,IdRutaIntegrado,IdDispositivo, Fecha, Tipo)" +
-                "values('" +
-                b.UsuarioIntGrado+ "','" +
-                b.IdRutaIntegrado+ "','" +
-                b.IdDispositivo+ "','" +  
-                b.Fecha.ToString("yyyy-MM-dd HH:mm:ss") + "','" +
-                b.Tipo+ "');SELECT SCOPE_IDENTITY();";                    
-            EJECUTAR_LORDATROScalar(conslt);
+                "values(@UsuarioIntGrado,@IdRutaIntegrado,@IdDispositivo,@Fecha,@Tipo);SELECT SCOPE_IDENTITY();";
+            EJECUTAR_LORDATROScalar(conslt,
+                Parametro("@UsuarioIntGrado", b.UsuarioIntGrado), Parametro("@IdRutaIntegrado", b.IdRutaIntegrado), Parametro("@IdDispositivo", b.IdDispositivo),
+                Parametro("@Fecha", b.Fecha.ToString("yyyy-MM-dd HH:mm:ss")), Parametro("@Tipo", b.Tipo));
             return;
 
         }
