@@ -128,7 +128,7 @@ namespace LordaTro.Views
 
             if (yesno == true)
             {
-                await App.Database.DeleteTodasUSUARIOSAsync();
+                if (Connectivity.NetworkAccess == NetworkAccess.Internet) await App.Database.DeleteTodasUSUARIOSAsync();
                 cargando.IsVisible = true;
                 
                 try

@@ -64,12 +64,13 @@ namespace LordaTro.Tests
         }
 
         [Fact]
-        public void J2_offline_says_there_is_no_internet()
+        public void J2_offline_says_there_is_no_internet_and_keeps_the_users()
         {
-            var phone = TestPhone.Start(() => Device(true));
+            var phone = TestPhone.Start(() => { ServerUsers(); Device(true); });
             Environment.SetEnvironmentVariable("PHONE_NETWORK", "off");
             SyncUsers(phone);
             Assert.Equal("No hay Internet Verifique Conexión", Host.Toasts.Last());
+            Assert.Equal(new[] { "101110111" }, App.Database.GetUSUARIOSAsync().Result.Select(u => u.CEDULA));
         }
 
         [Fact]
