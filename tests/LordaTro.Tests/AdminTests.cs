@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Text;
 using DevExpress.XamarinForms.DataGrid;
 using LordaTro.Clases;
 using LordaTro.Views;
@@ -48,6 +50,7 @@ namespace LordaTro.Tests
 
             Unlock(phone);
             Assert.True(phone.Find<Button>("borrar todo").IsVisible);
+            Assert.Equal(-1, File.ReadAllBytes(typeof(App).Assembly.Location).AsSpan().IndexOf(Encoding.Unicode.GetBytes("SUPPORT_PASSWORD_PLACEHOLDER")));
         }
 
         [Fact]

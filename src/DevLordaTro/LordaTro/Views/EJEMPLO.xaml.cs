@@ -1,4 +1,6 @@
 using System;
+using System.Security.Cryptography;
+using System.Text;
 using LordaTro.Clases;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
@@ -69,7 +71,9 @@ namespace LordaTro.Views
 
         async void BtnMostrar(object sender, EventArgs e)
         {
-            if (txtContrasena.Text == "SUPPORT_PASSWORD_PLACEHOLDER")
+            // Se compara el SHA-256 de lo escrito con el de la contraseña de soporte
+            using (var sha = SHA256.Create())
+            if (BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(txtContrasena.Text ?? ""))).Replace("-", "") == "734CAF802B2C7F03DF9740DEBCCA2BE9ECAAF823FE306BB6A1748F0CA8FAD919")
             {
                 menu.IsVisible = true;
             }
