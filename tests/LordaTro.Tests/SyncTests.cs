@@ -188,6 +188,19 @@ namespace LordaTro.Tests
             Assert.Equal("Sincronización completa", Server("SELECT Tipo FROM LordaTro_Bitacora_Sincronizacion"));
         }
 
+        /// <summary>The clients and routes an earlier load left on the phone.</summary>
+        static void LocalCopies()
+        {
+            Local.SaveCLIENTESAsync(new Cls_CLIENTES { CODIGO = "2001", NOMBRE = "Copia local" }).Wait();
+            Local.SaveRUTASAsync(new Cls_RUTAS { CODIGORUTA = "R01", NOMBRERUTA = "Ruta Norte" }).Wait();
+        }
+
+        static void LocalCopiesKept()
+        {
+            Assert.Equal("Copia local", Local.GetCLIENTESAsync().Result.Single().NOMBRE);
+            Assert.Equal("Ruta Norte", Local.GetRUTASAsync().Result.Single().NOMBRERUTA);
+        }
+
         [Fact]
         public void J52_names_with_a_quote_and_amounts_with_a_fraction_under_a_decimal_comma_culture_reach_the_server()
         {
@@ -236,16 +249,34 @@ namespace LordaTro.Tests
         [Fact]
         public void J51_J52_offline_each_sync_shows_its_toast_and_nothing_moves()
         {
-            var phone = SyncPage(() => { ServerCatalogs(); PendingRows(); });
+            var phone = SyncPage(() => { ServerCatalogs(); PendingRows(); LocalCopies(); });
             Environment.SetEnvironmentVariable("PHONE_NETWORK", "off");
             Load(phone);
             Assert.Equal(new[] { "No hay Internet Verifique Conexión" }, Host.Toasts);
             Assert.Empty(Local.GetPRECIOAsync().Result);
+            LocalCopiesKept();
 
             Confirm(phone, "Enviar Datos", "Desea Enviar datos ");
-            Assert.Equal(12, Host.Toasts.Count(t => t == "No hay Internet Verifique Conexión"));
+            Assert.Equal(2, Host.Toasts.Count(t => t == "No hay Internet Verifique Conexión"));
             Assert.All(Pending(), n => Assert.Equal(1, n));
             Assert.All(UploadTables, t => Assert.Equal(0L, Convert.ToInt64(Server("SELECT COUNT(*) FROM " + t))));
+
+            phone.Run(() => { foreach (var b in All(phone.Page).OfType<Button>()) b.IsVisible = true; });
+            Confirm(phone, "Enviar Iniciales", "Desea Enviar los Datos Iniciales");
+            Assert.Null(phone.Alert);
+            Assert.Equal(3, Host.Toasts.Count);
+        }
+
+        [Theory]
+        [InlineData("INTGRADO", "SEG_USUARIOS")]
+        [InlineData("LORDATRO", "LordaTro_Validar_Dispositivo")]
+        public void J51_a_server_failure_at_the_checks_stops_the_load_and_keeps_the_clients_and_routes(string catalogo, string tabla)
+        {
+            var phone = SyncPage(() => { LocalCopies(); TestPhone.Exec(catalogo, "DROP TABLE " + tabla); });
+            Load(phone);
+            Assert.Null(phone.Alert);
+            LocalCopiesKept();
+            Assert.Equal("R01", Local.Get_USUARIO_SQLITE_Async(0).Result.RUTA);
         }
 
         [Fact]

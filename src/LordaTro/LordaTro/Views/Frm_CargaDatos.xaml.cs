@@ -143,7 +143,7 @@ namespace LordaTro.Views
            
             if (await DisplayAlert("Pregunta?", "Desea Enviar los Datos Iniciales", "si", "No"))
             {
-                await DB_SQL.Escribe_Info_Inicial_SQL(mensaje);
+                if (!await DB_SQL.Escribe_Info_Inicial_SQL(mensaje)) { await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000); return; }
                 await DisplayAlert("Alert", "Sincronizo correctamente", "OK");
             }
         }
@@ -160,12 +160,15 @@ namespace LordaTro.Views
                 cargando.IsVisible = true;
 
 
+                // Copia local de clientes y rutas, se restaura si la carga se detiene sin servidor
+                var ClientesLocales = await App.Database.GetCLIENTESAsync();
+                var RutasLocales = await App.Database.GetRUTASAsync();
                 await App.Database.DeleteTodasCLIENTESAsync();
                 await App.Database.DeleteTodasRUTASAsync();
 
 
                 // Verifica que el usuario sea correcto
-               
+                try {
                 if (DB_SQL.ObtenerUsuarioValido(App.UsuarioActualApp.IDUSUARIOINTEGRADO).Count == 0) {
                     
                     App.UsuarioActualApp.RUTA = "-1";
@@ -187,7 +190,6 @@ namespace LordaTro.Views
 
 
                 //Verificar que el dispositivo esté validado
-                try {
                    string VarDispositivo = CrossDeviceInfo.Current.Id;
 
                    string VarMarca = DeviceInfo.Manufacturer;
@@ -247,6 +249,8 @@ namespace LordaTro.Views
                     }
                 }
                 catch {
+                    foreach (var cliente in ClientesLocales) await App.Database.SincronizaCLIENTESAsync(cliente);
+                    foreach (var ruta in RutasLocales) await App.Database.SincronizaRUTASAsync(ruta);
                     this.IsEnabled = true;
                     cargando.IsVisible = false;
                     return;
@@ -259,7 +263,12 @@ namespace LordaTro.Views
 
 
                 bool instanciaI = await DB_SQL.SINCRONIZAUSUARIOSAsync(mensaje);
-                if (!instanciaI) { await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000); cargando.IsVisible = false; this.IsEnabled = true; return; }
+                if (!instanciaI)
+                {
+                    foreach (var cliente in ClientesLocales) await App.Database.SincronizaCLIENTESAsync(cliente);
+                    foreach (var ruta in RutasLocales) await App.Database.SincronizaRUTASAsync(ruta);
+                    await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000); cargando.IsVisible = false; this.IsEnabled = true; return;
+                }
 
             
        
@@ -325,7 +334,7 @@ namespace LordaTro.Views
                 this.IsEnabled = false;
 
                 bool instanciaSQL = await DB_SQL.Escribe_Encabezado_Factura_SQL(mensaje);
-                if (!instanciaSQL) { await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000); }
+                if (!instanciaSQL) { await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000); cargando.IsVisible = false; this.IsEnabled = true; return; }
                 else
                 {
                     DB_SQL.Escribe_Bitacora(new Cls_Bitacora_Sincronizacion { Fecha = DateTime.Now, UsuarioIntGrado = App.UsuarioActualApp.IDUSUARIOINTEGRADO, IdRutaIntegrado = App.UsuarioActualApp.RUTA, IdDispositivo = App.UsuarioActualApp.IDDispositivo, Tipo = "Sincronización completa"});
