@@ -132,6 +132,12 @@ namespace LordaTro.Views
                 return;
             }
 
+            if (ItemsDetalles.Count <= 0)
+            {
+                await DisplayAlert("Alert", "Debe ingresar (Cambios/Recargas).", "OK");
+                return;
+            }
+
             await App.Database.SaveRegistroCambiosAsync(Detalle);
 
             Cls_Archivos_Adjuntos Adj = new Cls_Archivos_Adjuntos();
@@ -157,7 +163,11 @@ namespace LordaTro.Views
                     await App.Database.SaveDetallesRegistroCambiosAsync(item);
                 }
             }
-            catch { }
+            catch
+            {
+                await DisplayAlert("Alert", "No se pudo guardar el detalle del registro.", "OK");
+                return;
+            }
 
             if (await DB_SQL.Escribe_Cambios(mensaje) == false)
             {

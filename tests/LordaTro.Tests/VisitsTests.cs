@@ -195,6 +195,12 @@ namespace LordaTro.Tests
             Assert.Equal(("N/A", false), (phone.Find<Picker>("pickerStatus").SelectedItem, phone.Find<Picker>("pickerStatus").IsEnabled));
             phone.Back();
             Assert.Empty(phone.Find<ListView>("lsvDetalle").Rows);
+            phone.Tap("ubicacion.png");
+            phone.Sign();
+            phone.Tap("guardar");
+            Visits.Alert(phone, "Debe ingresar (Cambios/Recargas).");
+            Assert.Empty(Visits.Local.GetCambiosAsync().Result);
+            Assert.Empty(Visits.Server("SELECT ID FROM LordaTro_Registro_cambios"));
 
             phone.Pick("CambiosRecargas", "Regalia Gas");
             Linea(phone, "25 lb", null, "1");
@@ -221,6 +227,9 @@ namespace LordaTro.Tests
 
             phone.Select("lsvDetalle", "1");
             Assert.IsType<Frm_Consulta_Registro_Cambios_Detalles>(phone.Page);
+            phone.Back();
+            phone.Select("lsvDetalle", "1");
+            Assert.IsType<Frm_Consulta_Registro_Cambios_Detalles>(phone.Page);
             Assert.Equal("Tipo Cilindros: Cambios | Capacidad: 25 lb | Status: Vacío | Cantidad: 2", Phone.RowText(phone.Find<ListView>("lsvDetalle").Rows.Single()));
             phone.Tap("imprimir.png");
             Assert.Contains("Cliente: C001 Pulperia Uno\n********************************\nCambios\n  25 lb Vacío: 2\n", Visits.Printed);
@@ -233,6 +242,7 @@ namespace LordaTro.Tests
             Environment.SetEnvironmentVariable("PHONE_NETWORK", "off");
             phone.Tap("Procesar");
             Assert.Equal("No hay Internet Verifique Conexión", Host.Toasts.Single());
+            Assert.DoesNotContain("(working...)", phone.Screen());
             Assert.Single(Visits.Local.GetCambiosAsync().Result);
 
             Environment.SetEnvironmentVariable("PHONE_NETWORK", "on");

@@ -54,6 +54,7 @@ namespace LordaTro.Views
             if (!envio)
             {
                 await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000);
+                cargando.IsVisible = false;
                 this.IsEnabled = true;
             }
             else
@@ -79,7 +80,9 @@ namespace LordaTro.Views
 
         void lsvDetalle_ItemSelected(System.Object sender, Xamarin.Forms.SelectedItemChangedEventArgs e)
         {
+            if (e.SelectedItem == null) return;
             NavegarDetalle(e.SelectedItem as Cls_Registro_cambios);
+            lsvDetalle.SelectedItem = null;
         }
 
         async void ClickBorrarCambio(System.Object sender, System.EventArgs e)
