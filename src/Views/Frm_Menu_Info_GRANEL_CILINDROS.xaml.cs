@@ -134,13 +134,9 @@ namespace LordaTro.Views
         {
             if (await DisplayAlert("Pregunta?", "Desea sincronizar ", "si", "No"))
             {
-                var detalle = (Cls_Info_Inicial_Cilindros_Granel)BindingContext;
+                await DB_SQL.Escribe_Info_Inicial_SQL(mensaje);
 
-               
-
-                await App.Database.DeleteTodas_INFO_INICIAL_Async(detalle);
-
-                this.lsvDetalle.ItemsSource = await App.Database.Get_INFO_INICIAL_Async();
+                this.lsvDetalle.ItemsSource = await App.Database.DevuelveUltimoInfoInicial(App.Database.GetAdjustedDateTime(), txtTipo.Text);
             }
 
         }

@@ -72,7 +72,7 @@ namespace LordaTro.Tests
         }
 
         [Fact]
-        public void J15_J16_start_of_day_rows_are_deleted_one_or_all()
+        public void J15_J16_start_of_day_rows_are_deleted_one_or_all_and_sent_by_sincronizar()
         {
             var phone = TestPhone.Start(() =>
             {
@@ -88,6 +88,13 @@ namespace LordaTro.Tests
             phone.Select("lsvDetalle", "CL-200");
             phone.Answer("si");
             Assert.Equal(new[] { "CL-100", "CL-300" }, App.Database.Get_INFO_INICIAL_Async().Result.Select(r => r.Nplaca));
+
+            phone.Tap("SINCRONIZAR");
+            Assert.Equal("Desea sincronizar ", phone.Alert());
+            phone.Answer("si");
+            Assert.Equal(new[] { "CL-100", "CL-300" }, TestPhone.Exec("LORDATRO", "SELECT Nplaca FROM LordaTro_Info_Inicial_Cilindros_Granel ORDER BY Nplaca").Rows.Select(r => r[0]));
+            Assert.Equal(2, phone.Find<ListView>("lsvDetalle").Rows.Count);
+            Assert.Empty(App.Database.GetInfoInicialSinProcesarAsync().Result);
 
             phone.Tap("BORRAR INFO INICIAL");
             phone.Answer("si");
