@@ -544,6 +544,7 @@ namespace LordaTro.Tests
             phone.Type("txt20Mil", "2");
             phone.Type("txt100", "3");
             phone.Type("txt5", "1");
+            phone.Type("txt500", "");
             phone.Tap("Guardar desglose");
             Assert.Equal("El registro se guardo correctamente", phone.Alert());
             phone.Answer("OK");

@@ -74,34 +74,34 @@ namespace LordaTro.Views
             Detalle.Fecha = App.Database.GetAdjustedDateTime();
             Detalle.UsuarioIntgrado = VarID_UsuarioIntegrado;
 
-            Detalle.V5 = txt5.Value.Value;
-            Detalle.V10 = txt10.Value.Value;
-            Detalle.V25 = txt25.Value.Value;
-            Detalle.V50 = txt50.Value.Value;
-            Detalle.V100 = txt100.Value.Value;
-            Detalle.V500 = txt500.Value.Value;
-            Detalle.VMIL = txtMil.Value.Value;
-            Detalle.V2MIL = txt2Mil.Value.Value;
-            Detalle.V5MIL = txt5Mil.Value.Value;
-            Detalle.V10MIL = txt10Mil.Value.Value;
-            Detalle.V20MIL = txt20Mil.Value.Value;
-            Detalle.V50MIL = txt50Mil.Value.Value;
+            Detalle.V5 = txt5.Value.GetValueOrDefault();
+            Detalle.V10 = txt10.Value.GetValueOrDefault();
+            Detalle.V25 = txt25.Value.GetValueOrDefault();
+            Detalle.V50 = txt50.Value.GetValueOrDefault();
+            Detalle.V100 = txt100.Value.GetValueOrDefault();
+            Detalle.V500 = txt500.Value.GetValueOrDefault();
+            Detalle.VMIL = txtMil.Value.GetValueOrDefault();
+            Detalle.V2MIL = txt2Mil.Value.GetValueOrDefault();
+            Detalle.V5MIL = txt5Mil.Value.GetValueOrDefault();
+            Detalle.V10MIL = txt10Mil.Value.GetValueOrDefault();
+            Detalle.V20MIL = txt20Mil.Value.GetValueOrDefault();
+            Detalle.V50MIL = txt50Mil.Value.GetValueOrDefault();
 
             //kmFinal
             Detalle.KMFinal = float.Parse(TxtKmFinal.Text);
 
-            decimal Valor05 = txt5.Value.Value * 5;
-            decimal Valor10 = txt10.Value.Value * 10;
-            decimal Valor25 = txt25.Value.Value * 25;
-            decimal Valor50 = txt50.Value.Value * 50;
-            decimal Valor100 = txt100.Value.Value * 100;
-            decimal Valor500 = txt500.Value.Value * 500;
-            decimal ValorM = txtMil.Value.Value * 1000;
-            decimal Valor2M = txt2Mil.Value.Value * 2000;
-            decimal Valor5M = txt5Mil.Value.Value * 5000;
-            decimal Valor10M = txt10Mil.Value.Value * 10000;
-            decimal Valor20M = txt20Mil.Value.Value * 20000;
-            decimal Valor50M = txt50Mil.Value.Value * 50000;
+            decimal Valor05 = txt5.Value.GetValueOrDefault() * 5;
+            decimal Valor10 = txt10.Value.GetValueOrDefault() * 10;
+            decimal Valor25 = txt25.Value.GetValueOrDefault() * 25;
+            decimal Valor50 = txt50.Value.GetValueOrDefault() * 50;
+            decimal Valor100 = txt100.Value.GetValueOrDefault() * 100;
+            decimal Valor500 = txt500.Value.GetValueOrDefault() * 500;
+            decimal ValorM = txtMil.Value.GetValueOrDefault() * 1000;
+            decimal Valor2M = txt2Mil.Value.GetValueOrDefault() * 2000;
+            decimal Valor5M = txt5Mil.Value.GetValueOrDefault() * 5000;
+            decimal Valor10M = txt10Mil.Value.GetValueOrDefault() * 10000;
+            decimal Valor20M = txt20Mil.Value.GetValueOrDefault() * 20000;
+            decimal Valor50M = txt50Mil.Value.GetValueOrDefault() * 50000;
 
            
 
