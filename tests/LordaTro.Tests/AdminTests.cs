@@ -161,6 +161,10 @@ namespace LordaTro.Tests
             Assert.Equal((" 9.93", " -84.08"), (phone.Find<Label>("latitud").Text, phone.Find<Label>("longitud").Text));
             phone.Tap("Open Maps");
             Assert.Equal("map 9.93,-84.08", Host.Opened.Last());
+
+            Environment.SetEnvironmentVariable("PHONE_GPS", "off");
+            phone.Tap("geolocalizacion");
+            Assert.Equal("Ubicación no válida", phone.Alert());
         }
 
         [Fact]

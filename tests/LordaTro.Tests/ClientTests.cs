@@ -120,6 +120,34 @@ namespace LordaTro.Tests
             Assert.DoesNotContain("C004", App.Database.GetListaClientesSAsync().Result.Select(c => c.CODIGO));
         }
 
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void J25_without_a_fix_the_clients_position_is_kept_and_the_user_is_told(int tipoFactura)
+        {
+            var phone = OpenMenu(tipoFactura, () => { LocalClients(); ServerClients(); Environment.SetEnvironmentVariable("PHONE_GPS", "off"); });
+            PickClient(phone, "C001");
+            phone.Tap("ubicacion.png");
+            phone.Answer("si");
+            Assert.Equal("Ubicación no válida", phone.Alert());
+            Assert.Equal(Near, TestPhone.Exec("INTGRADO", "SELECT CoordenadasGPS FROM CTG_CLIENTES WHERE CODIGO='C001'").Rows[0][0]);
+        }
+
+        [Fact]
+        public void J24_J26_a_scanned_client_missing_on_the_phone_is_asked_for_before_the_map_an_invoice_or_a_discharge()
+        {
+            var phone = OpenMenu(2);
+            phone.Tap("qr.png");
+            phone.Scan("{\"tipo\":\"CLIENTE\",\"id\":2,\"codigo\":\"C002\",\"ruta\":\"R01\",\"nombre\":\"Hotel Dos\"}");
+            foreach (var button in new[] { "go.png", "Facturar Granel", "valvula.png" })
+            {
+                phone.Tap(button);
+                Assert.Equal("Seleccionar Cliente", phone.Alert());
+                phone.Answer("OK");
+            }
+            Assert.IsType<Frm_Menu_Granel>(phone.Page);
+        }
+
         [Fact]
         public void J26_go_opens_the_map_at_the_clients_position()
         {

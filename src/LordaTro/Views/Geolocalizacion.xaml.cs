@@ -40,6 +40,8 @@ namespace LordaTro.Views
                 if(location == null)
                 {
                     LabelLocation.Text = "no GPS";
+                    await DisplayAlert("Alert", "Ubicación no válida", "OK");
+                    return;
                 }
                 else
                 {
@@ -49,8 +51,9 @@ namespace LordaTro.Views
                 longitud.Text = string.Format(" {0}", location.Longitude);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("Error", "Error al obtener la ubicación: " + ex.Message, "OK");
             }
         }
 

@@ -65,7 +65,7 @@ namespace LordaTro.Views
         }
         protected async void btnFact(object sender, EventArgs e)
         {
-            if (txtcodigo.Text == null)
+            if (txtcodigo.Text == null || (await App.Database.DevuelveCliente(txtcodigo.Text)).Count() == 0)
             {
                 await DisplayAlert("Alert", "Seleccionar Cliente", "OK");
             }
@@ -88,7 +88,7 @@ namespace LordaTro.Views
 
         protected async void btnCarburacion(object sender, EventArgs e)
         {
-            if (txtcodigo.Text == null)
+            if (txtcodigo.Text == null || (await App.Database.DevuelveCliente(txtcodigo.Text)).Count() == 0)
             {
                 await DisplayAlert("Alert", "Seleccionar Cliente", "OK");
             }
@@ -198,6 +198,8 @@ namespace LordaTro.Views
                     {
                         texto = "no GPS";
                         TxtGPS.Text = texto;
+                        await DisplayAlert("Alert", "Ubicación no válida", "OK");
+                        return;
 
                     }
                     else
@@ -206,8 +208,10 @@ namespace LordaTro.Views
                         TxtGPS.Text = texto;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    await DisplayAlert("Error", "Error al obtener la ubicación: " + ex.Message, "OK");
+                    return;
                 }
                 DB_SQL.ActualizaGPScliente(xcliente, TxtGPS.Text);
                 string xruta = App.UsuarioActualApp.RUTA;
@@ -298,6 +302,11 @@ namespace LordaTro.Views
             }
             var l = await App.Database.DevuelveCliente(txtcodigo.Text);
 
+            if (l.Count() == 0)
+            {
+                await DisplayAlert("Alert", "Seleccionar Cliente", "OK");
+                return;
+            }
             ClienteActual = l[0];
 
 
@@ -325,7 +334,7 @@ namespace LordaTro.Views
 
         private async void btnDescargaDirecta(object sender, EventArgs e)
         {
-            if (txtcodigo.Text == null)
+            if (txtcodigo.Text == null || (await App.Database.DevuelveCliente(txtcodigo.Text)).Count() == 0)
             {
                 await DisplayAlert("Alert", "Seleccionar Cliente", "OK");
             }
@@ -344,7 +353,7 @@ namespace LordaTro.Views
 
         private async void btnCentroComercial(object sender, EventArgs e)
         {
-            if (txtcodigo.Text == null)
+            if (txtcodigo.Text == null || (await App.Database.DevuelveCliente(txtcodigo.Text)).Count() == 0)
             {
                 await DisplayAlert("Alert", "Seleccionar Cliente", "OK");
             }
@@ -364,7 +373,7 @@ namespace LordaTro.Views
 
         private async void btnSuperGas(object sender, EventArgs e)
         {
-            if (txtcodigo.Text == null)
+            if (txtcodigo.Text == null || (await App.Database.DevuelveCliente(txtcodigo.Text)).Count() == 0)
             {
                 await DisplayAlert("Alert", "Seleccionar Cliente", "OK");
             }

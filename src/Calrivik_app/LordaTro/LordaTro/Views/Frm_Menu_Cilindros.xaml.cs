@@ -174,6 +174,8 @@ namespace LordaTro.Views
                     {
                         VarURL = "no GPS";
                         TxtGPS.Text = VarURL;
+                        await DisplayAlert("Alert", "Ubicación no válida", "OK");
+                        return;
                     }
                     else
                     {
@@ -181,7 +183,11 @@ namespace LordaTro.Views
                         TxtGPS.Text = VarURL;
                     }
                 }
-                catch (Exception) { }
+                catch (Exception ex)
+                {
+                    await DisplayAlert("Error", "Error al obtener la ubicación: " + ex.Message, "OK");
+                    return;
+                }
                 LordaTro.Clases.DB_SQL.ActualizaGPScliente(VarCodigo, TxtGPS.Text);
                 string VarRuta = App.UsuarioActualApp.RUTA;
                 await Clases.DB_SQL.EscribeClientesPorRutaLite(mensaje, VarRuta);
