@@ -818,16 +818,21 @@ namespace LordaTro.Views
 
             if (Porcentajes.IsVisible == true)
             {
-                if (PInicial.Text == null)
+                if (!int.TryParse(PInicial.Text, out _))
                 {
                     await DisplayAlert("Alert", "Debe ingresar el porcentaje inicial del tanque.", "OK");
                     return;
                 }
-                else if (PFinal.Text == null)
+                else if (!int.TryParse(PFinal.Text, out _))
                 {
                     await DisplayAlert("Alert", "Debe ingresar el porcentaje final del tanque.", "OK");
                     return;
                 }
+            }
+            if (App.UsuarioActualApp.IMPRESORA == null)
+            {
+                await DisplayAlert("error", "No ha seleccionado la impresora", "OK");
+                return;
             }
             //*--------- doble clic
             if (EstoyProcesando == true)

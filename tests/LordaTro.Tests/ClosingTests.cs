@@ -160,6 +160,9 @@ namespace LordaTro.Tests
             Assert.Equal("Debe ingresar Motivo.", Save());
             phone.Type("txtMotivo", "Urgencia");
             Assert.Equal("Debe ingresar serie del tanque.", Save());
+            phone.Pick("ComboCilindros", "TS-500");
+            phone.Type("TxtFinal", "6O");
+            Assert.Equal("Debe ingresar Lectura Final.", Save());
             Assert.Empty(App.Database.GetDescargaSinProcesarAsync().Result);
             Assert.True(phone.Find<Button>("DescargaGenerar").IsEnabled);
         }

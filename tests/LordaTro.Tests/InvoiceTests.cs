@@ -197,6 +197,10 @@ namespace LordaTro.Tests
             phone.Tap("GUARDAR");
             Assert.Equal("Debe ingresar el porcentaje inicial del tanque.", phone.Alert());
             phone.Answer("OK");
+            phone.Type("PInicial", "20.5");
+            phone.Tap("GUARDAR");
+            Assert.Equal("Debe ingresar el porcentaje inicial del tanque.", phone.Alert());
+            phone.Answer("OK");
             phone.Type("PInicial", "20");
             phone.Tap("GUARDAR");
             Assert.Equal("Debe ingresar el porcentaje final del tanque.", phone.Alert());
@@ -227,6 +231,7 @@ namespace LordaTro.Tests
             Assert.Empty(App.Database.GetENCABEZADOAsync().Result);
             phone.Tap("GUARDAR");
             Assert.Equal("10,500.00", phone.Find<Label>("total").Text);
+            phone.Type("TxtEfectivo", "500");
 
             phone.Tap("Nuevo Banco");
             Assert.IsType<Frm_Nuevo_Banco>(phone.Page);
@@ -235,8 +240,8 @@ namespace LordaTro.Tests
             phone.Tap("Guardar");
             Assert.IsType<Frm_FORMA_DE_PAGO>(phone.Page);
             Assert.Equal(new[] { "Banco Uno", "Banco Siete" }, phone.Find<Picker>("ComboBANCO2").Items);
+            Assert.Equal("10,000.00", phone.Find<Label>("SalTotal").Text);
 
-            phone.Type("TxtEfectivo", "500");
             phone.Pick("ComboBANCO2", "Banco Siete");
             phone.Type("MontoTransferencia", "9000");
             phone.Type("ReferenciaTransferencia", "778899");
@@ -334,6 +339,10 @@ namespace LordaTro.Tests
             phone.Tap("Guardar");
             phone.Tap("Q10R");
             Assert.Equal("40", phone.Find<Entry>("txtDescuento").Text);
+            phone.Type("txtDescuento", "");
+            phone.Tap("Guardar");
+            Assert.Equal("Valor invalido.", phone.Alert());
+            phone.Answer("OK");
             phone.Type("txtDescuento", "0");
             phone.Type("txtcantidad", "1");
             phone.Tap("Guardar");

@@ -49,7 +49,12 @@ namespace LordaTro.Views
         async void OnSaveButtonClicked(object sender, EventArgs e)
         {
             var detalle = ((LordaTro.Clases.Cls_DETALLE_FACTURA)BindingContext);
-            detalle.DESCUENTONOMINAL = Double.Parse(txtDescuento.Text);
+            if (!Double.TryParse(txtDescuento.Text, out double descuento))
+            {
+                await DisplayAlert("Alert", "Valor invalido.", "OK");
+                return;
+            }
+            detalle.DESCUENTONOMINAL = descuento;
             if (SwitchCambioPrecio.IsToggled)
             {
                 detalle.PRECIOVENTA = Double.Parse(txtprecioViejo.Text) - Double.Parse(txtDescuento.Text) ;

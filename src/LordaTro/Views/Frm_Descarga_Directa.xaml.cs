@@ -231,22 +231,22 @@ namespace LordaTro.Views
             Cls_Descarga_Directa Detalle = new Cls_Descarga_Directa();
 
 
-            if (string.IsNullOrWhiteSpace(TxtInicial.Text))
+            if (!decimal.TryParse(TxtInicial.Text, out _))
             {
                 await DisplayAlert("Alert", "Debe ingresar Lectura Inicial.", "OK");
                 return;
             }
-            if (string.IsNullOrWhiteSpace(TxtFinal.Text))
+            if (!decimal.TryParse(TxtFinal.Text, out _))
             {
                 await DisplayAlert("Alert", "Debe ingresar Lectura Final.", "OK");
                 return;
             }
-            if (string.IsNullOrWhiteSpace(TxtPorcentajeInicial.Text))
+            if (!decimal.TryParse(TxtPorcentajeInicial.Text, out _))
             {
                 await DisplayAlert("Alert", "Debe ingresar Porcentaje Inicial.", "OK");
                 return;
             }
-            if (string.IsNullOrWhiteSpace(TxtPorcentajeFinal.Text))
+            if (!decimal.TryParse(TxtPorcentajeFinal.Text, out _))
             {
                 await DisplayAlert("Alert", "Debe ingresar Porcentaje Final.", "OK");
                 return;
@@ -276,6 +276,12 @@ namespace LordaTro.Views
                     return;
 
                 }
+            }
+
+            if (App.UsuarioActualApp.IMPRESORA == null)
+            {
+                await DisplayAlert("error", "No ha seleccionado la impresora", "OK");
+                return;
             }
 
             this.IsEnabled = false;

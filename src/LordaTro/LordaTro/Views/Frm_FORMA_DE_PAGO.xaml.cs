@@ -24,8 +24,7 @@ namespace LordaTro.Views
 
         protected override async void OnAppearing()
         {
-            double saldo = double.Parse(total.Text);
-            this.SalTotal.Text = saldo.ToString("n2");
+            SaldoTotal();
 
             this.ComboBANCO.ItemsSource = await App.Database.GetListaBancosSAsync();
             this.ComboBANCO2.ItemsSource = await App.Database.GetListaBancosSAsync();
