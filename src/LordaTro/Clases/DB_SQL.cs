@@ -629,7 +629,7 @@ namespace LordaTro.Clases
                 conexion.Open();
                 using (var comando = new SqlCommand(SQLCONSULTA, conexion))
                 {
-                    comando.Parameters.AddWithValue("@RESPONSABLE", (object)RESPONSABLE ?? string.Empty);
+                    comando.Parameters.Add(Parametro("@RESPONSABLE", RESPONSABLE));
                     using (var reader = comando.ExecuteReader())
                     {
                         while (reader.Read())

@@ -57,11 +57,11 @@ namespace LordaTro.Views
             detalle.DESCUENTONOMINAL = descuento;
             if (SwitchCambioPrecio.IsToggled)
             {
-                detalle.PRECIOVENTA = Double.Parse(txtprecioViejo.Text) - Double.Parse(txtDescuento.Text) ;
+                detalle.PRECIOVENTA = Double.Parse(txtprecioViejo.Text) - descuento;
             }
             else
             {
-                detalle.PRECIOVENTA = Double.Parse(txtprecio.Text) - Double.Parse(txtDescuento.Text);
+                detalle.PRECIOVENTA = Double.Parse(txtprecio.Text) - descuento;
             }
 
             if (txtcantidad2.Text != "0")
