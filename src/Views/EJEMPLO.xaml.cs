@@ -27,7 +27,7 @@ namespace LordaTro.Views
 
         }
 
-        async void borrarAsync(object sender, EventArgs e)
+        async void borrarUsuario(object sender, EventArgs e)
         {
             if (await DisplayAlert("Pregunta?", $"Desea borrar  ", "si", "No"))
             {

@@ -18,7 +18,7 @@ namespace LordaTro.Views
                 TRAMITE.IsToggled = true;
             }
         }
-        private async void Button_Clicked(object sender, EventArgs e)
+        private async void BtnImprimir(object sender, EventArgs e)
         {
             //Comment:Here the Original value should be true all times due to is required 
             Data = new ClsCantidadImpresiones();

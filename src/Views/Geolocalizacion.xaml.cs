@@ -58,11 +58,11 @@ namespace LordaTro.Views
         }
 
 
-        private async void Button_Clicked(object sender, EventArgs e)
+        private async void BtnAbrirMapa(object sender, EventArgs e)
         {
-            if (!double.TryParse(longitud.Text, out double value) || !double.TryParse(latitud.Text, out double latitude))
+            if (!double.TryParse(longitud.Text, out double longitude) || !double.TryParse(latitud.Text, out double latitude))
                 return;
-            await Map.OpenAsync(latitude, value);
+            await Map.OpenAsync(latitude, longitude);
         }
 
     }

@@ -15,7 +15,7 @@ namespace LordaTro.Views
             this.InitializeComponent();
         }
 
-        void Button_Clicked(System.Object sender, System.EventArgs e)
+        void BtnDefinirMIGO(System.Object sender, System.EventArgs e)
         {
             if (!string.IsNullOrEmpty(MIGO.Text))
             {
