@@ -20,11 +20,11 @@ namespace LordaTro.Views
             base.OnAppearing();
 
             BindingContext = EncabezadoGasto;
-            List<Cls_GASTOS> b = await App.Database.DevuelveGastos(TxtID.Text);
-            string tipo = b[0].TipoGasto;
-            string referencia = b[0].NumeroReferencia;
-            decimal monto = b[0].monto;
-            string detalle = b[0].Detalle;
+            List<Cls_GASTOS> gastos = await App.Database.DevuelveGastos(TxtID.Text);
+            string tipo = gastos[0].TipoGasto;
+            string referencia = gastos[0].NumeroReferencia;
+            decimal monto = gastos[0].monto;
+            string detalle = gastos[0].Detalle;
             TxtTipo.Text = tipo;
             txtReferencia.Text = referencia;
             txtMonto.Text = monto.ToString("n2");

@@ -39,7 +39,7 @@ namespace LordaTro.Views
            
         }
         //*******************************************************************************************
-        void Navegar(Clases.Cls_Info_Inicial_Cilindros_Granel detalle)
+        void NavegarCilindros(Clases.Cls_Info_Inicial_Cilindros_Granel detalle)
             {
 
             var siguientePagina = new Frm_Info_Inicial_Cilindros();
@@ -48,7 +48,7 @@ namespace LordaTro.Views
 
         }
         //***************************************************************************************
-        void Navegar2(Clases.Cls_Info_Inicial_Cilindros_Granel detalle)
+        void NavegarGranel(Clases.Cls_Info_Inicial_Cilindros_Granel detalle)
         {
 
             var siguientePagina = new Frm_Info_Inicial_Granel();
@@ -62,7 +62,7 @@ namespace LordaTro.Views
 
            var info= new Clases.Cls_Info_Inicial_Cilindros_Granel();
             info.TIPO = "CILINDROS";
-            Navegar(info);
+            NavegarCilindros(info);
 
         }
 
@@ -127,7 +127,7 @@ namespace LordaTro.Views
 
             var info = new Clases.Cls_Info_Inicial_Cilindros_Granel();
             info.TIPO = "GRANEL";
-            Navegar2(info);
+            NavegarGranel(info);
         }
         //******************************************************************************************
         async void BtnSincronizar(object sender, EventArgs e)

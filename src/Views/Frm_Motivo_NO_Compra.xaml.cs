@@ -10,19 +10,18 @@ namespace LordaTro.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Frm_Motivo_NO_Compra : ContentPage
     {
-        public Frm_Motivo_NO_Compra(string C, string N, string cual)
+        public Frm_Motivo_NO_Compra(string codigo, string nombre, string cual)
         {
             InitializeComponent();
 
-            Txtcliente.Text = N;
-            Txtcodigo.Text = C;
+            Txtcliente.Text = nombre;
+            Txtcodigo.Text = codigo;
         }
         private async void btnGuardar(object sender, EventArgs e)
         {
             var _Users = await App.Database.Get_USUARIO_SQLITE_Async();
             string RUTA = _Users[0].RUTA;
             string IDINTEGRADO = _Users[0].IDUSUARIOINTEGRADO;
-            string Compañia = _Users[0].Compania;
             string IDDispo = _Users[0].IDDispositivo;
 
 
