@@ -90,8 +90,6 @@ namespace LordaTro.Views
         {
             if (e.Modal == _myModalPageGuardaImpresora)
             {
-                string textGuardaImpre = _myModalPageGuardaImpresora.Data.IMPRESORA;
-
                 _myModalPageGuardaImpresora = null;
                 Application.Current.ModalPopping -= HandleModalPoppingGuardaImpresora;
 

@@ -26,8 +26,6 @@ namespace LordaTro.Views
 
             FechaIngreso.Date = App.Database.GetAdjustedDateTime();
 
-            var DateAjust = App.Database.GetAdjustedDateTime();
-
             base.OnAppearing();
         }
 
@@ -49,9 +47,7 @@ namespace LordaTro.Views
 
             this.IsEnabled = false;
 
-            bool envio = await DB_SQL.Escribe_Cambios(mensaje);
-
-            if (!envio)
+            if (!await DB_SQL.Escribe_Cambios(mensaje))
             {
                 await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000);
                 cargando.IsVisible = false;

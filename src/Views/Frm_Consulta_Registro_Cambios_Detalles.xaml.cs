@@ -57,7 +57,6 @@ namespace LordaTro.Views
         {
             if (e.Modal == _myModalPageGuardaImpresora)
             {
-                var Nombre = _myModalPageGuardaImpresora.Data.IMPRESORA;
                 _myModalPageGuardaImpresora = null;
                 Application.Current.ModalPopping -= HandleModalPoppingGuardaImpresora;
             }

@@ -35,9 +35,7 @@ namespace LordaTro.Views
 
             IsEnabled = false;
 
-            var Resultado = await DB_SQL.Escribe_VisitasClientes_SQL(mensaje);
-
-            if (Resultado == false)
+            if (await DB_SQL.Escribe_VisitasClientes_SQL(mensaje) == false)
             {
                 await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000);
                 cargando.IsVisible = false;

@@ -72,8 +72,7 @@ namespace LordaTro.Views
                 info.Ruta =  App.UsuarioActualApp.RUTA;
                 info.UsuarioIntGrado = App.UsuarioActualApp.IDUSUARIOINTEGRADO;
                 info.Dispositivo = App.UsuarioActualApp.IDDispositivo;
-                string appVersion = Xamarin.Essentials.VersionTracking.CurrentVersion;
-                info.Version = appVersion;
+                info.Version = Xamarin.Essentials.VersionTracking.CurrentVersion;
                 //GUARDO LA INFORMACION
                 await App.Database.Save_INFO_INICIAL_Async(info);
                 await Navigation.PopAsync();

@@ -35,8 +35,7 @@ namespace LordaTro.Views
 
             DateTime fecha = dateFecha2.Date.Value;
             DateTime hora = HORA2.Time.Value;
-            string fechaHora = fecha.ToString("yyyy-MM-dd") + " " + hora.ToString("HH:mm:ss");
-            Detalle.FechaHora = fechaHora;
+            Detalle.FechaHora = fecha.ToString("yyyy-MM-dd") + " " + hora.ToString("HH:mm:ss");
 
             if (TxtDispensador.Text == "")
             {
