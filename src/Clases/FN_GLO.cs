@@ -20,13 +20,11 @@ namespace LordaTro.Clases
             string Compania2 = App.UsuarioActualApp.Compania;
             Compania2 = Compania2.Substring(1, 1);
             Compania2 = Compania2.PadLeft(1, '0');
-            List<Cls_ENCABEZADO_FACTURA> Datos = new List<Cls_ENCABEZADO_FACTURA>();
             string TOM1 = "01";
             DateTime fecha = App.Database.GetAdjustedDateTime();
-            List<Cls_ENCABEZADO_FACTURA> Datos1 = await App.Database.DevuelveUltimoEncabezado(fecha, App.UsuarioActualApp.Compania);
-            Cls_ENCABEZADO_FACTURA ENCABEZADO_FACTURA = new Cls_ENCABEZADO_FACTURA();
+            List<Cls_ENCABEZADO_FACTURA> EncabezadosDelDia = await App.Database.DevuelveUltimoEncabezado(fecha, App.UsuarioActualApp.Compania);
             
-                TOM1 = (Datos1.Count+1).ToString();
+                TOM1 = (EncabezadosDelDia.Count+1).ToString();
                 TOM1 = TOM1.PadLeft(2, '0');
             
 
@@ -46,13 +44,11 @@ namespace LordaTro.Clases
             string Compania1 = App.UsuarioActualApp.Compania;
             Compania1 = Compania1.Substring(1, 1);
             Compania1 = Compania1.PadLeft(1, '0');
-            List<Cls_ENCABEZADO_FACTURA> Datos = new List<Cls_ENCABEZADO_FACTURA>();
             string TOM1 = "01";
             DateTime fecha = App.Database.GetAdjustedDateTime();
-            List<Cls_ENCABEZADO_FACTURA> Datos1 = await App.Database.DevuelveUltimoEncabezado(fecha, App.UsuarioActualApp.Compania);
-            Cls_ENCABEZADO_FACTURA ENCABEZADO_FACTURA = new Cls_ENCABEZADO_FACTURA();
+            List<Cls_ENCABEZADO_FACTURA> EncabezadosDelDia = await App.Database.DevuelveUltimoEncabezado(fecha, App.UsuarioActualApp.Compania);
 
-            TOM1 = (Datos1.Count + 1).ToString();
+            TOM1 = (EncabezadosDelDia.Count + 1).ToString();
             TOM1 = TOM1.PadLeft(2, '0');
 
 
@@ -69,13 +65,11 @@ namespace LordaTro.Clases
             Vendedor4 = Vendedor4.PadLeft(4, '0');
             string Compania2 = App.UsuarioActualApp.Compania;
             Compania2 = Compania2.PadLeft(2, '0');
-            List<Cls_ENCABEZADO_FACTURA> Datos = new List<Cls_ENCABEZADO_FACTURA>();
             string TOM1 = "0001";
             DateTime fecha = App.Database.GetAdjustedDateTime();
-            List<Cls_ENCABEZADO_FACTURA> Datos1 = await App.Database.DevuelveUltimoEncabezado(fecha, App.UsuarioActualApp.Compania);
-            Cls_ENCABEZADO_FACTURA ENCABEZADO_FACTURA = new Cls_ENCABEZADO_FACTURA();
+            List<Cls_ENCABEZADO_FACTURA> EncabezadosDelDia = await App.Database.DevuelveUltimoEncabezado(fecha, App.UsuarioActualApp.Compania);
 
-            TOM1 = (Datos1.Count + 1).ToString();
+            TOM1 = (EncabezadosDelDia.Count + 1).ToString();
             TOM1 = TOM1.PadLeft(4, '0');
 
 
@@ -97,13 +91,11 @@ namespace LordaTro.Clases
             Compania2 = Compania2.Substring(1, 1);
             Compania2 = Compania2.PadLeft(1, '0');
 
-            List<Cls_Descarga_Directa> DatosDesacaraDirecta = new List<Cls_Descarga_Directa>();
             string TOM1 = "01";
             DateTime fecha = App.Database.GetAdjustedDateTime();
-            List<Cls_Descarga_Directa> Datos1 = await App.Database.DevuelveUltimaDescargaDierecta(fecha, App.UsuarioActualApp.Compania);
-            Cls_Descarga_Directa ENCABEZADO_FACTURA = new Cls_Descarga_Directa();
+            List<Cls_Descarga_Directa> DescargasDelDia = await App.Database.DevuelveUltimaDescargaDierecta(fecha, App.UsuarioActualApp.Compania);
 
-            TOM1 = (Datos1.Count + 1).ToString();
+            TOM1 = (DescargasDelDia.Count + 1).ToString();
             TOM1 = TOM1.PadLeft(2, '0');
 
 
