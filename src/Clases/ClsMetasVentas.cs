@@ -47,7 +47,6 @@ namespace LordaTro.Clases
 
             DateTime Desde = new DateTime(Fecha1.Date.Year, Fecha1.Date.Month, Fecha1.Date.Day);
             Desde = Desde.Date.AddDays(1);
-            DiasHabilesMetas D = new DiasHabilesMetas();
             return DB_SQL.CargaDiasHabilesDesdeSQLServer("1", PrimeroDeMes, Desde,Ruta);
         }
 
