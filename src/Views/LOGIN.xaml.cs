@@ -17,11 +17,8 @@ namespace LordaTro.Views
         {
             InitializeComponent();
             var deviceId = CrossDeviceInfo.Current.Id;
-            var model = new Label();
 
-            model.Text = deviceId;
-
-            titleDeviceId.Text = model.Text;
+            titleDeviceId.Text = deviceId;
 
         }
 
