@@ -16,7 +16,7 @@ namespace LordaTro.Views
             BindingContext = new LoginViewModel();
         }
 
-        protected async void LOGIN(object sender, EventArgs e)
+        protected async void GoToLogin(object sender, EventArgs e)
         {
             foreach (var page in Navigation.NavigationStack.ToList())
             {
