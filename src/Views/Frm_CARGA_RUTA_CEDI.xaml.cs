@@ -33,8 +33,7 @@ namespace LordaTro.Views
                 BusquedaRuta.CODIGOCEDI = BusquedaCedi.CODIGOCEDI;
                 BusquedaRuta.tipo_fact = BusquedaCedi.tipo_fact;
                 BusquedaRuta.CODIGORUTA = BusquedaCedi.CODIGORUTA;
-                var CODIGORUTA = BusquedaRuta.CODIGORUTA;
-                App.UsuarioActualApp.RUTA = CODIGORUTA;
+                App.UsuarioActualApp.RUTA = BusquedaRuta.CODIGORUTA;
                 App.UsuarioActualApp.CEDI = txtCedi.Text;
                 App.UsuarioActualApp.TipoFactura = BusquedaCedi.tipo_fact;
                 await App.Database.Update_USUARIO_SQLITE_Async(App.UsuarioActualApp);
@@ -117,8 +116,7 @@ namespace LordaTro.Views
                     try
                     {
                         var ls_usuarios = await App.Database.Get_USUARIO_SQLITE_Async();
-                        var IDUSUARIOINTEGRADO = ls_usuarios[0].IDUSUARIOINTEGRADO;
-                        await DB_SQL.EscribeRutaLite(mensaje, IDUSUARIOINTEGRADO);
+                        await DB_SQL.EscribeRutaLite(mensaje, ls_usuarios[0].IDUSUARIOINTEGRADO);
                     }
                     catch
                     {
@@ -126,8 +124,7 @@ namespace LordaTro.Views
                         return;
                     }
                 }
-                var RUTAS = await App.Database.GetRUTASAsync();
-                ComboRuta.ItemsSource = RUTAS;
+                ComboRuta.ItemsSource = await App.Database.GetRUTASAsync();
                 App.UsuarioActualApp = await App.Database.Get_USUARIO_SQLITE_Async(0);
                 if (App.UsuarioActualApp.TipoFactura == 0)
                 {
@@ -224,10 +221,8 @@ namespace LordaTro.Views
                     return;
                 }
                 var ls_usuarios = await App.Database.Get_USUARIO_SQLITE_Async();
-                var IDUSUARIOINTEGRADO = ls_usuarios[0].IDUSUARIOINTEGRADO;
-                await DB_SQL.EscribeRutaLite(mensaje, IDUSUARIOINTEGRADO);
-                var RUTASall = await App.Database.GetRUTASAsync();
-                ComboRuta.ItemsSource = RUTASall;
+                await DB_SQL.EscribeRutaLite(mensaje, ls_usuarios[0].IDUSUARIOINTEGRADO);
+                ComboRuta.ItemsSource = await App.Database.GetRUTASAsync();
                 cargando.IsVisible = false;
             }
             else
