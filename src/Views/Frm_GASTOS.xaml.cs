@@ -34,10 +34,10 @@ namespace LordaTro.Views
             string Compania = "";
             try
             {
-                var colos = ComboCompania.Items[ComboCompania.SelectedIndex];
-                if (colos == "PRIVETIX") { Compania = "01"; }
-                if (colos == "GARDATRA") { Compania = "02"; }
-                if (colos == "SUPER GAS") { Compania = "06"; }
+                var NombreCompania = ComboCompania.Items[ComboCompania.SelectedIndex];
+                if (NombreCompania == "PRIVETIX") { Compania = "01"; }
+                if (NombreCompania == "GARDATRA") { Compania = "02"; }
+                if (NombreCompania == "SUPER GAS") { Compania = "06"; }
 
             }
             catch (Exception a)
@@ -50,17 +50,17 @@ namespace LordaTro.Views
             string ruta = ListaInicio[0].RUTA;
             string IDINTEGRAD = ListaInicio[0].IDUSUARIOINTEGRADO;
             // comienzo a guardar el encabezado del gasto
-            Cls_GASTOS objFumigas = new Cls_GASTOS();//lleno un nuevo objeto de la clase gasto
+            Cls_GASTOS objGasto = new Cls_GASTOS();//lleno un nuevo objeto de la clase gasto
 
             if (ComboBANCO.IsVisible == false)
             {
-                objFumigas.BANCO = null;
+                objGasto.BANCO = null;
             }
             else
             {
                 try
                 {
-                    objFumigas.BANCO = ComboBANCO.Items[ComboBANCO.SelectedIndex];
+                    objGasto.BANCO = ComboBANCO.Items[ComboBANCO.SelectedIndex];
                 }
                 catch (Exception b)
                 {
@@ -71,17 +71,17 @@ namespace LordaTro.Views
             }
             if (comboGastos.IsVisible == false)
             {
-                objFumigas.TipoGasto = "Depósito";
-                objFumigas.Codigo = 0;
+                objGasto.TipoGasto = "Depósito";
+                objGasto.Codigo = 0;
             }
             else
             {
                 try
                 {
-                    objFumigas.TipoGasto = comboGastos.Items[comboGastos.SelectedIndex];
-                    Cls_Lista_Gastos cboSE = new Cls_Lista_Gastos();
-                    cboSE = (Cls_Lista_Gastos)comboGastos.SelectedItem;
-                    objFumigas.Codigo = cboSE.Codigo;
+                    objGasto.TipoGasto = comboGastos.Items[comboGastos.SelectedIndex];
+                    Cls_Lista_Gastos gastoSeleccionado = new Cls_Lista_Gastos();
+                    gastoSeleccionado = (Cls_Lista_Gastos)comboGastos.SelectedItem;
+                    objGasto.Codigo = gastoSeleccionado.Codigo;
 
                 }
                 catch (Exception a)
@@ -93,7 +93,7 @@ namespace LordaTro.Views
             }
             if (TxtReferencia.Text != "")
             {
-                objFumigas.NumeroReferencia = TxtReferencia.Text;
+                objGasto.NumeroReferencia = TxtReferencia.Text;
             }
             else
             {
@@ -102,7 +102,7 @@ namespace LordaTro.Views
             }
             try
             {
-                objFumigas.monto = Decimal.Parse(txtMonto.Text);
+                objGasto.monto = Decimal.Parse(txtMonto.Text);
             }
             catch (Exception a)
             {
@@ -110,15 +110,14 @@ namespace LordaTro.Views
                 return;
 
             }
-            objFumigas.fecha = App.Database.GetAdjustedDateTime();
-            objFumigas.Compania = Compania;
-            objFumigas.IDintGrado = IDINTEGRAD;
-            objFumigas.Ruta = ruta;
-            objFumigas.Procesado = false;
-            objFumigas.Detalle = TxtDetalle.Text;
-            await App.Database.SaveGASTOSAsync(objFumigas);//guardo los datos en sqlite del telefono
-            List<Cls_GASTOS> listaGastoAntes = await App.Database.DevuelveUltimoGasto(App.Database.GetAdjustedDateTime(),Compania);
-            list = listaGastoAntes;
+            objGasto.fecha = App.Database.GetAdjustedDateTime();
+            objGasto.Compania = Compania;
+            objGasto.IDintGrado = IDINTEGRAD;
+            objGasto.Ruta = ruta;
+            objGasto.Procesado = false;
+            objGasto.Detalle = TxtDetalle.Text;
+            await App.Database.SaveGASTOSAsync(objGasto);//guardo los datos en sqlite del telefono
+            list = await App.Database.DevuelveUltimoGasto(App.Database.GetAdjustedDateTime(),Compania);
             lsvDetalle.ItemsSource = await App.Database.DevuelveUltimoGasto(App.Database.GetAdjustedDateTime(), Compania);
             await DisplayAlert("Alert", "El registro se guardo correctamente", "OK");
             CargaDetalleGastos();
@@ -190,10 +189,10 @@ namespace LordaTro.Views
             string Compania = "";
             try
             {
-                var colos = ComboCompania.Items[ComboCompania.SelectedIndex];
-                if (colos == "PRIVETIX") { Compania = "01"; }
-                if (colos == "GARDATRA") { Compania = "02"; }
-                if (colos == "SUPER GAS") { Compania = "06"; }
+                var NombreCompania = ComboCompania.Items[ComboCompania.SelectedIndex];
+                if (NombreCompania == "PRIVETIX") { Compania = "01"; }
+                if (NombreCompania == "GARDATRA") { Compania = "02"; }
+                if (NombreCompania == "SUPER GAS") { Compania = "06"; }
 
             }
             catch (Exception a)
@@ -203,8 +202,7 @@ namespace LordaTro.Views
             }
             //PRIMERO VERIFICAR CONECCION A INTERNET.
             // SINO HAY INTERNET NO BORRA SOLO REGRESA Y MUESTRA MENSAJE
-            var current = Connectivity.NetworkAccess;
-            if (current != NetworkAccess.Internet)
+            if (Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
                await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000);
                 return;
@@ -219,8 +217,7 @@ namespace LordaTro.Views
                 if (await DisplayAlert("Pregunta?", "¿Deseas eliminar el registro seleccionado?", "si", "No"))
                 {
                     DB_SQL.EliminaGastoSQL(VarIDNUBE);
-                    List<Cls_GASTOS> listaGastos=await App.Database.DevuelveUltimoGasto(App.Database.GetAdjustedDateTime(), Compania);
-                    list = listaGastos;
+                    list = await App.Database.DevuelveUltimoGasto(App.Database.GetAdjustedDateTime(), Compania);
                     lsvDetalle.ItemsSource = await App.Database.DevuelveUltimoGasto(App.Database.GetAdjustedDateTime(), Compania);
                     CargaDetalleGastos();
                 }                
@@ -238,10 +235,10 @@ namespace LordaTro.Views
             string Compania = "";
             try
             {
-                var colos = ComboCompania.Items[ComboCompania.SelectedIndex];
-                if (colos == "PRIVETIX") { Compania = "01"; }
-                if (colos == "GARDATRA") { Compania = "02"; }
-                if (colos == "SUPER GAS") { Compania = "06"; }
+                var NombreCompania = ComboCompania.Items[ComboCompania.SelectedIndex];
+                if (NombreCompania == "PRIVETIX") { Compania = "01"; }
+                if (NombreCompania == "GARDATRA") { Compania = "02"; }
+                if (NombreCompania == "SUPER GAS") { Compania = "06"; }
 
             }
             catch (Exception a)
