@@ -148,7 +148,6 @@ namespace LordaTro.Views
                 return;
             }
             string VarCodigo = txtcodigo.Text;
-            string VarNombre = txtNOMBRE.Text;
             var DATOS = await App.Database.DevuelveClienteValido(VarCodigo);
             if (DATOS.Count() == 0)
             {
@@ -158,7 +157,7 @@ namespace LordaTro.Views
             var Confirma = await DisplayAlert("Pregunta?", "¿Está de acuerdo en actualizar la ubicación GPS del cliente actual?", "si", "No");
             if (Confirma)
             {
-                string VarURL;
+                string VarGPS;
                 try
                 {
                     var location = await Geolocation.GetLastKnownLocationAsync();
@@ -172,15 +171,15 @@ namespace LordaTro.Views
                     }
                     if (location == null)
                     {
-                        VarURL = "no GPS";
-                        TxtGPS.Text = VarURL;
+                        VarGPS = "no GPS";
+                        TxtGPS.Text = VarGPS;
                         await DisplayAlert("Alert", "Ubicación no válida", "OK");
                         return;
                     }
                     else
                     {
-                        VarURL = string.Format("LAT: {0}|LONGI: {1}|g: {2}", location.Latitude, location.Longitude, "0");
-                        TxtGPS.Text = VarURL;
+                        VarGPS = string.Format("LAT: {0}|LONGI: {1}|g: {2}", location.Latitude, location.Longitude, "0");
+                        TxtGPS.Text = VarGPS;
                     }
                 }
                 catch (Exception ex)
@@ -209,11 +208,9 @@ namespace LordaTro.Views
                 List<Cls_CLIENTES> DATOS = await App.Database.DevuelveCliente(txtcodigo.Text);
                 ClienteActual = DATOS[0];
                 string GPS = ClienteActual.COORDENADASGPS;
-                string RESP = "";
-                RESP = GPS;
                 try
                 {
-                    string[] Coordenadas = RESP.Split(':', '|');
+                    string[] Coordenadas = GPS.Split(':', '|');
                     double Latitud = double.Parse(Coordenadas[1]);
                     double Longitud = double.Parse(Coordenadas[3]);
                     await Map.OpenAsync(Latitud, Longitud);
@@ -232,7 +229,6 @@ namespace LordaTro.Views
                 return;
             }
             string VarCodigo = txtcodigo.Text;
-            string VarNombre = txtNOMBRE.Text;
             var DATOS = await App.Database.DevuelveClienteValido(VarCodigo);
             if (DATOS.Count() == 0)
             {

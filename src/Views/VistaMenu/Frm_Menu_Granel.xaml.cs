@@ -312,13 +312,9 @@ namespace LordaTro.Views
 
             string coordenadas = ClienteActual.COORDENADASGPS;
 
-            string gps;
-
-            gps = coordenadas;
-
             try
             {
-                var coordenadas2 = gps.Split(new[] { ':', '|' });
+                var coordenadas2 = coordenadas.Split(new[] { ':', '|' });
                 Double latitud = Double.Parse(coordenadas2[1]);
                 Double longitud = Double.Parse(coordenadas2[3]);
 
