@@ -99,7 +99,6 @@ namespace LordaTro.Views
             List<Cls_USUARIO_SQLITE> Ls_Usuario = await App.Database.Get_USUARIO_SQLITE_Async();
             var varIdRutaIntegrado = Ls_Usuario[0].RUTA;
             var varIdUsuarioIntegrado = Ls_Usuario[0].IDUSUARIOINTEGRADO;
-            var varCompania = Ls_Usuario[0].Compania;
             var varIdDispositivo = Ls_Usuario[0].IDDispositivo;
 
             Cls_Registro_cambios Detalle = new Cls_Registro_cambios();
@@ -196,24 +195,24 @@ namespace LordaTro.Views
 
         private async void btnGuardarDetalles(System.Object sender, System.EventArgs e)
         {
-            var mensajeSeleccionado = CambiosRecargas.SelectedItem;
+            var tipoSeleccionado = CambiosRecargas.SelectedItem;
             try
             {
-                if (mensajeSeleccionado == null)
+                if (tipoSeleccionado == null)
                 {
                     await DisplayAlert("Alert", "Seleccionar Tipo Movimiento", "OK");
                     IsEnabled = true;
                     return;
                 }
 
-                string dt = mensajeSeleccionado.ToString();
+                string dt = tipoSeleccionado.ToString();
                 lsvDetalle.ItemsSource = null;
                 Cls_Registro_cambios_Detalles nueva = new Cls_Registro_cambios_Detalles();
                 Cls_Registro_cambios_Detalles item = new Cls_Registro_cambios_Detalles();
                 item = (Cls_Registro_cambios_Detalles)await Navigation.ShowPopupAsync(new PopUp_Agregar_Cilindros_Detalles(dt));
 
 
-                nueva.TipoCilindro = mensajeSeleccionado.ToString();
+                nueva.TipoCilindro = tipoSeleccionado.ToString();
                 nueva.CantidadCilindros = item.CantidadCilindros;
                 nueva.StatusCilindro = item.StatusCilindro;
                 nueva.Capacidad = item.Capacidad;
