@@ -358,8 +358,8 @@ namespace LordaTro.Views
                 bool instanciaDesgloseBilletesSQL = await DB_SQL.Escribe_DesgloseBilletes_SQL(mensaje);
                 if (!instanciaDesgloseBilletesSQL) { await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000); }
 
-                bool resultadoIncidencias = await DB_SQL.Escribe_Descarga_Directa_Factura_SQL(mensaje);
-                if (!resultadoIncidencias) { await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000); }
+                bool instanciaDescargaDirectaSQL = await DB_SQL.Escribe_Descarga_Directa_Factura_SQL(mensaje);
+                if (!instanciaDescargaDirectaSQL) { await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000); }
 
                 bool instanciaCambiosSQL = await DB_SQL.Escribe_Cambios(mensaje);
                 if (!instanciaCambiosSQL) { await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000); }
@@ -441,7 +441,6 @@ namespace LordaTro.Views
                     else
                     {
                         // No se pudo obtener la ubicación
-                        string loc = "no GPS";
                     }
 
                 }
