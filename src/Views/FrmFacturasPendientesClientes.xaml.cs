@@ -51,17 +51,15 @@ namespace LordaTro.Views
                 }
 
             }
-            catch(Exception mes)
+            catch(Exception ex)
             {
-                await this.DisplayToastAsync("No hay Internet Verifique Conexión " + mes.ToString(), 10000); 
+                await this.DisplayToastAsync("No hay Internet Verifique Conexión " + ex.ToString(), 10000); 
             }
             SaldoTotal.Text = "Saldo Total: "+ TotalGeneral.ToString("n2"); ;
 
 
             var ListaClientes = await App.Database.DevuelveCliente(ClienteActual);
-            string Datoscomodatos = ListaClientes[0].Comodato;
-
-            txtComoDatos.Text = Datoscomodatos;
+            txtComoDatos.Text = ListaClientes[0].Comodato;
 
 
 
