@@ -374,22 +374,18 @@ namespace LordaTro.Views
             decimal GesubtotalFact = 0;
             decimal Gecredito = 0;
             decimal Gecontado = 0;
-            decimal i,s,v;
             foreach (Cls_ENCABEZADO_FACTURA Item in lstEncabezadoFactura)
             {
-                i = (decimal)Item.TOTAL;
-                GesubtotalFact = GesubtotalFact + i;
+                GesubtotalFact = GesubtotalFact + (decimal)Item.TOTAL;
 
                 if (Item.FORMAPAGO == "Credito")
                 {
-                    s = (decimal)Item.TOTAL;
-                    Gecredito = Gecredito + s;
+                    Gecredito = Gecredito + (decimal)Item.TOTAL;
 
                 }
                 if (Item.FORMAPAGO == "Contado")
                 {
-                    v = (decimal)Item.TOTAL;
-                    Gecontado = Gecontado + v;
+                    Gecontado = Gecontado + (decimal)Item.TOTAL;
                 }
 
 
