@@ -52,9 +52,9 @@ namespace LordaTro.Views
                 // mostramos datos 
                 if (_myModalPage.Data != null)
                 {
-                    var t = _myModalPage.Data;
-                    txtcodigo.Text = t.CODIGO;
-                    txtNOMBRE.Text = t.NOMBRE;
+                    var cliente = _myModalPage.Data;
+                    txtcodigo.Text = cliente.CODIGO;
+                    txtNOMBRE.Text = cliente.NOMBRE;
                 }
 
                 _myModalPage = null;
@@ -170,9 +170,9 @@ namespace LordaTro.Views
             // ver si hay cliente seleccionado
             string xcliente = txtcodigo.Text;
 
-            var lc = await App.Database.DevuelveClienteValido(xcliente);
+            var clientes = await App.Database.DevuelveClienteValido(xcliente);
 
-            if (lc.Count() == 0)
+            if (clientes.Count() == 0)
             {
                 await DisplayAlert("Alert", "Seleccionar Cliente", "OK");
                 return;
@@ -300,14 +300,14 @@ namespace LordaTro.Views
                 await DisplayAlert("Alert", "Seleccionar Cliente", "OK");
                 return;
             }
-            var l = await App.Database.DevuelveCliente(txtcodigo.Text);
+            var clientes = await App.Database.DevuelveCliente(txtcodigo.Text);
 
-            if (l.Count() == 0)
+            if (clientes.Count() == 0)
             {
                 await DisplayAlert("Alert", "Seleccionar Cliente", "OK");
                 return;
             }
-            ClienteActual = l[0];
+            ClienteActual = clientes[0];
 
 
             string coordenadas = ClienteActual.COORDENADASGPS;
