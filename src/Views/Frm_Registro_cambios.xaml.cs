@@ -103,14 +103,14 @@ namespace LordaTro.Views
 
             Cls_Registro_cambios Detalle = new Cls_Registro_cambios();
 
-            var dt = CambiosRecargas.SelectedItem;
-            if (dt == null)
+            var tipoSeleccionado = CambiosRecargas.SelectedItem;
+            if (tipoSeleccionado == null)
             {
                 await DisplayAlert("Alert", "Seleccionar Tipo Movimiento", "OK");
                 IsEnabled = true;
                 return;
             }
-            Detalle.Tipo = dt.ToString();
+            Detalle.Tipo = tipoSeleccionado.ToString();
             Detalle.EliminadoProcesado = false;
             Detalle.Observaciones = TxtObservaciones.Text;
             Detalle.Fecha = App.Database.GetAdjustedDateTime();
@@ -205,11 +205,11 @@ namespace LordaTro.Views
                     return;
                 }
 
-                string dt = tipoSeleccionado.ToString();
+                string tipoMovimiento = tipoSeleccionado.ToString();
                 lsvDetalle.ItemsSource = null;
                 Cls_Registro_cambios_Detalles nueva = new Cls_Registro_cambios_Detalles();
                 Cls_Registro_cambios_Detalles item = new Cls_Registro_cambios_Detalles();
-                item = (Cls_Registro_cambios_Detalles)await Navigation.ShowPopupAsync(new PopUp_Agregar_Cilindros_Detalles(dt));
+                item = (Cls_Registro_cambios_Detalles)await Navigation.ShowPopupAsync(new PopUp_Agregar_Cilindros_Detalles(tipoMovimiento));
 
 
                 nueva.TipoCilindro = tipoSeleccionado.ToString();
