@@ -66,7 +66,6 @@ namespace LordaTro.Clases
         private static string EJECUTAR(string comandoSQL, params SqlParameter[] parametros)
         {
             SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexion);
-            SqlCommand comSql = new SqlCommand();
             try
             {
                 conexion.Open();
@@ -271,7 +270,6 @@ namespace LordaTro.Clases
         private static string EJECUTAR_LORDATRO(string comandoSQL, params SqlParameter[] parametros)
         {
             SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexionLordaTro);
-            SqlCommand comSql = new SqlCommand();
             try
             {
                 conexion.Open();
@@ -300,7 +298,6 @@ namespace LordaTro.Clases
         {
             var val = -1;
             SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexionLordaTro);
-            SqlCommand comSql = new SqlCommand();
             try
             {
                 conexion.Open();
@@ -332,7 +329,6 @@ namespace LordaTro.Clases
         private static string EJECUTARLLENASQLITE(string comandoSQL)
         {
             SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexion);
-            SqlCommand comSql = new SqlCommand();
             try
             {
                 conexion.Open();
