@@ -11,7 +11,6 @@ namespace LordaTro.Clases
 
         public async static Task<bool> EscribeGastosLite(Xamarin.Forms.Entry mensaje)
         {
-            List<Cls_Lista_Gastos> ListaGG = new List<Cls_Lista_Gastos>();
             string Sql = "SELECT * FROM  LordaTro_TIPOS_GASTOS";
             mensaje.Text = EJECUTAR_LORDATRO(Sql);
             using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
@@ -24,14 +23,13 @@ namespace LordaTro.Clases
                         await App.Database.DeleteTodasListaGastosAsync();
                         while (reader.Read())
                         {
-                            Cls_Lista_Gastos GG = new Cls_Lista_Gastos
+                            Cls_Lista_Gastos gasto = new Cls_Lista_Gastos
                             {
                                 Codigo = Convert.ToInt32(reader["CODIGO"]),
                                 NombreGasto = reader["NOMBRE"] as string,
                                 Auditoria = reader["Auditoria"] as string
                             };
-                            await App.Database.SincronizaListaGastosAsync(GG);
-                            ListaGG.Add(GG);
+                            await App.Database.SincronizaListaGastosAsync(gasto);
                         }
                     }
                 }
@@ -41,7 +39,6 @@ namespace LordaTro.Clases
         }
         public async static Task<bool> EscribeBancosLite(Xamarin.Forms.Entry mensaje)
         {
-            List<Cls_lista_Bancos> ListaGG = new List<Cls_lista_Bancos>();
             string Sql = "SELECT * FROM  LordaTro_Bancos";
             mensaje.Text = EJECUTAR_LORDATRO(Sql);
             using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
@@ -54,14 +51,13 @@ namespace LordaTro.Clases
                         await App.Database.DeleteTodasBancosAsync();
                         while (reader.Read())
                         {
-                            Cls_lista_Bancos GG = new Cls_lista_Bancos
+                            Cls_lista_Bancos banco = new Cls_lista_Bancos
                             {
                                 Codigo = Convert.ToInt32(reader["CODIGO"]),
                                 NombreBanco = reader["NOMBRE"] as string,
                                 Auditoria = reader["Auditoria"] as string
                             };
-                            await App.Database.SincronizaListaBancosAsync(GG);
-                            ListaGG.Add(GG);
+                            await App.Database.SincronizaListaBancosAsync(banco);
                         }
                     }
                 }
@@ -71,7 +67,6 @@ namespace LordaTro.Clases
         }
         public async static Task<bool> EscribeMotivoNOCompraLite(Xamarin.Forms.Entry mensaje)
         {
-            List<Cls_MOTIVOS_NOCOMPRA> ListaGG = new List<Cls_MOTIVOS_NOCOMPRA>();
             string Sql = "SELECT * FROM  LordaTro_MOTIVOS_NOCOMPRA";
             mensaje.Text = EJECUTAR_LORDATRO(Sql);
             using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
@@ -84,14 +79,13 @@ namespace LordaTro.Clases
                         await App.Database.DeleteTodasListaMotivosNOcompraAsync();
                         while (reader.Read())
                         {
-                            Cls_MOTIVOS_NOCOMPRA GG = new Cls_MOTIVOS_NOCOMPRA
+                            Cls_MOTIVOS_NOCOMPRA motivo = new Cls_MOTIVOS_NOCOMPRA
                             {
                                 Codigo = Convert.ToInt32(reader["CODIGO"]),
                                 Nombre = reader["NOMBRE"] as string,
                                 Auditoria = reader["Auditoria"] as string
                             };
-                            await App.Database.SincronizaListaMotivoNOCompraAsync(GG);
-                            ListaGG.Add(GG);
+                            await App.Database.SincronizaListaMotivoNOCompraAsync(motivo);
                         }
                     }
                 }
@@ -101,7 +95,6 @@ namespace LordaTro.Clases
         }
         public async static Task<bool> EscribetanquesLite(Xamarin.Forms.Entry mensaje, string Var_ID_Ruta)
         {
-            List<Cls_Registra_Tanque> ListaGG = new List<Cls_Registra_Tanque>();
             string Sql = "SELECT * FROM  LordaTro_Tanques WHERE IDCLIENTE IN(SELECT CODIGO FROM IntGrado.dbo.CTG_CLIENTES WHERE ID_COMPANIA=1 AND ID_VENDEDOR =@Ruta)  ";
 
             mensaje.Text = EJECUTAR_LORDATRO(Sql, Parametro("@Ruta", Var_ID_Ruta));
@@ -116,7 +109,7 @@ namespace LordaTro.Clases
                         await App.Database.DeleteTodasTanquesAsync();
                         while (reader.Read())
                         {
-                            Cls_Registra_Tanque GG = new Cls_Registra_Tanque
+                            Cls_Registra_Tanque tanque = new Cls_Registra_Tanque
                             {
                                 IdNube = Convert.ToInt32(reader["idNube"]),
                                 IdCliente = reader["IdCliente"] as string,
@@ -137,8 +130,7 @@ namespace LordaTro.Clases
                                 NombreComercial = reader["NombreNegocio"] as string,
                                 PROCESADO = true
                             };
-                            await App.Database.SincronizaListaTanquesAsync(GG);
-                            ListaGG.Add(GG);
+                            await App.Database.SincronizaListaTanquesAsync(tanque);
                         }
                     }
                 }
@@ -148,7 +140,6 @@ namespace LordaTro.Clases
         }
         public async static Task<bool> EscribetanqueSerie(Xamarin.Forms.Entry mensaje, string SerieTanque)
         {
-            List<Cls_Registra_Tanque> ListaGG = new List<Cls_Registra_Tanque>();
             string Sql = "SELECT * FROM  LordaTro_Tanques WHERE  SerieTanque =@Serie  ";
             mensaje.Text = EJECUTAR_LORDATRO(Sql, Parametro("@Serie", SerieTanque));
             using (SqlConnection connection = new SqlConnection(cadenaConexionLordaTro))
@@ -162,7 +153,7 @@ namespace LordaTro.Clases
                         await App.Database.DeleteTodasTanquesAsync();
                         while (reader.Read())
                         {
-                            Cls_Registra_Tanque GG = new Cls_Registra_Tanque
+                            Cls_Registra_Tanque tanque = new Cls_Registra_Tanque
                             {
                                 IdNube = Convert.ToInt32(reader["idNube"]),
                                 IdCliente = reader["IdCliente"] as string,
@@ -183,8 +174,7 @@ namespace LordaTro.Clases
                                 NombreComercial = reader["NombreNegocio"] as string,
                                 PROCESADO = true
                             };
-                            await App.Database.SincronizaListaTanquesAsync(GG);
-                            ListaGG.Add(GG);
+                            await App.Database.SincronizaListaTanquesAsync(tanque);
                         }
                     }
                 }
