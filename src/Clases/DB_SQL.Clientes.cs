@@ -15,7 +15,6 @@ namespace LordaTro.Clases
 
                 mensaje.Text = DB_SQL.EJECUTAR(sql);
 
-                var lista = new List<Cls_CLIENTES>();
                 using (SqlConnection SQLConnection = new SqlConnection(DB_SQL.cadenaConexion))
                 {
                     SQLConnection.Open();
@@ -51,7 +50,6 @@ namespace LordaTro.Clases
                                 }
 
                                 await App.Database.SincronizaCLIENTESAsync(clase);
-                                lista.Add(clase);
                             }
                         }
                     }
@@ -75,7 +73,6 @@ namespace LordaTro.Clases
 
                 mensaje.Text = EJECUTAR(sql, Parametro("@Ruta", Var_ID_Ruta));
 
-                var lista = new List<Cls_CLIENTES>();
                 using (SqlConnection SQLConnection = new SqlConnection(DB_SQL.cadenaConexion))
                 {
                     SQLConnection.Open();
@@ -126,7 +123,6 @@ namespace LordaTro.Clases
                                 }
 
                                 await App.Database.SincronizaCLIENTESAsync(clase);
-                                lista.Add(clase);
                             }
                         }
                     }
@@ -149,7 +145,6 @@ namespace LordaTro.Clases
 
                 mensaje.Text = DB_SQL.EJECUTAR_LORDATRO(sql);
 
-                var lista = new List<Cls_CAPACIDAD_CILINDROS>();
                 using (SqlConnection SQLConnection = new SqlConnection(DB_SQL.cadenaConexionLordaTro))
                 {
                     SQLConnection.Open();
@@ -166,7 +161,6 @@ namespace LordaTro.Clases
 
                             await App.Database.SincronizaListaCapacidadesAsync(clase);
 
-                            lista.Add(clase);
                         }
                     }
                     SQLConnection.Close();
@@ -188,7 +182,6 @@ namespace LordaTro.Clases
 
                 mensaje.Text = DB_SQL.EJECUTAR_LORDATRO(sql);
 
-                var lista = new List<Cls_TIPO_CILINDRO_REMESA>();
                 using (SqlConnection SQLConnection = new SqlConnection(DB_SQL.cadenaConexionLordaTro))
                 {
                     SQLConnection.Open();
@@ -204,7 +197,6 @@ namespace LordaTro.Clases
 
                             await App.Database.SincronizaListaTiposRemesasAsync(clase);
 
-                            lista.Add(clase);
                         }
                     }
                     SQLConnection.Close();
@@ -224,7 +216,6 @@ namespace LordaTro.Clases
             {
                 string sql = "select * from Lordatro_ReasonCode ";
                 mensaje.Text = DB_SQL.EJECUTAR_LORDATRO(sql);
-                var lista = new List<Cls_Lista_Gastos>();
                 using (SqlConnection SQLConnection = new SqlConnection(DB_SQL.cadenaConexionLordaTro))
                 {
                     SQLConnection.Open();
@@ -240,7 +231,6 @@ namespace LordaTro.Clases
                             clase.Auditoria = rdr["Tipo"] as string;
                             await App.Database.SincronizaListaGastosAsync(clase);
 
-                            lista.Add(clase);
                         }
                     }
                     SQLConnection.Close();

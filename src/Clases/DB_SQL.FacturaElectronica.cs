@@ -11,7 +11,6 @@ namespace LordaTro.Clases
         //******************************  SE ACTUALIZA LA TABLA Cls_ENCABEZADO_FACTURA_HACIENDA  ********************
         public async static Task<bool> EscribeFacturaElectronica(Entry mensaje, string TOM)
         {
-            List<Cls_Encabezado_Hacienda> Listado = new List<Cls_Encabezado_Hacienda>();
 
             string stm = "SELECT PR_FACTURACION.ID_COMPANIA, CAST(PR_FACTURACION.NO_DOCUMENTO AS VARCHAR(50)) as NO_DOCUMENTO, PR_FACTURACION.CODIGO, PR_FACTURACION.FECHA, PR_FACTURACION.ID_VENDEDOR, PR_FACTURACION.TOTAL_GENERAL, PR_FACTURACION.TOTAL_DESCUENTOS, PR_FACTURACION.TOTAL_IMPUESTOS, PR_FACTURACION.TOTAL_IMPUESTO_VENTAS, PR_FACTURACION.ClaveNumerica, PR_FACTURACION.NO_ORDEN_COMPRA, PR_FACTURACION.ID_CLIENTE, CTG_CLIENTES.NOMBRE, CTG_CLIENTES.NOMBRE_COMERCIAL, CTG_CLIENTES.IDENTIFICACION, PR_FACTURACION.ID_FORMAPAGO, CTG_FORMAS_PAGO.NOMBRE AS FormaPago, CTG_FORMAS_PAGO.DIAS " +
                           "FROM PR_FACTURACION INNER JOIN CTG_CLIENTES ON PR_FACTURACION.ID_CLIENTE = CTG_CLIENTES.CODIGO AND PR_FACTURACION.ID_COMPANIA = CTG_CLIENTES.ID_COMPANIA INNER JOIN CTG_FORMAS_PAGO ON PR_FACTURACION.ID_FORMAPAGO = CTG_FORMAS_PAGO.CODIGO AND PR_FACTURACION.ID_COMPANIA = CTG_FORMAS_PAGO.ID_COMPANIA " +
@@ -45,7 +44,6 @@ namespace LordaTro.Clases
                         consulta.TOTAL_GENERAL = (reader["TOTAL_GENERAL"] as double?).GetValueOrDefault();
                         consulta.ClaveNumerica = reader["ClaveNumerica"] as string;
                         await App.Database.SincronizaFacturasHaciendaAsync(consulta);
-                        Listado.Add(consulta);
 
                     }
                 }
@@ -57,7 +55,6 @@ namespace LordaTro.Clases
         //******************************  SE ACTUALIZA LA TABLA Cls_VERSION  ********************
         public async static Task<bool> EscribeVersionLite(Entry mensaje)
         {
-            List<Cls_Version> Listado = new List<Cls_Version>();
 
             string stm = "SELECT * FROM  LordaTro_Parametros";
             mensaje.Text = EJECUTAR_LORDATRO(stm);
@@ -76,7 +73,6 @@ namespace LordaTro.Clases
                         consulta.PARAMETRO = reader["PARAMETRO"] as string;
                         consulta.VALOR = reader["VALOR"] as string;
                         await App.Database.SincronizaVersionAsync(consulta);
-                        Listado.Add(consulta);
 
                     }
                 }

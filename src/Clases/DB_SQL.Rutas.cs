@@ -61,7 +61,6 @@ namespace LordaTro.Clases
 
         {
             string CONSULTAR;
-            List<Cls_AYUDANTES> LISTA = new List<Cls_AYUDANTES>();
 
 
             CONSULTAR = " SELECT PrivetixApp_USUARIOS_RUTAS.ID_COMPANIA, CTG_VENDEDORES.CODIGO, CTG_VENDEDORES.NOMBRE, SEG_USUARIOS.NOMBRE AS Nombre_Usuario, SEG_USUARIOS.CODIGO AS ID_Usuario, SEG_USUARIOS.ID_ROL, SEG_USUARIOS.ELIMINADO, SEG_USUARIOS.CEDULA  FROM  CTG_VENDEDORES INNER JOIN PrivetixApp_USUARIOS_RUTAS ON CTG_VENDEDORES.CODIGO = PrivetixApp_USUARIOS_RUTAS.ID_VENDEDOR AND CTG_VENDEDORES.ID_COMPANIA = PrivetixApp_USUARIOS_RUTAS.ID_COMPANIA INNER JOIN SEG_USUARIOS ON PrivetixApp_USUARIOS_RUTAS.ID_USUARIO = SEG_USUARIOS.CODIGO AND PrivetixApp_USUARIOS_RUTAS.ID_COMPANIA = SEG_USUARIOS.ID_COMPANIA where CTG_VENDEDORES.CODIGO = @RUTA and SEG_USUARIOS.ELIMINADO = 0 and SEG_USUARIOS.ID_ROL = 20";
@@ -92,7 +91,6 @@ namespace LordaTro.Clases
 
                             };
                             await App.Database.SincronizaAyudantesAsync(nuevo);
-                            LISTA.Add(nuevo);
 
                         }
 
@@ -113,7 +111,6 @@ namespace LordaTro.Clases
         {
 
             string CONSULTAR;
-            List<Cls_RUTAS> LISTA = new List<Cls_RUTAS>();
 
             CONSULTAR = "SELECT  CTG_VENDEDORES.CODIGO AS RUTA,LORDATRO_COMPANIA, CTG_VENDEDORES.NOMBRE AS NOMBRE_RUTA, CTG_VENDEDORES.ID_DIVISION AS CEDI, CTG_DIVISIONES.NOMBRE AS NOMBRE_CEDI, COALESCE(CTG_VENDEDORES.TIPO_FA_TOMZAAPP,0) as TIPO_FA_TOMZAAPP FROM            CTG_VENDEDORES INNER JOIN CTG_DIVISIONES ON CTG_VENDEDORES.ID_COMPANIA = CTG_DIVISIONES.ID_COMPANIA AND CTG_VENDEDORES.ID_DIVISION = CTG_DIVISIONES.CODIGO WHERE(CTG_VENDEDORES.CODIGO IN (SELECT        ID_VENDEDOR  FROM            PrivetixApp_USUARIOS_RUTAS WHERE(CTG_VENDEDORES.ID_COMPANIA = 1) AND (ID_USUARIO = @ID_USUARIO))) ";
             
@@ -144,7 +141,6 @@ namespace LordaTro.Clases
 
                             };
                             await App.Database.SincronizaRUTASAsync(nuevo);
-                            LISTA.Add(nuevo);
 
                         }
 
@@ -168,7 +164,6 @@ namespace LordaTro.Clases
 
         {
             string CONSULTAR;
-            List<Cls_CEDIS> LISTA = new List<Cls_CEDIS>();
 
             CONSULTAR = "SELECT * FROM  CTG_DIVISIONES where ID_COMPANIA=1  and ELIMINADO =0;";
             
@@ -195,7 +190,6 @@ namespace LordaTro.Clases
 
                             };
                             await App.Database.SincronizaCEDISAsync(nuevo);
-                            LISTA.Add(nuevo);
 
                         }
 
@@ -215,7 +209,6 @@ namespace LordaTro.Clases
         public static async Task<Boolean> SINCRONIZA_PRECIOS(Entry mensaje)
         {
             string CONSULTAR;
-            List<Cls_PRECIO_PRODUCTOS> LISTA = new List<Cls_PRECIO_PRODUCTOS>();
 
             CONSULTAR = "SELECT CTG_ARTICULOS_PRECIOS.ID_ARTICULO, COALESCE (CTG_ARTICULOS_PRECIOS.MONTO, 0) AS MONTO, COALESCE (CTG_ARTICULOS_PRECIOS.MontoViejo, 0) AS MONTO_VIEJO, CTG_ARTICULOS_PRECIOS.ID_PRECIO, CTG_PRECIOS.NOMBRE AS TIPO_PRECIO, CTG_ARTICULOS.NOMBRE AS NOMBRE_ARTICULO FROM CTG_ARTICULOS_PRECIOS INNER JOIN CTG_PRECIOS ON CTG_ARTICULOS_PRECIOS.ID_COMPANIA = CTG_PRECIOS.ID_COMPANIA AND CTG_ARTICULOS_PRECIOS.ID_PRECIO = CTG_PRECIOS.CODIGO INNER JOIN CTG_ARTICULOS ON CTG_ARTICULOS_PRECIOS.ID_COMPANIA = CTG_ARTICULOS.ID_COMPANIA AND CTG_ARTICULOS_PRECIOS.ID_ARTICULO = CTG_ARTICULOS.CODIGO WHERE (CTG_ARTICULOS_PRECIOS.ID_COMPANIA = 1) AND (CTG_ARTICULOS_PRECIOS.ID_ARTICULO IN ('10libRos', '20libPre', '25libPre', '25libRos', '30libPre', '35libPre', '40libPre', '45libPre', '50libPre', '60libRos', '100libRo', 'Ldegas', 'Kdegas','25LibPrez','25LibRosz','100LibRoz','25InsRosz','CobroRosz','35LibPrez','45LibPrez')) ORDER BY CTG_ARTICULOS_PRECIOS.ID_PRECIO, CTG_ARTICULOS_PRECIOS.ID_ARTICULO";
             
@@ -244,7 +237,6 @@ namespace LordaTro.Clases
 
                             };
                             await App.Database.SincronizaPRECIOAsync(nuevo);
-                            LISTA.Add(nuevo);
 
                         }
 
@@ -264,7 +256,6 @@ namespace LordaTro.Clases
         public static async Task<Boolean> SINCRONIZA_FLOTA(string RESPONSABLE, Entry mensaje)
         {
             string CONSULTAR;
-            List<Cls_FLOTA> LISTA = new List<Cls_FLOTA>();
 
             CONSULTAR = "SELECT ID_VEHICULOS, CODIGO, DESCRIPCION AS VEHICULO, RESPONSABLE, ELIMINADO, TIPO_VEHICULO FROM  PrivetixApp_VEHICULOS WHERE(ELIMINADO = 0) AND (RESPONSABLE = @RESPONSABLE ) and TIPO_VEHICULO = 1  ";
            
@@ -294,7 +285,6 @@ namespace LordaTro.Clases
 
                             };
                             await App.Database.SincronizaFLOTASAsync(nuevo);
-                            LISTA.Add(nuevo);
 
                         }
 
