@@ -13,7 +13,6 @@ namespace LordaTro.Clases
     {
         public static async Task<bool> SINCRONIZAFLOTASAsync(string RESPONSABLE, Entry mensaje)
         {
-            List<Cls_FLOTA> lista = new List<Cls_FLOTA>();
             string cmdText = "select * from LordaTro_FLOTA where RESPONSABLE = @RESPONSABLE";
 
             #region Ejecutamos consulta para obtener la lista de LordaTro_FLOTA de LordaTro
@@ -31,7 +30,7 @@ namespace LordaTro.Clases
                         await App.Database.DeleteTodasFLOTASAsync();
                         while (reader.Read())
                         {
-                            Cls_FLOTA rubro = new Cls_FLOTA()
+                            Cls_FLOTA flota = new Cls_FLOTA()
                             {
                                 ID_COMPANIA = reader["ID_COMPANIA"] as float? ?? 0,
                                 CODIGO = reader["CODIGO"] as int? ?? 0,
@@ -48,8 +47,7 @@ namespace LordaTro.Clases
                                 MARCA = reader["MARCA"] as string,
                             };
 
-                            await App.Database.SincronizaFLOTASAsync(rubro);
-                            lista.Add(rubro);
+                            await App.Database.SincronizaFLOTASAsync(flota);
                         }
                     }
                 }
@@ -61,7 +59,6 @@ namespace LordaTro.Clases
         }
         public static async Task<bool> SINCRONIZAPROVEEDORESAsync(Entry mensaje)
         {
-            List<Cls_Proveedores> lista = new List<Cls_Proveedores>();
             string cmdText = "SELECT * FROM  LordaTro_Caracteristicas where TIPO = 'TIPO_PROVEEDORES'";
 
             #region Ejecutamos consulta para obtener la lista de proveedores de LordaTro
@@ -85,7 +82,6 @@ namespace LordaTro.Clases
                             };
 
                             await App.Database.SincronizaListaProveedoresAsync(clase);
-                            lista.Add(clase);
                         }
                     }
                 }
@@ -97,7 +93,6 @@ namespace LordaTro.Clases
         }
         public static async Task<bool> SINCRONIZATIPOCOMBUSTIBLEAsync(Entry mensaje)
         {
-            List<Cls_Tipo_Combustible> lista = new List<Cls_Tipo_Combustible>();
             string cmdText = "SELECT * FROM  LordaTro_Caracteristicas where TIPO = 'TIPO_COMBUSTIBLE'";
 
             #region Ejecutamos consulta para obtener la lista de tipos de combustible de LordaTro
@@ -121,7 +116,6 @@ namespace LordaTro.Clases
                             };
 
                             await App.Database.SincronizaListaCombustibleAsync(clase);
-                            lista.Add(clase);
                         }
                     }
                 }
@@ -135,7 +129,6 @@ namespace LordaTro.Clases
         {
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
-                List<Cls_USUARIOS> lista = new List<Cls_USUARIOS>();
                 string cmdText = "select * from SEG_USUARIOS where CEDULA is not null and ID_COMPANIA=1  and ELIMINADO =0;";
 
                 mensaje.Text = DB_SQL.EJECUTAR(cmdText);
@@ -150,7 +143,7 @@ namespace LordaTro.Clases
                             await App.Database.DeleteTodasUSUARIOSAsync();
                             while (reader.Read())
                             {
-                                Cls_USUARIOS cliente = new Cls_USUARIOS()
+                                Cls_USUARIOS usuario = new Cls_USUARIOS()
                                 {
                                     CODIGO = (string)reader["CODIGO"],
                                     NOMBRE = (string)reader["NOMBRE"],
@@ -158,8 +151,7 @@ namespace LordaTro.Clases
                                     CORREO = (string)reader["CORREO"],
                                     CEDULA = (string)reader["CEDULA"],
                                 };
-                                await App.Database.SincronizaUSUARIOSAsync(cliente);
-                                lista.Add(cliente);
+                                await App.Database.SincronizaUSUARIOSAsync(usuario);
 
                             }
                         }
