@@ -31,13 +31,13 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Empleados laEstructura = new Empleados
+                            Empleados empleado = new Empleados
                             {
                                 ID = reader.GetInt32(0),
                                 Nombre = reader.GetString(1),
                                 Salario = reader.GetDecimal(2)
                             };
-                            lista.Add(laEstructura);
+                            lista.Add(empleado);
                         }
                     }
                 }
@@ -551,12 +551,12 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Cls_CEDIS listaDepositos = new Cls_CEDIS
+                            Cls_CEDIS cedi = new Cls_CEDIS
                             {
                                 ID = reader.GetInt32(0),
                                 NOMBRE = reader.GetString(1),
                             };
-                            lista.Add(listaDepositos);
+                            lista.Add(cedi);
                         }
                     }
                 }
@@ -696,16 +696,16 @@ namespace LordaTro.Clases
             List<Cls_Verificacion_Instalacion_Vehicular> Verificacion_Instalacion_Vehicular = await App.Database.GetVerificacion_Instalacion_VehicularAsync();
             if (Verificacion_Instalacion_Vehicular != null)
             {
-                foreach (Cls_Verificacion_Instalacion_Vehicular DAT in Verificacion_Instalacion_Vehicular)
+                foreach (Cls_Verificacion_Instalacion_Vehicular verificacion in Verificacion_Instalacion_Vehicular)
                 {
                     string conslt = "insert into LordaTro_Verificacion_Instalacion_Vehicular(" +
                        "UsuarioIntGrado, Flota, Fecha, ID_Tipo_verificacion,Placa,Observaciones)" +
                        "values(@UsuarioIntGrado,@Flota,@Fecha,@ID_Tipo_verificacion,@Placa,@Observaciones);SELECT SCOPE_IDENTITY();";
                     if (EJECUTAR_LORDATROScalar(conslt,
-                        Parametro("@UsuarioIntGrado", DAT.UsuarioIntGrado), Parametro("@Flota", DAT.Flota), Parametro("@Fecha", DAT.Fecha.ToString("yyyy-MM-dd HH:mm:ss")),
-                        Parametro("@ID_Tipo_verificacion", DAT.ID_Tipo_verificacion), Parametro("@Placa", DAT.Placa), Parametro("@Observaciones", DAT.Observaciones)) != -1)
+                        Parametro("@UsuarioIntGrado", verificacion.UsuarioIntGrado), Parametro("@Flota", verificacion.Flota), Parametro("@Fecha", verificacion.Fecha.ToString("yyyy-MM-dd HH:mm:ss")),
+                        Parametro("@ID_Tipo_verificacion", verificacion.ID_Tipo_verificacion), Parametro("@Placa", verificacion.Placa), Parametro("@Observaciones", verificacion.Observaciones)) != -1)
                     {
-                        await App.Database.PoneProcesado_Verificacion_Instalacion_VehicularAsync(DAT.ID);
+                        await App.Database.PoneProcesado_Verificacion_Instalacion_VehicularAsync(verificacion.ID);
                     }
                 }
             }
@@ -729,7 +729,7 @@ namespace LordaTro.Clases
 
                         while (reader.Read())
                         {
-                            DocumentosPendientes documentosPendientes = new DocumentosPendientes
+                            DocumentosPendientes documento = new DocumentosPendientes
                             {
                                 NO_DOCUMENTO = (string)reader["NO_DOCUMENTO"],
                                 SALDO_ACTUAL = (double)reader["SALDO_ACTUAL"],
@@ -738,7 +738,7 @@ namespace LordaTro.Clases
                                 CLAVENUMERICA = (string)reader["ClaveNumerica"],
 
                             };
-                            lista.Add(documentosPendientes);
+                            lista.Add(documento);
                         }
 
                     }
@@ -805,19 +805,19 @@ namespace LordaTro.Clases
             List<Cls_Suministro_Combustible_Unidades> Suministro_Combustible_Unidades = await App.Database.GetSuministroCombustibleAsync();
             if (Suministro_Combustible_Unidades != null)
             {
-                foreach (Cls_Suministro_Combustible_Unidades DAT in Suministro_Combustible_Unidades)
+                foreach (Cls_Suministro_Combustible_Unidades suministro in Suministro_Combustible_Unidades)
                 {
                     string conslt = "insert into LordaTro_Suministro_Combustible_Unidades(" +
                         "UsuarioIntGrado, Proveedor, FechaHora, CantidadLitros,TipoCombustible,Observaciones,Nplaca,CodigoPlaca,GPS,Kilometraje,Maria,Dispensador, Chofer, Ruta)" +
                         "values(@UsuarioIntGrado,@Proveedor,@FechaHora,@CantidadLitros,@TipoCombustible,@Observaciones,@Nplaca,@CodigoPlaca,@GPS,@Kilometraje,@Maria,@Dispensador,@Chofer,@Ruta);SELECT SCOPE_IDENTITY();";
                     if (EJECUTAR_LORDATROScalar(conslt,
-                        Parametro("@UsuarioIntGrado", DAT.UsuarioIntGrado), Parametro("@Proveedor", DAT.Proveedor), Parametro("@FechaHora", DAT.FechaHora),
-                        Parametro("@CantidadLitros", (decimal)DAT.CantidadLitros), Parametro("@TipoCombustible", DAT.TipoCombustible), Parametro("@Observaciones", DAT.Observaciones),
-                        Parametro("@Nplaca", DAT.Nplaca), Parametro("@CodigoPlaca", DAT.CodigoPlaca), Parametro("@GPS", DAT.GPS),
-                        Parametro("@Kilometraje", (decimal)DAT.Kilometraje), Parametro("@Maria", (decimal)DAT.Maria), Parametro("@Dispensador", DAT.Dispensador),
-                        Parametro("@Chofer", DAT.Chofer), Parametro("@Ruta", DAT.Ruta)) != -1)
+                        Parametro("@UsuarioIntGrado", suministro.UsuarioIntGrado), Parametro("@Proveedor", suministro.Proveedor), Parametro("@FechaHora", suministro.FechaHora),
+                        Parametro("@CantidadLitros", (decimal)suministro.CantidadLitros), Parametro("@TipoCombustible", suministro.TipoCombustible), Parametro("@Observaciones", suministro.Observaciones),
+                        Parametro("@Nplaca", suministro.Nplaca), Parametro("@CodigoPlaca", suministro.CodigoPlaca), Parametro("@GPS", suministro.GPS),
+                        Parametro("@Kilometraje", (decimal)suministro.Kilometraje), Parametro("@Maria", (decimal)suministro.Maria), Parametro("@Dispensador", suministro.Dispensador),
+                        Parametro("@Chofer", suministro.Chofer), Parametro("@Ruta", suministro.Ruta)) != -1)
                     {
-                        await App.Database.PoneProcesadoSuministroCombustibleAsync(DAT.ID);
+                        await App.Database.PoneProcesadoSuministroCombustibleAsync(suministro.ID);
                     }
                 }
             }
@@ -837,7 +837,7 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Cls_Proveedores lasFlotas = new Cls_Proveedores
+                            Cls_Proveedores proveedor = new Cls_Proveedores
                             {
                                 ID = reader.GetInt32(0),
                                 Codigo = Convert.ToInt32(reader["CODIGO"]),
@@ -845,7 +845,7 @@ namespace LordaTro.Clases
 
                             };
 
-                            lista.Add(lasFlotas);
+                            lista.Add(proveedor);
 
                         }
 
@@ -855,11 +855,11 @@ namespace LordaTro.Clases
                 try
                 {
                     await App.Database.Delete_Proveedores();
-                    foreach (Cls_Proveedores lasFlotas in lista)
+                    foreach (Cls_Proveedores proveedor in lista)
                     {
-                        if (lasFlotas != null)
+                        if (proveedor != null)
                         {
-                            await App.Database.SincronizaListaProveedoresAsync(lasFlotas);
+                            await App.Database.SincronizaListaProveedoresAsync(proveedor);
                         }
                     }
                     try
@@ -902,7 +902,7 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Cls_Tipo_Combustible lasFlotas = new Cls_Tipo_Combustible
+                            Cls_Tipo_Combustible combustible = new Cls_Tipo_Combustible
                             {
                                 ID = reader.GetInt32(0),
                                 Codigo = Convert.ToInt32(reader["CODIGO"]),
@@ -910,7 +910,7 @@ namespace LordaTro.Clases
 
                             };
 
-                            lista.Add(lasFlotas);
+                            lista.Add(combustible);
 
                         }
 
@@ -920,11 +920,11 @@ namespace LordaTro.Clases
                 try
                 {
                     await App.Database.Delete_Tipo_Combustible();
-                    foreach (Cls_Tipo_Combustible lasFlotas in lista)
+                    foreach (Cls_Tipo_Combustible combustible in lista)
                     {
-                        if (lasFlotas != null)
+                        if (combustible != null)
                         {
-                            await App.Database.SincronizaListaCombustibleAsync(lasFlotas);
+                            await App.Database.SincronizaListaCombustibleAsync(combustible);
                         }
                     }
                     try
@@ -967,7 +967,7 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Cls_USUARIOS losAyudantes = new Cls_USUARIOS
+                            Cls_USUARIOS usuario = new Cls_USUARIOS
                             {
                                 CODIGO = (string)reader["CODIGO"],
                                 NOMBRE = (string)reader["NOMBRE"],
@@ -975,7 +975,7 @@ namespace LordaTro.Clases
                                 CORREO = (string)reader["CORREO"],
                                 CEDULA = (string)reader["CEDULA"],
                             };
-                            lista.Add(losAyudantes);
+                            lista.Add(usuario);
                         }
                     }
                 }
@@ -996,15 +996,15 @@ namespace LordaTro.Clases
             List<Cls_Archivos_Adjuntos> adjuntos = await App.Database.GetAdjuntoSinProcesarAsync();
             if (adjuntos != null)
             {
-                foreach (Cls_Archivos_Adjuntos DAT in adjuntos)
+                foreach (Cls_Archivos_Adjuntos adjunto in adjuntos)
                 {
                     string conslt = "insert into LordaTro_imagenes values(@ArchivoFoto,@FechaGeneracion,'',@Referencia,@Tipo,@Usuario);SELECT SCOPE_IDENTITY();";
 
                     if (EJECUTAR_LORDATROScalar(conslt,
-                        Parametro("@ArchivoFoto", Convert.ToBase64String(DAT.Imagen)), Parametro("@FechaGeneracion", App.Database.GetAdjustedDateTime().ToString("yyyy-MM-dd HH:mm:ss")),
-                        Parametro("@Referencia", DAT.CodigoNube.ToString()), Parametro("@Tipo", DAT.Tipo), Parametro("@Usuario", App.UsuarioActualApp.IDUSUARIOINTEGRADO)) != -1)
+                        Parametro("@ArchivoFoto", Convert.ToBase64String(adjunto.Imagen)), Parametro("@FechaGeneracion", App.Database.GetAdjustedDateTime().ToString("yyyy-MM-dd HH:mm:ss")),
+                        Parametro("@Referencia", adjunto.CodigoNube.ToString()), Parametro("@Tipo", adjunto.Tipo), Parametro("@Usuario", App.UsuarioActualApp.IDUSUARIOINTEGRADO)) != -1)
                     {
-                        await App.Database.PoneProcesadoAdjuntolAsync(DAT.ID);
+                        await App.Database.PoneProcesadoAdjuntolAsync(adjunto.ID);
                     }
                 }                
             }
@@ -1012,15 +1012,15 @@ namespace LordaTro.Clases
         }
 
 
-        public static void Escribe_Bitacora(Cls_Bitacora_Sincronizacion b)
+        public static void Escribe_Bitacora(Cls_Bitacora_Sincronizacion bitacora)
         {
             
             string conslt = "insert into LordaTro_Bitacora_Sincronizacion(" +
                 "UsuarioIntGrado,IdRutaIntegrado,IdDispositivo, Fecha, Tipo)" +
                 "values(@UsuarioIntGrado,@IdRutaIntegrado,@IdDispositivo,@Fecha,@Tipo);SELECT SCOPE_IDENTITY();";
             EJECUTAR_LORDATROScalar(conslt,
-                Parametro("@UsuarioIntGrado", b.UsuarioIntGrado), Parametro("@IdRutaIntegrado", b.IdRutaIntegrado), Parametro("@IdDispositivo", b.IdDispositivo),
-                Parametro("@Fecha", b.Fecha.ToString("yyyy-MM-dd HH:mm:ss")), Parametro("@Tipo", b.Tipo));
+                Parametro("@UsuarioIntGrado", bitacora.UsuarioIntGrado), Parametro("@IdRutaIntegrado", bitacora.IdRutaIntegrado), Parametro("@IdDispositivo", bitacora.IdDispositivo),
+                Parametro("@Fecha", bitacora.Fecha.ToString("yyyy-MM-dd HH:mm:ss")), Parametro("@Tipo", bitacora.Tipo));
             return;
 
         }
