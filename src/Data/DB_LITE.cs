@@ -171,10 +171,10 @@ namespace LordaTro.Data
             await _database.DeleteAsync(ruta);
             return await _database.InsertAsync(ruta);
         }
-        public async Task<int> SincronizaAyudantesAsync(Cls_AYUDANTES ruta)
+        public async Task<int> SincronizaAyudantesAsync(Cls_AYUDANTES ayudante)
         {
-            await _database.ExecuteAsync("DELETE FROM Cls_AYUDANTES WHERE IDUSUARIOINTEGRADO=?", ruta.IDUSUARIOINTEGRADO);
-            return await _database.InsertAsync(ruta);
+            await _database.ExecuteAsync("DELETE FROM Cls_AYUDANTES WHERE IDUSUARIOINTEGRADO=?", ayudante.IDUSUARIOINTEGRADO);
+            return await _database.InsertAsync(ayudante);
         }
 
 
@@ -1404,10 +1404,10 @@ namespace LordaTro.Data
             return _database.InsertAsync(version);
         }
 
-        public async Task<int> SincronizaListaTanquesAsync(Cls_Registra_Tanque motivos)
+        public async Task<int> SincronizaListaTanquesAsync(Cls_Registra_Tanque tanque)
         {
-            await _database.DeleteAsync(motivos);
-            return await _database.InsertAsync(motivos);
+            await _database.DeleteAsync(tanque);
+            return await _database.InsertAsync(tanque);
         }
         public Task<int> SincronizaFacturasHaciendaAsync(Cls_Encabezado_Hacienda encabezado)
         {
