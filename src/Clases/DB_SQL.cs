@@ -406,21 +406,21 @@ namespace LordaTro.Clases
                             var ListaPagos = await App.Database.GetFORMA_PAGOFACTURAAsync(item.ID);
                             if(ListaPagos !=null)
                             {
-                                foreach(var _item in ListaPagos)
+                                foreach(var pago in ListaPagos)
                                 {
                                     var StdPago = "insert into LordaTro_FORMA_PAGO(ID, PROCESADO, IDFACTURA,  EFECTIVO, CHEQUEFECHA , CHEQUEMONEDA ,CHEQUEBANCO  ,CHEQUEMONTO  ,CHEQUEREFERENCIA  ,TRANSFERENCIAFECHA  ,TRANSFERENCIAMONEDA  ,TRANSFERENCIABANCO  ,TRANSFERENCIAMONTO  ,TRANSFERENCIAREFERENCIA, IdNubeFactura, Eliminado)values(";
                                     StdPago = StdPago + "@ID,@PROCESADO,@IDFACTURA,@EFECTIVO,@CHEQUEFECHA,@CHEQUEMONEDA,@CHEQUEBANCO,@CHEQUEMONTO,@CHEQUEREFERENCIA,@TRANSFERENCIAFECHA,@TRANSFERENCIAMONEDA,@TRANSFERENCIABANCO,@TRANSFERENCIAMONTO,@TRANSFERENCIAREFERENCIA,@IdNubeFactura,@Eliminado);SELECT SCOPE_IDENTITY();";
 
                                     var IDNubeFormaPago = DB_SQL.EJECUTAR_LORDATROScalar(StdPago,
-                                        Parametro("@ID", _item.ID), Parametro("@PROCESADO", _item.PROCESADO.ToString()), Parametro("@IDFACTURA", _item.IDFACTURA),
-                                        Parametro("@EFECTIVO", _item.EFECTIVO), Parametro("@CHEQUEFECHA", _item.CHEQUEFECHA.ToString("yyyy-MM-dd HH:mm:ss")), Parametro("@CHEQUEMONEDA", _item.CHEQUEMONEDA),
-                                        Parametro("@CHEQUEBANCO", _item.CHEQUEBANCO), Parametro("@CHEQUEMONTO", _item.CHEQUEMONTO), Parametro("@CHEQUEREFERENCIA", _item.CHEQUEREFERENCIA),
-                                        Parametro("@TRANSFERENCIAFECHA", _item.TRANSFERENCIAFECHA.ToString("yyyy-MM-dd HH:mm:ss")), Parametro("@TRANSFERENCIAMONEDA", _item.TRANSFERENCIAMONEDA), Parametro("@TRANSFERENCIABANCO", _item.TRANSFERENCIABANCO),
-                                        Parametro("@TRANSFERENCIAMONTO", _item.TRANSFERENCIAMONTO), Parametro("@TRANSFERENCIAREFERENCIA", _item.TRANSFERENCIAREFERENCIA), Parametro("@IdNubeFactura", IDNube),
+                                        Parametro("@ID", pago.ID), Parametro("@PROCESADO", pago.PROCESADO.ToString()), Parametro("@IDFACTURA", pago.IDFACTURA),
+                                        Parametro("@EFECTIVO", pago.EFECTIVO), Parametro("@CHEQUEFECHA", pago.CHEQUEFECHA.ToString("yyyy-MM-dd HH:mm:ss")), Parametro("@CHEQUEMONEDA", pago.CHEQUEMONEDA),
+                                        Parametro("@CHEQUEBANCO", pago.CHEQUEBANCO), Parametro("@CHEQUEMONTO", pago.CHEQUEMONTO), Parametro("@CHEQUEREFERENCIA", pago.CHEQUEREFERENCIA),
+                                        Parametro("@TRANSFERENCIAFECHA", pago.TRANSFERENCIAFECHA.ToString("yyyy-MM-dd HH:mm:ss")), Parametro("@TRANSFERENCIAMONEDA", pago.TRANSFERENCIAMONEDA), Parametro("@TRANSFERENCIABANCO", pago.TRANSFERENCIABANCO),
+                                        Parametro("@TRANSFERENCIAMONTO", pago.TRANSFERENCIAMONTO), Parametro("@TRANSFERENCIAREFERENCIA", pago.TRANSFERENCIAREFERENCIA), Parametro("@IdNubeFactura", IDNube),
                                         Parametro("@Eliminado", item.Eliminado.ToString()));
                                     if(IDNubeFormaPago != -1)
                                     {
-                                        await App.Database.PoneProcesadoFORMAPAGOsync(_item.ID,IDNubeFormaPago);
+                                        await App.Database.PoneProcesadoFORMAPAGOsync(pago.ID,IDNubeFormaPago);
                                     }
                                     else
                                     {
