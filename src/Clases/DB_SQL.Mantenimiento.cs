@@ -356,24 +356,24 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Cls_AYUDANTES losAyudantes = new Cls_AYUDANTES
+                            Cls_AYUDANTES ayudante = new Cls_AYUDANTES
                             {
                                 Cedula = (string)reader["Codigo"],
                                 IDUSUARIOINTEGRADO = (string)reader["Codigo"],
                                 Nombre = (string)reader["Nombre"],
                             };
-                            lista.Add(losAyudantes);
+                            lista.Add(ayudante);
                         }
                     }
                 }
                 conexion.Close();
                 try
                 {
-                    foreach (Cls_AYUDANTES losAyudantes2 in lista)
+                    foreach (Cls_AYUDANTES ayudante in lista)
                     {
-                        if (losAyudantes2 != null)
+                        if (ayudante != null)
                         {
-                            await App.Database.SincronizaAyudantesAsync(losAyudantes2);
+                            await App.Database.SincronizaAyudantesAsync(ayudante);
                         }
                     }
                     try
@@ -500,23 +500,23 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Cls_CEDIS losCedis = new Cls_CEDIS
+                            Cls_CEDIS cedi = new Cls_CEDIS
                             {
                                 ID = reader.GetInt32(0),
                                 NOMBRE = (string)reader["NOMBRE"],
                             };
-                            lista.Add(losCedis);
+                            lista.Add(cedi);
                         }
                     }
                 }
                 conexion.Close();
                 try
                 {
-                    foreach (Cls_CEDIS losCedis2 in lista)
+                    foreach (Cls_CEDIS cedi in lista)
                     {
-                        if (losCedis2 != null)
+                        if (cedi != null)
                         {
-                            await App.Database.SincronizaCEDISAsync(losCedis2);
+                            await App.Database.SincronizaCEDISAsync(cedi);
                         }
                     }
                     try
@@ -578,7 +578,7 @@ namespace LordaTro.Clases
                     {
                         while (reader.Read())
                         {
-                            Cls_PRECIO_PRODUCTOS losPRECIOS = new Cls_PRECIO_PRODUCTOS
+                            Cls_PRECIO_PRODUCTOS precio = new Cls_PRECIO_PRODUCTOS
                             {
                                 ID_ARTICULO = (string)reader["ID_ARTICULO"],
                                 MONTO = (double)reader["MONTO"],
@@ -586,7 +586,7 @@ namespace LordaTro.Clases
                                 ID_PRECIO = (string)reader["ID_PRECIO"],
                                 TIPO_PRECIO = (string)reader["TIPO_PRECIO"]
                             };
-                            lista.Add(losPRECIOS);
+                            lista.Add(precio);
                         }
                     }
                 }
@@ -594,11 +594,11 @@ namespace LordaTro.Clases
                 try
                 {
                     await App.Database.DeleteTodasPRECIOAsync();
-                    foreach (Cls_PRECIO_PRODUCTOS losPrecios2 in lista)
+                    foreach (Cls_PRECIO_PRODUCTOS precio in lista)
                     {
-                        if (losPrecios2 != null)
+                        if (precio != null)
                         {
-                            await App.Database.SincronizaPRECIOAsync(losPrecios2);
+                            await App.Database.SincronizaPRECIOAsync(precio);
                         }
                     }
                     try
