@@ -28,13 +28,13 @@ namespace LordaTro.Views
         PruebaImprimir _myModalPageGuardaImpresora;
         private Task ClienteCargado;
 
-        public Frm_FACTURACION(string N, string C, string cual)
+        public Frm_FACTURACION(string nombre, string codigo, string cual)
         {
             InitializeComponent();
             ItemsDetalles = new List<Cls_DETALLE_FACTURA>();
             CargaDetalleFactura();
-            txtNOMBRE.Text = N;
-            txtcodigo.Text = C;
+            txtNOMBRE.Text = nombre;
+            txtcodigo.Text = codigo;
             ClienteCargado = CargaCliente();
             Predeterminapantalla(cual);
         }
@@ -45,18 +45,9 @@ namespace LordaTro.Views
             ClienteFactura = busqueda[0];
 
             double varPlazoDias = busqueda[0].DIAS;
-            int varTipoPiesCubicos = busqueda[0].TipoPiesCubicos;
-            bool varActivoCliente = busqueda[0].ACTIVO;
-            bool varPermiteAnterior = busqueda[0].PermiteAnterior;
-            string varComentarioCXC = busqueda[0].ComentarioCXC;
-            int varTipoPiesCubicosValor = busqueda[0].TipoPiesCubicos;
-            double varFConv = busqueda[0].FConv;
-            double varFCorr = busqueda[0].FCorr;
 
-            double PRUEBA  = busqueda[0].UCaraA;
-            double PRUEBA2 = busqueda[0].UCaraB;
-            TxtInicialA.Text = PRUEBA.ToString(); 
-            TxtInicialB.Text = PRUEBA2.ToString();
+            TxtInicialA.Text = busqueda[0].UCaraA.ToString(); 
+            TxtInicialB.Text = busqueda[0].UCaraB.ToString();
 
             if (busqueda[0].OcEspecial)
             {
@@ -75,10 +66,8 @@ namespace LordaTro.Views
             {
                 FormaPago.Text = "Credito";
             }
-            var nombrecomercial = busqueda[0].NOMBRE_COMERCIAL;
-            txtNombreComercial.Text = nombrecomercial;
-            var NOMBRE = busqueda[0].NOMBRE;
-            txtNOMBRE.Text = NOMBRE;
+            txtNombreComercial.Text = busqueda[0].NOMBRE_COMERCIAL;
+            txtNOMBRE.Text = busqueda[0].NOMBRE;
         }
 
 
@@ -87,7 +76,7 @@ namespace LordaTro.Views
             if (e.Modal == _myModalPageGuardaImpresora)
             {                
 
-                var remUP = _myModalPageGuardaImpresora.Data.IMPRESORA;
+                var impresora = _myModalPageGuardaImpresora.Data.IMPRESORA;
                 _myModalPageGuardaImpresora = null;
                 Xamarin.Forms.Application.Current.ModalPopping -= HandleModalPoppingGuardaImpresora;
             }
@@ -111,8 +100,7 @@ namespace LordaTro.Views
 
             base.OnAppearing();
 
-            var busqueda2 = await Clases.FN_GLO.DevuelveTom();
-            NoTOM.Text = busqueda2;
+            NoTOM.Text = await Clases.FN_GLO.DevuelveTom();
 
             if (App.UsuarioActualApp.IMPRESORA == null)
             {
@@ -216,7 +204,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "10libRos"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -233,7 +220,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "20libPre"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -250,7 +236,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             if (ClienteFactura.NOORDENCOMPRAACTUAL != "")
             {
@@ -272,7 +257,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             if (ClienteFactura.NOORDENCOMPRAACTUAL != "")
             {
@@ -294,7 +278,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "30libPre"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -327,7 +310,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "40libPre"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -344,7 +326,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "45libPre"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -361,7 +342,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "50libPre"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -378,7 +358,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "60libRos"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -395,7 +374,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "100libRo"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -541,7 +519,6 @@ namespace LordaTro.Views
             var varRUTA = usuario[0].RUTA;
             var varID_Dispositivo = usuario[0].IDDispositivo;
             var VarID_UsuarioIntegrado = usuario[0].IDUSUARIOINTEGRADO;
-            var varTipoFactura = usuario[0].TipoFactura;
             var varCompania = usuario[0].Compania;
             var varImpresora = usuario[0].IMPRESORA;
 
@@ -574,7 +551,7 @@ namespace LordaTro.Views
             Detalle.NOMBRECOMERCIAL = txtNombreComercial.Text;
             Detalle.TOM = NoTOM.Text;
             Detalle.observaciones = "";
-            Detalle.IMPUESTO = (double)0.0000;
+            Detalle.IMPUESTO = 0.0000;
             Detalle.DESCUENTO = Double.Parse(txtDescuento.Text);
             Detalle.IDDISPOSITIVO = varID_Dispositivo;
             Detalle.IDUSUARIOINTEGRADO = VarID_UsuarioIntegrado;
@@ -724,9 +701,7 @@ namespace LordaTro.Views
                     string varPopUp = "NO";
                     var MODALRESULTADO = await this.Navigation.ShowPopupAsync(new Frm_Popup_Impresiones(varPopUp));
 
-                    var popResult = new ClsCantidadImpresiones();
-                    popResult = (ClsCantidadImpresiones)MODALRESULTADO;
-                    var ResultadoImpresiones = popResult;
+                    var ResultadoImpresiones = (ClsCantidadImpresiones)MODALRESULTADO;
 
                     if (ResultadoImpresiones.Original == true)
                     {
@@ -887,7 +862,6 @@ namespace LordaTro.Views
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             ClienteIdPrecio = PrecioCilza(ClienteFactura);
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "25LibPrez"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -905,7 +879,6 @@ namespace LordaTro.Views
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             ClienteIdPrecio = PrecioCilza(ClienteFactura);
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "25LibRosz"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
             busqDetAtm.NOMBREPRODUCTO = "Q25R";
@@ -939,7 +912,6 @@ namespace LordaTro.Views
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             ClienteIdPrecio = PrecioCilza(ClienteFactura);
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "100LibRoz"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -960,7 +932,6 @@ namespace LordaTro.Views
             var varRUTA = usuario[0].RUTA;
             var varID_Dispositivo = usuario[0].IDDispositivo;
             var VarID_UsuarioIntegrado = usuario[0].IDUSUARIOINTEGRADO;
-            var varTipoFactura = usuario[0].TipoFactura;
             var varCompania = usuario[0].Compania;
             var varImpresora = usuario[0].IMPRESORA;
 
@@ -976,16 +947,14 @@ namespace LordaTro.Views
             Detalle.CLIENTE = txtNOMBRE.Text;
             Detalle.IDRUTAINTEGRADO = varRUTA;
             var datosRuta = await App.Database.GetRutaxID(varRUTA);
-            int LordaTroComp = datosRuta[0].LORDATRO_COMPANIA;
             Detalle.LORDATRO_COMPANIA = (datosRuta[0].LORDATRO_COMPANIA);
             Detalle.TOTAL = (double)CargaDetalleFactura();
             Detalle.FORMAPAGO = FormaPago.Text;
-            string comboFPago = FormaPago.Text;
             Detalle.DIAS = double.Parse(Plazo.Text);
             Detalle.NOMBRECOMERCIAL = txtNombreComercial.Text;
             Detalle.TOM = NoTOM.Text;
             Detalle.observaciones = "";
-            Detalle.IMPUESTO = (double)0.0000;
+            Detalle.IMPUESTO = 0.0000;
             Detalle.DESCUENTO = Double.Parse(txtDescuento.Text);
             Detalle.IDDISPOSITIVO = varID_Dispositivo;
             Detalle.IDUSUARIOINTEGRADO = VarID_UsuarioIntegrado;
@@ -1108,9 +1077,7 @@ namespace LordaTro.Views
             if (varImpresora != null)
             {
                 var MODALRESULTADOCREDITOCONTADO = await this.Navigation.ShowPopupAsync(new Frm_Popup_Impresiones(varTramiteResultado));
-                var popResult = new ClsCantidadImpresiones();
-                popResult = (ClsCantidadImpresiones)MODALRESULTADOCREDITOCONTADO;
-                var ResultadoImpresiones = popResult;
+                var ResultadoImpresiones = (ClsCantidadImpresiones)MODALRESULTADOCREDITOCONTADO;
 
                 if (ResultadoImpresiones.Original == true)
                 {
@@ -1161,7 +1128,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "Ldegas"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -1177,7 +1143,6 @@ namespace LordaTro.Views
         {
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "Kdegas"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -1266,7 +1231,6 @@ namespace LordaTro.Views
 
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "Ldegas"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -1313,7 +1277,6 @@ namespace LordaTro.Views
 
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "Ldegas"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -1348,7 +1311,6 @@ namespace LordaTro.Views
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             ClienteIdPrecio = PrecioCilza(ClienteFactura);
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "25InsRosz"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -1367,7 +1329,6 @@ namespace LordaTro.Views
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             ClienteIdPrecio = PrecioCilza(ClienteFactura);
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "CobroRosz"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -1385,7 +1346,6 @@ namespace LordaTro.Views
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             ClienteIdPrecio = PrecioCilza(ClienteFactura);
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "35LibPrez"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
@@ -1403,7 +1363,6 @@ namespace LordaTro.Views
             var ClienteIdPrecio = ClienteFactura.ID_PRECIO;
             ClienteIdPrecio = PrecioCilza(ClienteFactura);
             double VarDescuentoFijo = (double)ClienteFactura.DESCUENTO_FIJO;
-            bool varPermiteAnterior = ClienteFactura.PermiteAnterior;
 
             var precio = await App.Database.DevuelvePrecioValido(ClienteIdPrecio, "45LibPrez"); // el resultado es de algo dentro de una lista :(               
             Cls_DETALLE_FACTURA busqDetAtm = new Cls_DETALLE_FACTURA();
