@@ -22,13 +22,13 @@ namespace LordaTro.Views
 
         private Cls_CLIENTES ClienteFactura = new Cls_CLIENTES();
 
-        public Frm_Descarga_Directa(string N, string C, string cual)
+        public Frm_Descarga_Directa(string nombre, string codigo, string cual)
         {
             InitializeComponent();
             ItemsDetalles = new List<Cls_DETALLE_DESCARGA_DIRECTA>();
             CargaDetalleFactura();
-            txtNOMBRE.Text = N;
-            txtcodigo.Text = C;
+            txtNOMBRE.Text = nombre;
+            txtcodigo.Text = codigo;
             CargaCliente();
             Predeterminapantalla(cual);
 
@@ -36,14 +36,11 @@ namespace LordaTro.Views
 
         private async void CargaCliente()
         {
-            var CLIL = await App.Database.DevuelveCliente(txtcodigo.Text);
-            ClienteFactura = CLIL[0];
-            var dia = ClienteFactura.DIAS;
-            string NomComer = ClienteFactura.NOMBRE_COMERCIAL;
-            txtNombreComercial.Text = NomComer;
+            var clientes = await App.Database.DevuelveCliente(txtcodigo.Text);
+            ClienteFactura = clientes[0];
+            txtNombreComercial.Text = ClienteFactura.NOMBRE_COMERCIAL;
 
-            var NombreCLI = ClienteFactura.NOMBRE;
-            txtNOMBRE.Text = NombreCLI;
+            txtNOMBRE.Text = ClienteFactura.NOMBRE;
         }
         #endregion
 
@@ -258,17 +255,17 @@ namespace LordaTro.Views
             }
 
 
-            var va = 0;
+            var sinSerieTanque = 0;
             try
             {
                 Detalle.SerieTanque = ComboCilindros.Items[ComboCilindros.SelectedIndex];
             }
             catch
             {
-                va = 1;
+                sinSerieTanque = 1;
             }
 
-            if (va == 1)
+            if (sinSerieTanque == 1)
             {
                 if (Detalle.SerieTanque == null)
                 {
@@ -306,15 +303,14 @@ namespace LordaTro.Views
 
 
 
-            var USL = await App.Database.Get_USUARIO_SQLITE_Async();
-            var ruta = USL[0].RUTA;
+            var usuario = await App.Database.Get_USUARIO_SQLITE_Async();
+            var ruta = usuario[0].RUTA;
 
-            var iddis = USL[0].IDDispositivo;
-            var iduserintegrado = USL[0].IDUSUARIOINTEGRADO;
-            var tipofactura = USL[0].TipoFactura;
-            var compania = USL[0].Compania;
+            var iddis = usuario[0].IDDispositivo;
+            var iduserintegrado = usuario[0].IDUSUARIOINTEGRADO;
+            var compania = usuario[0].Compania;
 
-            string varImpresora = USL[0].IMPRESORA;
+            string varImpresora = usuario[0].IMPRESORA;
 
             Detalle.Motivo = txtMotivo.Text;
             Detalle.Compania = compania;
@@ -364,8 +360,7 @@ namespace LordaTro.Views
             }
             Detalle.PorcentajeFinal = decimal.Parse(TxtPorcentajeFinal.Text);
 
-            var identi = ClienteFactura.IDENTIFICACION;
-            Detalle.CedulaCliente = identi;
+            Detalle.CedulaCliente = ClienteFactura.IDENTIFICACION;
 
 
             //GPS
@@ -433,7 +428,6 @@ namespace LordaTro.Views
         private async void Ltrs(object sender, EventArgs e)
         {
             var IDPrecio = ClienteFactura.ID_PRECIO;
-            var DescuentoFijo = (int)ClienteFactura.DESCUENTO_FIJO;
 
             var listatotal = await App.Database.DevuelvePrecioValido(IDPrecio, "Ldegas");
             var detalleFactura = new Cls_DETALLE_DESCARGA_DIRECTA
@@ -448,7 +442,6 @@ namespace LordaTro.Views
         private async void BtnKg(object sender, EventArgs e)
         {
             var IDPrecio = ClienteFactura.ID_PRECIO;
-            var DescuentoFijo = (int)ClienteFactura.DESCUENTO_FIJO;
 
             var listatotal = await App.Database.DevuelvePrecioValido(IDPrecio, "Kdegas");
 
