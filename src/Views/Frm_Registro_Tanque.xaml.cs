@@ -20,12 +20,12 @@ namespace LordaTro.Views
 
         Cls_CLIENTES ClienteActual = new Cls_CLIENTES();
 
-        public Frm_Registro_Tanque(string N, string C, string NC)
+        public Frm_Registro_Tanque(string nombre, string codigo, string nombreComercial)
         {
             InitializeComponent();
-            TxtCliente.Text = N;
-            TxtCodigoCliente.Text = C;
-            TxtClienteComercial.Text = NC;
+            TxtCliente.Text = nombre;
+            TxtCodigoCliente.Text = codigo;
+            TxtClienteComercial.Text = nombreComercial;
 
         }
 
@@ -382,7 +382,7 @@ namespace LordaTro.Views
                 if (_myModalPage.Data != null)
                 {
 
-                    Cls_CLIENTES Client = (Cls_CLIENTES)_myModalPage.Data;
+                    Cls_CLIENTES Client = _myModalPage.Data;
 
                     TxtCodigoCliente.Text = Client.CODIGO;
                     TxtCliente.Text = Client.NOMBRE;
