@@ -31,8 +31,7 @@ namespace LordaTro.Views
         protected override async void OnAppearing()
         {
             mensajeError.Text = "";
-            var fecha = App.Database.GetAdjustedDateTime();
-            dateFecha.Date = fecha;
+            dateFecha.Date = App.Database.GetAdjustedDateTime();
 
             base.OnAppearing();
         }
@@ -180,17 +179,14 @@ namespace LordaTro.Views
 
             foreach (Cls_ENCABEZADO_FACTURA registro in list)
             {
-                decimal v = (decimal)registro.TOTAL;
-                totalp += v;
+                totalp += (decimal)registro.TOTAL;
 
                 if (registro.FORMAPAGO=="Credito") {
-                    decimal vcr = (decimal)registro.TOTAL;
-                    totalCR += vcr;
+                    totalCR += (decimal)registro.TOTAL;
                 }
                 if (registro.FORMAPAGO == "Contado")
                 {
-                    decimal vcon = (decimal)registro.TOTAL;
-                    totalCon += vcon;
+                    totalCon += (decimal)registro.TOTAL;
                 }
             }
 

@@ -25,8 +25,6 @@ namespace LordaTro.Views
             BindingContext = EncabezadoFact;
             var Verifica = await App.Database.DevuelveEncabezado(TxtID.Text);
             string Var_NomCliente = Verifica[0].NOMBRECOMERCIAL;
-            string Var_idcliente = Verifica[0].IDCLIENTEINTEGRADO;
-            DateTime Var_fecha = Verifica[0].FECHA;
             string Var_ordcompra= Verifica[0].ORDENCOMPRA;
             string Var_TOM= Verifica[0].TOM;
             double Var_descuento=Verifica[0].DESCUENTO;
@@ -35,7 +33,6 @@ namespace LordaTro.Views
             double Var_dias = Verifica[0].DIAS;
             string Var_compania = Verifica[0].Compania;
             string Var_MIGO = Verifica[0].MIGO;
-            string Var_ImprimeTramite = Verifica[0].ImprimeTramite;
 
 
             if (Var_MIGO == null)
@@ -119,7 +116,6 @@ namespace LordaTro.Views
                 else
                 {
                     var Verifica = await App.Database.DevuelveEncabezado(TxtID.Text);
-                    int Var_FACTORIGINAL = Verifica[0].ReImprimirFactOriginal;
 
                     if (txtFormaPago.Text != "Contado")
                     {
@@ -145,7 +141,7 @@ namespace LordaTro.Views
         {
             if (e.Modal == _myModalPageGuardaImpresora)
             {
-                string RUTA = _myModalPageGuardaImpresora.Data.IMPRESORA;
+                string impresora = _myModalPageGuardaImpresora.Data.IMPRESORA;
                 _myModalPageGuardaImpresora = null;
                 Application.Current.ModalPopping -= HandleModalPoppingGuardaImpresora;
             }
@@ -200,7 +196,6 @@ namespace LordaTro.Views
                 else
                 {
                     var Verifica = await App.Database.DevuelveEncabezado(TxtID.Text);
-                    int Var_FACTCOPIA = Verifica[0].ReImprimirFactCopia;
 
                     if (txtFormaPago.Text != "Contado")
                     {
