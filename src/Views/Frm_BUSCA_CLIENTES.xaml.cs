@@ -42,8 +42,7 @@ namespace LordaTro.Views
             if (rol == DayOfWeek.Friday) { Ruteo = "V"; }
             if (rol == DayOfWeek.Saturday) { Ruteo = "S"; }
             if (rol == DayOfWeek.Sunday) { Ruteo = "D"; }
-            var listacliente = await App.Database.DevuelveClientesPendientes(Ruteo, fechaactual);
-            list = listacliente;
+            list = await App.Database.DevuelveClientesPendientes(Ruteo, fechaactual);
             lsvDetalle.ItemsSource = list;
             base.OnAppearing();
             BuscaCliente.Focus();
@@ -67,7 +66,7 @@ namespace LordaTro.Views
         {
         }
 
-        async void OnNoteAddedClicked(object sender, EventArgs e)
+        async void OnNuevoClienteClicked(object sender, EventArgs e)
         {
             await Navigation.PushAsync(new Frm_BUSCA_DETALLE_CLIENTE
             {
@@ -142,8 +141,7 @@ namespace LordaTro.Views
             DateTime fechaactual = App.Database.GetAdjustedDateTime();
             var clienteslist = await App.Database.GetCLIENTESAsync(fechaactual);
             TxtRuta.Text = clienteslist[0].ID_VENDEDOR;
-            var clientelist = await App.Database.GetCLIENTESAsync(fechaactual);
-            list = clientelist;
+            list = await App.Database.GetCLIENTESAsync(fechaactual);
             lsvDetalle.ItemsSource = list;
             TxtLista.Text = "Lista completa por Ruta";
             cargando.IsVisible = false;

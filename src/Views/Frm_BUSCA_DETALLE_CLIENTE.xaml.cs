@@ -22,29 +22,29 @@ namespace LordaTro.Views
 
         async void btnGuardar_Click(object sender, EventArgs a)
         {
-            Cls_CLIENTES tienda = (Cls_CLIENTES)this.BindingContext;
-            await App.Database.SaveCLIENTESAsync(tienda);
+            Cls_CLIENTES cliente = (Cls_CLIENTES)this.BindingContext;
+            await App.Database.SaveCLIENTESAsync(cliente);
             await Navigation.PopAsync();
         }
 
         async void btnEliminar_Click(object sender, EventArgs a)
         {
-            Cls_CLIENTES tienda = (Cls_CLIENTES)this.BindingContext;
-            await App.Database.DeleteCLIENTESAsync(tienda);
+            Cls_CLIENTES cliente = (Cls_CLIENTES)this.BindingContext;
+            await App.Database.DeleteCLIENTESAsync(cliente);
             await Navigation.PopAsync();
         }
 
         async void OnSaveButtonClicked(object sender, EventArgs e)
         {
-            var note = (Cls_CLIENTES)BindingContext;
-            await App.Database.SaveCLIENTESAsync(note);
+            var cliente = (Cls_CLIENTES)BindingContext;
+            await App.Database.SaveCLIENTESAsync(cliente);
             await Navigation.PopAsync();
         }
 
         async void OnDeleteButtonClicked(object sender, EventArgs e)
         {
-            var note = (Cls_CLIENTES)BindingContext;
-            await App.Database.DeleteCLIENTESAsync(note);
+            var cliente = (Cls_CLIENTES)BindingContext;
+            await App.Database.DeleteCLIENTESAsync(cliente);
             await Navigation.PopAsync();
         }
     }
