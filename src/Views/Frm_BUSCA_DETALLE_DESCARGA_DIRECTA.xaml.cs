@@ -22,8 +22,6 @@ namespace LordaTro.Views
             {
                 txtcantidad.Value = detalleFactura.CANTIDAD;
             }
-
-            var ADUANERO = FiltroPrecioViejo.IsToggled;    
         }
         
         async void btnGuardar_Click(object sender, EventArgs a)

@@ -22,8 +22,8 @@ namespace LordaTro.Views
             {
                 txtcantidad.Value = detalleFactura.CANTIDAD;
             }
-            var ADUANERO = FiltroPrecioViejo.IsToggled;
-            if (ADUANERO != true)
+            var permiteAnterior = FiltroPrecioViejo.IsToggled;
+            if (permiteAnterior != true)
             {
                 txtprecioViejo.IsVisible = false;
                 CambioPrecio.IsVisible = false;
