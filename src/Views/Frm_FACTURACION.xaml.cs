@@ -821,7 +821,7 @@ namespace LordaTro.Views
                 factGenerar.IsEnabled = false;
             }
 
-            var Detalle2 = new Cls_ENCABEZADO_FACTURA();
+            var EncabezadoTotal = new Cls_ENCABEZADO_FACTURA();
             if (FormaPago.Text == "Credito")
             {
                 GuardarFacturacredito();
@@ -829,9 +829,9 @@ namespace LordaTro.Views
             }
             else
             {
-                Detalle2.TOTAL = (double)CargaDetalleFactura();
+                EncabezadoTotal.TOTAL = (double)CargaDetalleFactura();
                 Xamarin.Forms.Application.Current.ModalPopping += HandleModalPoppingFormaPago;
-                _myModalPageFormaPago = new Frm_FORMA_DE_PAGO(Detalle2);
+                _myModalPageFormaPago = new Frm_FORMA_DE_PAGO(EncabezadoTotal);
                 await Navigation.PushModalAsync(_myModalPageFormaPago);
             }
         }
