@@ -37,7 +37,7 @@ namespace LordaTro.Views
         private void NavegarDetalle(Cls_Registra_Tanque detalle)
         {
             var paginaDetalle = new Frm_Registro_Tanque();
-            paginaDetalle.EncabezadoFact = detalle;
+            paginaDetalle.RegistroTanque = detalle;
 
             Navigation.PushAsync(paginaDetalle);
         }

@@ -16,7 +16,7 @@ namespace LordaTro.Views
     {
         private Frm_BUSCA_CLIENTES _myModalPage;
 
-        public Cls_Registra_Tanque EncabezadoFact; // This is the object you will be binding all your data to      	   
+        public Cls_Registra_Tanque RegistroTanque; // This is the object you will be binding all your data to      	   
 
         Cls_CLIENTES ClienteActual = new Cls_CLIENTES();
 
@@ -304,7 +304,7 @@ namespace LordaTro.Views
         {
 
             base.OnAppearing();
-            this.BindingContext = EncabezadoFact;
+            this.BindingContext = RegistroTanque;
 
             
             Cls_Registra_Tanque RegistroTanqueRuta = new Cls_Registra_Tanque();
