@@ -65,7 +65,7 @@ namespace LordaTro.Clases
         }
         private static string EJECUTAR(string comandoSQL, params SqlParameter[] parametros)
         {
-            SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexion);
+            using SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexion);
             try
             {
                 conexion.Open();
@@ -269,7 +269,7 @@ namespace LordaTro.Clases
 
         private static string EJECUTAR_LORDATRO(string comandoSQL, params SqlParameter[] parametros)
         {
-            SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexionLordaTro);
+            using SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexionLordaTro);
             try
             {
                 conexion.Open();
@@ -297,7 +297,7 @@ namespace LordaTro.Clases
         private static int EJECUTAR_LORDATROScalar(string comandoSQL, params SqlParameter[] parametros)
         {
             var val = -1;
-            SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexionLordaTro);
+            using SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexionLordaTro);
             try
             {
                 conexion.Open();
@@ -328,7 +328,7 @@ namespace LordaTro.Clases
 
         private static string EJECUTARLLENASQLITE(string comandoSQL)
         {
-            SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexion);
+            using SqlConnection conexion = new SqlConnection(DB_SQL.cadenaConexion);
             try
             {
                 conexion.Open();
