@@ -391,13 +391,14 @@ namespace LordaTro.Clases
                 {
                     try
                     {
-                        mensaje.Text = "Ayudantes Actualizados...";
+                        mensaje.Text = "Error al actualizar Ayudantes: " + e.Message;
 
                     }
                     catch (Exception ex)
                     {
 
                     }
+                    return false;
                 }
             }
             return true;
@@ -435,7 +436,7 @@ namespace LordaTro.Clases
                             };
                             lista.Add(lasRutas);
                         }
-                        if (lista != null)
+                        if (lista.Count > 0)
                         {
                             try
                             {
@@ -458,13 +459,14 @@ namespace LordaTro.Clases
                             {
                                 try
                                 {
-                                    mensaje.Text = "Rutas Actualizados...";
+                                    mensaje.Text = "Error al actualizar Rutas: " + e.Message;
 
                                 }
                                 catch (Exception ex)
                                 {
 
                                 }
+                                return false;
                             }
                         }
                         else
@@ -675,12 +677,13 @@ namespace LordaTro.Clases
                 {
                     try
                     {
-                        mensaje.Text = "Flotas Actualizados...";
+                        mensaje.Text = "Error al actualizar Flotas: " + e.Message;
                     }
                     catch (Exception ex)
                     {
 
                     }
+                    return false;
 
                 }
             }
@@ -876,12 +879,13 @@ namespace LordaTro.Clases
                 {
                     try
                     {
-                        mensaje.Text = "Flotas Actualizados...";
+                        mensaje.Text = "Error al actualizar Proveedores: " + e.Message;
                     }
                     catch (Exception ex)
                     {
 
                     }
+                    return false;
 
                 }
             }
@@ -941,12 +945,13 @@ namespace LordaTro.Clases
                 {
                     try
                     {
-                        mensaje.Text = "Combustibles Actualizados...";
+                        mensaje.Text = "Error al actualizar Combustibles: " + e.Message;
                     }
                     catch (Exception ex)
                     {
 
                     }
+                    return false;
 
                 }
             }
