@@ -71,6 +71,7 @@ namespace LordaTro.Data
             await _database.DropTableAsync<Cls_GASTOS>();
             await _database.DropTableAsync<Cls_Lista_Gastos>();
             await _database.DropTableAsync<Cls_MOTIVOS_NOCOMPRA>();
+            await _database.DropTableAsync<Cls_VisitasClientes>();
             await _database.DropTableAsync<Cls_Clientes_LordaTro>();
             await _database.DropTableAsync<Cls_Registra_Tanque>();
             await _database.DropTableAsync<Cls_Descarga_Directa>();
@@ -104,8 +105,8 @@ namespace LordaTro.Data
 
         public Task<List<Cls_Suministro_Combustible_Unidades>> DevuelveUltimoSuministroCombustible(DateTime FechaHoy)
         {
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             string sql;
             sql = "SELECT * FROM Cls_Suministro_Combustible_Unidades  WHERE Fecha > " + varFechaInicio.Ticks + " AND Fecha < " + varFechaFinal.Ticks;
 
@@ -257,12 +258,12 @@ namespace LordaTro.Data
 
         public async Task<List<RegistroCambioDetalle>> GetRegistroCambioDetallesAsync(DateTime FechaHoy, string IdUsuario)
         {
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             string sql = @"
         SELECT 
             Cls_Registro_cambios.UsuarioIntGrado, 
-           date( Cls_Registro_cambios.Fecha) as Fecha, 
+           (Cls_Registro_cambios.Fecha / 864000000000) * 864000000000 as Fecha, 
             Cls_Registro_cambios_Detalles.TipoCilindro, 
             Cls_Registro_cambios_Detalles.Capacidad, 
             Cls_Registro_cambios_Detalles.StatusCilindro, 
@@ -273,7 +274,7 @@ namespace LordaTro.Data
             Cls_Registro_cambios_Detalles 
         ON 
             Cls_Registro_cambios.ID = Cls_Registro_cambios_Detalles.CodigoEncabezado 
-        WHERE   UsuarioIntGrado = ?  AND  Eliminado = 0 and Fecha > " + varFechaInicio.Ticks + " AND Fecha < " + varFechaFinal.Ticks + "  GROUP BY  Cls_Registro_cambios.UsuarioIntGrado,   date(Cls_Registro_cambios.Fecha),  Cls_Registro_cambios_Detalles.TipoCilindro,  Cls_Registro_cambios_Detalles.Capacidad,  Cls_Registro_cambios_Detalles.StatusCilindro";
+        WHERE   UsuarioIntGrado = ?  AND  Eliminado = 0 and Fecha > " + varFechaInicio.Ticks + " AND Fecha < " + varFechaFinal.Ticks + "  GROUP BY  Cls_Registro_cambios.UsuarioIntGrado,   (Cls_Registro_cambios.Fecha / 864000000000),  Cls_Registro_cambios_Detalles.TipoCilindro,  Cls_Registro_cambios_Detalles.Capacidad,  Cls_Registro_cambios_Detalles.StatusCilindro";
          
             return await _database.QueryAsync<RegistroCambioDetalle>(sql, IdUsuario);
         }
@@ -419,8 +420,8 @@ namespace LordaTro.Data
         public Task<List<Cls_CLIENTES>> DevuelveClientesPendientes(string VarDia, DateTime FechaHoy)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
 
             string Factura;
             Factura = "SELECT  max(ID) FROM Cls_ENCABEZADO_FACTURA WHERE  IDCLIENTEINTEGRADO = Cls_CLIENTES.CODIGO AND FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
@@ -437,8 +438,8 @@ namespace LordaTro.Data
         {
             string sql;
 
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
 
             string Factura;
             Factura = "SELECT  max(ID) FROM Cls_ENCABEZADO_FACTURA WHERE  IDCLIENTEINTEGRADO = Cls_CLIENTES.CODIGO AND FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
@@ -542,8 +543,8 @@ namespace LordaTro.Data
         public Task<List<Cls_ENCABEZADO_FACTURA>> DevuelveUltimoEncabezado(DateTime FechaHoy, string CodCompania)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_ENCABEZADO_FACTURA WHERE compania=? and FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
 
             return _database.QueryAsync<Cls_ENCABEZADO_FACTURA>(sql, CodCompania);
@@ -551,8 +552,8 @@ namespace LordaTro.Data
         public Task<List<Cls_ENCABEZADO_FACTURA>> DevuelveUltimoEncabezadoSinEliminar(DateTime FechaHoy, string CodCompania)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_ENCABEZADO_FACTURA WHERE compania=? and Eliminado =0 and FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
 
             return _database.QueryAsync<Cls_ENCABEZADO_FACTURA>(sql, CodCompania);
@@ -561,8 +562,8 @@ namespace LordaTro.Data
         public Task<List<Cls_Descarga_Directa>> DevuelveUltimoDescargaSinEliminar(DateTime FechaHoy, string CodCompania)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_Descarga_Directa WHERE compania=? and Eliminado =0 and FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
 
             return _database.QueryAsync<Cls_Descarga_Directa>(sql, CodCompania);
@@ -571,8 +572,8 @@ namespace LordaTro.Data
         public Task<List<Cls_Descarga_Directa>> DevuelveUltimaDescargaDierecta(DateTime FechaHoy, string CodCompania)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_Descarga_Directa WHERE compania=? and FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
 
             return _database.QueryAsync<Cls_Descarga_Directa>(sql, CodCompania);
@@ -581,8 +582,8 @@ namespace LordaTro.Data
         public Task<List<Cls_ENCABEZADO_FACTURA>> DevuelveUltimoSinEliminado(DateTime FechaHoy, string CodCompania)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_ENCABEZADO_FACTURA WHERE Eliminado=0 and compania=? and FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
 
             return _database.QueryAsync<Cls_ENCABEZADO_FACTURA>(sql, CodCompania);
@@ -591,8 +592,8 @@ namespace LordaTro.Data
         public Task<List<Cls_ENCABEZADO_FACTURA>> DevuelveUltimoSinEliminadoXRuta(DateTime FechaHoy, string CodCompania, string Ruta)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_ENCABEZADO_FACTURA WHERE Eliminado=0 and compania=? and IDRUTAINTEGRADO=? and FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
 
             return _database.QueryAsync<Cls_ENCABEZADO_FACTURA>(sql, CodCompania, Ruta);
@@ -604,8 +605,8 @@ namespace LordaTro.Data
         public Task<List<Cls_Descarga_Directa>> DevuelveUltimoSinEliminadoDescargaDirecta(DateTime FechaHoy, string CodCompania)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_Descarga_Directa WHERE Eliminado=0 and compania=? and FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
 
             return _database.QueryAsync<Cls_Descarga_Directa>(sql, CodCompania);
@@ -614,8 +615,8 @@ namespace LordaTro.Data
         public Task<List<Cls_Descarga_Directa>> DevuelveUltimoSinEliminadoDescargaDirectaXRuta(DateTime FechaHoy, string CodCompania, string Ruta)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_Descarga_Directa WHERE Eliminado=0 and compania=? and IDRUTAINTEGRADO=? and FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
 
             return _database.QueryAsync<Cls_Descarga_Directa>(sql, CodCompania, Ruta);
@@ -626,8 +627,8 @@ namespace LordaTro.Data
         {
             string sql;
 
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
 
             sql = "SELECT * FROM Cls_ENCABEZADO_FACTURA WHERE Eliminado = 1 AND compania=? and FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
             return _database.QueryAsync<Cls_ENCABEZADO_FACTURA>(sql, CodCompania);
@@ -653,8 +654,8 @@ namespace LordaTro.Data
         {
             string sql;
 
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
 
             sql = "SELECT * FROM Cls_Descarga_Directa WHERE Eliminado = 1 AND compania=? and FECHA > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
             return _database.QueryAsync<Cls_Descarga_Directa>(sql, CodCompania);
@@ -855,8 +856,8 @@ namespace LordaTro.Data
         public Task<List<Cls_Registro_cambios>> DevuelveReporteRegistroCambios(DateTime FechaHoy)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_Registro_cambios  WHERE Eliminado =0 and  Fecha > " + varFechaInicio.Ticks + " AND Fecha < " + varFechaFinal.Ticks;
             return _database.QueryAsync<Cls_Registro_cambios>(sql);
         }
@@ -989,7 +990,7 @@ namespace LordaTro.Data
         public Task<List<Cls_ENCABEZADO_FACTURA>> GetUltimaFacturaGranel()
         {
             string sql;
-            sql = " SELECT* FROM Cls_ENCABEZADO_FACTURA WHERE ID = (SELECT MAX(ID) FROM Cls_ENCABEZADO_FACTURA) and TipoFactura = 3 and Eliminado =0 ";
+            sql = " SELECT* FROM Cls_ENCABEZADO_FACTURA WHERE ID = (SELECT MAX(ID) FROM Cls_ENCABEZADO_FACTURA WHERE TipoFactura = 3 and Eliminado =0) ";
             return _database.QueryAsync<Cls_ENCABEZADO_FACTURA>(sql);
         }
         public Task<List<Cls_Descarga_Directa>> GetUltimaDescarga()
@@ -1347,8 +1348,8 @@ namespace LordaTro.Data
         public Task<List<Cls_GASTOS>> DevuelveUltimoGasto(DateTime FechaHoy, string CodCompania)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_GASTOS  WHERE Eliminado = 0  AND compania=? AND  fecha > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
             return _database.QueryAsync<Cls_GASTOS>(sql, CodCompania);
         }
@@ -1422,8 +1423,8 @@ namespace LordaTro.Data
         public Task<List<Cls_Info_Inicial_Cilindros_Granel>> DevuelveUltimoInfoInicial(DateTime FechaHoy, string varTipo)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_Info_Inicial_Cilindros_Granel  WHERE TIPO =? AND    Date > " + varFechaInicio.Ticks + " AND Date < " + varFechaFinal.Ticks;
             return _database.QueryAsync<Cls_Info_Inicial_Cilindros_Granel>(sql, varTipo);
         }
@@ -1431,8 +1432,8 @@ namespace LordaTro.Data
         public Task<List<Cls_VisitasClientes>> DevuelveVisitas(DateTime FechaHoy)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM Cls_VisitasClientes  WHERE fecha > " + varFechaInicio.Ticks + " AND fecha < " + varFechaFinal.Ticks;
             return _database.QueryAsync<Cls_VisitasClientes>(sql);
         }
@@ -1603,8 +1604,8 @@ namespace LordaTro.Data
         public Task<List<ClsBilletesMonedas>> DevuelveUltimoBilletes(DateTime FechaHoy, string CodCompania)
         {
             string sql;
-            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 0, 0, 1);
-            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day, 23, 59, 59);
+            DateTime varFechaInicio = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddTicks(-1);
+            DateTime varFechaFinal = new DateTime(FechaHoy.Year, FechaHoy.Month, FechaHoy.Day).AddDays(1);
             sql = "SELECT * FROM ClsBilletesMonedas  WHERE Eliminado = 0  AND compania=? AND  fecha > " + varFechaInicio.Ticks + " AND FECHA < " + varFechaFinal.Ticks;
             return _database.QueryAsync<ClsBilletesMonedas>(sql, CodCompania);
         }
