@@ -88,7 +88,7 @@ namespace LordaTro.Views
                 {
                     try
                     {
-                        cargando.IsVisible = false; await DB_SQL.SINCRONIZAUSUARIOSAsync(mensaje);
+                        cargando.IsVisible = false; if (!await DB_SQL.SINCRONIZAUSUARIOSAsync(mensaje)) await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000);
                     }
                     catch
                     {
@@ -125,7 +125,6 @@ namespace LordaTro.Views
 
             if (yesno == true)
             {
-                if (Connectivity.NetworkAccess == NetworkAccess.Internet) await App.Database.DeleteTodasUSUARIOSAsync();
                 cargando.IsVisible = true;
                 
                 try
@@ -154,9 +153,10 @@ namespace LordaTro.Views
                 catch
                 {
                     cargando.IsVisible = false;
+                    await DisplayAlert("Alert", "Error al cargar los Usuarios, verificar internet", "OK");
                     return;
                 }
-                        
+                if (Connectivity.NetworkAccess == NetworkAccess.Internet) await App.Database.DeleteTodasUSUARIOSAsync();
                 if (!await DB_SQL.SINCRONIZAUSUARIOSAsync(mensaje))
                 {
                     await this.DisplayToastAsync("No hay Internet Verifique Conexión", 10000);
