@@ -40,10 +40,10 @@ namespace LordaTro.Views
                 await App.Database.DeleteTodasCLIENTESAsync();
                 Application.Current.MainPage = new AppShell();
             }
-            catch
+            catch (Exception ex)
             {
                 cargando.IsVisible = false;
-                await DisplayAlert("Alert", "seleccionar RUTA", "OK");
+                await DisplayAlert("Alert", ComboRuta.SelectedItem == null ? "seleccionar RUTA" : ex.Message, "OK");
             }
         }
 
@@ -107,6 +107,7 @@ namespace LordaTro.Views
                 {
                     this.IsEnabled = true;
                     cargando.IsVisible = false;
+                    await this.DisplayToastAsync("No se pudo conectar al servidor, favor verificar conexión.", 10000);
                     return;
                 }
 
@@ -128,7 +129,7 @@ namespace LordaTro.Views
                 App.UsuarioActualApp = await App.Database.Get_USUARIO_SQLITE_Async(0);
                 if (App.UsuarioActualApp.TipoFactura == 0)
                 {
-                    ComboRuta.SelectedItem = App.UsuarioActualApp.RUTA;
+                    ComboRuta.SelectedItem = ComboRuta.ItemsSource.Cast<Cls_RUTAS>().FirstOrDefault(r => r.CODIGORUTA == App.UsuarioActualApp.RUTA);
                 }
 
 
@@ -161,8 +162,6 @@ namespace LordaTro.Views
 
         private async void btnCargaRutas(object sender, EventArgs e)
         {
-            await App.Database.DeleteTodasCLIENTESAsync();
-            await App.Database.DeleteTodasRUTASAsync();
             if (DB_SQL.ObtenerUsuarioValido(App.UsuarioActualApp.IDUSUARIOINTEGRADO).Count == 0)
             {
                 App.UsuarioActualApp.RUTA = "-1";
@@ -207,6 +206,7 @@ namespace LordaTro.Views
             {
                 this.IsEnabled = true;
                 cargando.IsVisible = false;
+                await this.DisplayToastAsync("No se pudo conectar al servidor, favor verificar conexión.", 10000);
                 return;
             }
 
@@ -220,6 +220,8 @@ namespace LordaTro.Views
                     cargando.IsVisible = false;
                     return;
                 }
+                await App.Database.DeleteTodasCLIENTESAsync();
+                await App.Database.DeleteTodasRUTASAsync();
                 var ls_usuarios = await App.Database.Get_USUARIO_SQLITE_Async();
                 await DB_SQL.EscribeRutaLite(mensaje, ls_usuarios[0].IDUSUARIOINTEGRADO);
                 ComboRuta.ItemsSource = await App.Database.GetRUTASAsync();
