@@ -140,7 +140,7 @@ namespace LordaTro.Views
 
             DateTime fechaactual = App.Database.GetAdjustedDateTime();
             var clienteslist = await App.Database.GetCLIENTESAsync(fechaactual);
-            TxtRuta.Text = clienteslist[0].ID_VENDEDOR;
+            TxtRuta.Text = clienteslist.FirstOrDefault()?.ID_VENDEDOR;
             list = await App.Database.GetCLIENTESAsync(fechaactual);
             lsvDetalle.ItemsSource = list;
             TxtLista.Text = "Lista completa por Ruta";

@@ -122,9 +122,9 @@ namespace LordaTro.Views
             
             if (await DisplayAlert("Pregunta?", "Desea sincronizar los clientes", "si", "No"))
             {
+                await DB_SQL.EscribeCLIENTESLite(mensaje);
                 // Reactiva los botones y oculta el indicador de Loading
                 cargando.IsVisible = false;
-                await DB_SQL.EscribeCLIENTESLite(mensaje);
                 
             }
             else
@@ -253,6 +253,7 @@ namespace LordaTro.Views
                     foreach (var ruta in RutasLocales) await App.Database.SincronizaRUTASAsync(ruta);
                     this.IsEnabled = true;
                     cargando.IsVisible = false;
+                    await this.DisplayToastAsync("No se pudo conectar al servidor, favor verificar conexión.", 10000);
                     return;
                 }
 
@@ -446,6 +447,7 @@ namespace LordaTro.Views
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 
             }
