@@ -414,7 +414,7 @@ namespace LordaTro.Views
             else
             {
                 await DisplayAlert("error", "No ha seleccionado la impresora", "OK");
-
+                this.IsEnabled = true;
             }
 
 
