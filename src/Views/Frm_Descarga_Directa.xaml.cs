@@ -62,7 +62,8 @@ namespace LordaTro.Views
                 }
             }
 
-            ComboCilindros.ItemsSource = await App.Database.GetSeriesTanquesAsync(txtcodigo.Text);
+            if (ComboCilindros.ItemsSource == null)
+                ComboCilindros.ItemsSource = await App.Database.GetSeriesTanquesAsync(txtcodigo.Text);
             base.OnAppearing();
 
             NoTOM.Text = await FN_GLO.DevuelveTomDescargaDirecta();
