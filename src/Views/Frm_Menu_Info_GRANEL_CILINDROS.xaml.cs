@@ -162,11 +162,11 @@ namespace LordaTro.Views
             this.lsvDetalle.ItemsSource = await App.Database.DevuelveUltimoInfoInicial(App.Database.GetAdjustedDateTime(), txtTipo.Text);
         }
 
-        private void lsvDetalle_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        private async void lsvDetalle_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             if (e.SelectedItem != null)
             {
-                DetalleSeleccionado(e.SelectedItem as Clases.Cls_Info_Inicial_Cilindros_Granel);
+                await DetalleSeleccionado(e.SelectedItem as Clases.Cls_Info_Inicial_Cilindros_Granel);
             }
         }
 
