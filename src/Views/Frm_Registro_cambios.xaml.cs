@@ -152,7 +152,11 @@ namespace LordaTro.Views
                 Adj.Imagen = bStream;
                 await App.Database.SaveAdjuntoAsync(Adj);
             }
-            catch { }
+            catch
+            {
+                await DisplayAlert("Alert", "No se pudo guardar la firma del registro.", "OK");
+                return;
+            }
 
             try
             {
