@@ -183,7 +183,7 @@ namespace LordaTro.Views
                 await this.DisplayToastAsync($"No hay Internet Verifique Conexión", 10000);
             }
 
-            BtnImprimir(Detalle.Fecha, Detalle.IdRutaIntegrado, Detalle.idClienteInteGrado);
+            await BtnImprimir(Detalle.Fecha, Detalle.IdRutaIntegrado, Detalle.idClienteInteGrado);
 
             TxtGps.Text = "GPS";
 
@@ -257,7 +257,7 @@ namespace LordaTro.Views
             }
         }
 
-        private async void BtnImprimir(DateTime fechaHora, string Ruta, string CodigoCliente)
+        private async System.Threading.Tasks.Task BtnImprimir(DateTime fechaHora, string Ruta, string CodigoCliente)
         {
 
             if (App.UsuarioActualApp.IMPRESORA == null)
