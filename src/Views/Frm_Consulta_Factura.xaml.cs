@@ -261,7 +261,7 @@ namespace LordaTro.Views
         {
             try
             {
-                if (mensajeError.Text != null)
+                if (!string.IsNullOrEmpty(mensajeError.Text))
                 {
                     await this.DisplayToastAsync("Error al imprimir verificar si la impresora es válida.", 10000);
                 }
