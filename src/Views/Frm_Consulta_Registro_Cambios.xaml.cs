@@ -57,7 +57,7 @@ namespace LordaTro.Views
             {
                 cargando.IsVisible = false;
 
-                lsvDetalle.ItemsSource = await App.Database.DevuelveReporteRegistroCambios(DateTime.Now);
+                lsvDetalle.ItemsSource = await App.Database.DevuelveReporteRegistroCambios(FechaIngreso.Date.Value);
 
                 this.IsEnabled = true;
             }
