@@ -25,6 +25,7 @@ namespace LordaTro.Views
         }
         private async void Button_BuscarCliente(object sender, EventArgs e)
         {
+            Application.Current.ModalPopping -= HandleModalPopping;
             Application.Current.ModalPopping += HandleModalPopping;
             _myModalPage = new Frm_BUSCA_CLIENTES();
             await Application.Current.MainPage.Navigation.PushModalAsync(_myModalPage);
