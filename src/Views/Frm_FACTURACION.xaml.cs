@@ -145,6 +145,7 @@ namespace LordaTro.Views
         }
         private async void lsvDetalleFactura_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            if (e.SelectedItem == null) return;
             var resultadoPregunta = await DisplayAlert("Pregunta?", "¿Desea eliminar el registro seleccionado?", "si", "No");
             if (resultadoPregunta == true)
             {
