@@ -278,9 +278,9 @@ namespace LordaTro.Views
                 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                await DisplayAlert("Error", "Error al obtener la ubicación: " + ex.Message, "OK");
             }
         }
 
