@@ -194,7 +194,7 @@ namespace LordaTro.Views
             }            
 
 
-            if (TxtGps.Text != "GPS")
+            if (TxtGps.Text != "GPS" && TxtGps.Text != "no GPS")
             {
                 RegistroTanqueRuta.GPS = TxtGps.Text;
             }
