@@ -210,12 +210,13 @@ namespace LordaTro.Views
                     else
                     {
                         msg = "no GPS";
+                        await DisplayAlert("GPS: ", msg, "OK");
                     }
                   
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    
+                    await DisplayAlert("Error", "Error al obtener la ubicación: " + ex.Message, "OK");
                 }
             }
             catch (Exception ex)
