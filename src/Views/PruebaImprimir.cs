@@ -153,7 +153,7 @@ namespace LordaTro.Views
                 }
                 catch
                 {
-
+                    Application.Current.MainPage = new AppShell();
                 }
 
 
