@@ -44,7 +44,7 @@ namespace LordaTro.Views
                 return;
             }
 
-            if (datosplaca.ID == 0 && (await App.Database.DevuelvePlacaIngresada(datosplaca.PLACA)).Count() != 0)
+            if ((await App.Database.DevuelvePlacaIngresada(datosplaca.PLACA)).Any(p => p.ID != datosplaca.ID))
             {
                 await DisplayAlert("Alert", "Placa se encuentra ingresada actualmente.", "OK");
                 return;
