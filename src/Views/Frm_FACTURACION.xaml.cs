@@ -747,6 +747,7 @@ namespace LordaTro.Views
             else
             {
                 await DisplayAlert("error", "No ha seleccionado la impresora", "OK");
+                this.IsEnabled = true;
             }
         }
 
@@ -1122,6 +1123,7 @@ namespace LordaTro.Views
             else
             {
                 await DisplayAlert("error", "No ha seleccionado la impresora", "OK");
+                this.IsEnabled = true;
             }
         }
 
