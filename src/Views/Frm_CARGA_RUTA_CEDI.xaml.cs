@@ -107,8 +107,7 @@ namespace LordaTro.Views
                 {
                     this.IsEnabled = true;
                     cargando.IsVisible = false;
-                    await this.DisplayToastAsync("No se pudo conectar al servidor, favor verificar conexión.", 10000);
-                    return;
+                    throw;
                 }
 
                 IEnumerable<Cls_RUTAS> rutasall = await App.Database.GetRUTASAsync();

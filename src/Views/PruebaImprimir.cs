@@ -214,9 +214,9 @@ namespace LordaTro.Views
                     }
                   
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    await DisplayAlert("Error", "Error al obtener la ubicación: " + ex.Message, "OK");
+                    throw;
                 }
             }
             catch (Exception ex)
